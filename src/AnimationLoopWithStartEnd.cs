@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AnimationLoopWithStartEnd {
+  public AnimationClip startAnimation;
+  public AnimationClip loopAnimation;
+  public AnimationClip endAnimation;
+
+  public AnimationLoopWithStartEnd() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CharacterAnimationVariation : ScriptableObject {
+  public CharacterEmotionType characterEmotionType;
+  public CharacterAnimationReplacer[] animationReplacers;
+}

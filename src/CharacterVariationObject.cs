@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CharacterVariationObject : ScriptableObject {
+  public Character characterPrefab;
+  public CharacterVariations characterVariations;
+}

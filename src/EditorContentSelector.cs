@@ -1,0 +1,4 @@
+using UnityEngine;
+public class EditorContentSelector : MonoBehaviour {
+	public AppContentSelectorEnum appType;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SAEffect : SABase
+{
+    public float Delay;
+
+    public bool DontOverride;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ToolAfro : ToolCurlStraightenFrizz
+{
+    public override void Init()
+    {
+        base.Init();
+		hairFactorTarget = HairType.afroFactorToTransitionAt;
+    }
+}

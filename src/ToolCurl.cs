@@ -1,0 +1,7 @@
+/// <summary>
+///     The curl tool.
+/// </summary>
+public class ToolCurl : ToolCurlStraightenFrizz
+{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ToolEmpty : Tool
+{
+	public override void Action(ToolAction action)
+	{
+	}
+}

@@ -1,0 +1,232 @@
+using System;
+using UnityEngine;
+
+public class ToolPaint : Tool
+{
+	[Header("Extra")]
+	public PaintSizeConfig[] paintSizes;
+
+	private PaintSizeConfig _currentPaintSize;
+
+	private SAEffect _paintActionStartSound;
+
+	private SAEffect _paintActionEndSound;
+
+	private float _paintCurrentSize;
+
+	private readonly float _paintStartSize = 0.06f;
+
+	private readonly float _paintMaxSize = 0.4f;
+
+	private float[] _colorLerpVals;
+
+	private float _sprayTime;
+
+	public PaintSizeType paintSize
+	{
+		get;
+		private set;
+	}
+
+	public override void Init()
+	{
+		base.Init();
+		for (int i = 0; i < paintSizes.Length; i++)
+		{
+			PaintSizeConfig paintSizeConfig = paintSizes[i];
+			paintSizeConfig.particleSystem = _particleEffectsManager.InstantiateToolParticles(paintSizeConfig.particleSystemPrefab);
+		}
+	}
+
+	public override void ActionStart(STTouch touch, float deltaTime)
+	{
+		AudioManager.PlayEffect(_paintActionStartSound, AudioManager.GetPan(touch.Position.x));
+	}
+
+	public override void Action(ToolAction action)
+	{
+		Vector3 touchWorldPos = action.touchWorldPos;
+		float deltaTime = action.deltaTime;
+		for (int i = 0; i < character.characterHairs.hairCount; i++)
+		{
+			Paint(touchWorldPos, character.characterHairs.hairs[i], deltaTime);
+		}
+		if (_didAffectHair)
+		{
+			_triggerCharacterAnimationType = CharacterAnimationTriggerType.Loop;
+		}
+		_triggerActionSound = true;
+	}
+
+	public override void ActionMainThread(ToolAction action)
+	{
+		base.ActionMainThread(action);
+		Debug.DrawRay(action.touchWorldPos, Vector3.up, Color.red);
+		PositionParticleSystems(action.touchWorldPos);
+	}
+
+	public override void ActionEnd(STTouch touch, float deltaTime)
+	{
+		AudioManager.PlayEffect(_paintActionEndSound, AudioManager.GetPan(touch.Position.x));
+		_triggerActionSound = false;
+		_paintCurrentSize = _paintStartSize;
+		if (_colorLerpVals != null)
+		{
+			for (int i = 0; i < _colorLerpVals.Length; i++)
+			{
+				_colorLerpVals[i] = 0f;
+			}
+		}
+		character.characterAnimation.ToolReactionLoop(ToolType.None);
+		if (_currentPaintSize.particleSystem.isPlaying)
+		{
+			_currentPaintSize.particleSystem.Stop();
+		}
+		if (_didAffectHair)
+		{
+			TriggerCharacterReactionExpression(0.3f);
+		}
+	}
+
+	private void Paint(Vector3 touchWorldPos, Hair hair, float dt)
+	{
+		Vector3 vector = hair.trans.InverseTransformPoint(touchWorldPos);
+		Color32 color = SharedGameState.Instance.activeColorGradient.Evaluate(0.5f);
+		for (int i = 0; i < hair.attachedParticles.Count; i++)
+		{
+			HairAttachedParticle hairAttachedParticle = hair.attachedParticles[i];
+			if (Vector2.Distance(hairAttachedParticle.position, touchWorldPos) < 0.2f)
+			{
+				hair.attachedParticles[i].Paint(color);
+			}
+		}
+		if (hair.customLineRenderer.isInvisible)
+		{
+			return;
+		}
+		if (_colorLerpVals == null || _colorLerpVals.Length != Mathf.CeilToInt(hair.customLineRenderer.hairRenderer.colors.Length / 2))
+		{
+			_colorLerpVals = new float[Mathf.CeilToInt(hair.customLineRenderer.hairRenderer.colors.Length / 2)];
+			_paintCurrentSize = _paintStartSize;
+		}
+		int num = 2147483647;
+		float num2 = _paintMaxSize;
+		int num3 = -1;
+		int num4 = -1;
+		int indexOffset = hair.customLineRenderer.indexOffset;
+		int num5 = indexOffset + hair.customLineRenderer.vertexCount * 2;
+		for (int j = 0; j < hair.hairPointsCount; j++)
+		{
+			float num6 = Vector2.Distance(hair.p[j], vector);
+			if (num6 < num2)
+			{
+				num2 = num6;
+				num3 = j;
+				for (int k = indexOffset; k < num5; k += 2)
+				{
+					float num7 = Vector2.Distance(character.characterHairs.hairRenderer.vertices[k], vector);
+					if (!(num7 < _paintCurrentSize))
+					{
+						continue;
+					}
+					int num8 = Mathf.Max(k / 2 - 2, 0);
+					if (_colorLerpVals[num8] < 1f)
+					{
+						Color color2 = SharedGameState.Instance.activeColorGradient.Evaluate((float)(k - indexOffset) / (float)(num5 - indexOffset - 2));
+						color2 /= 1f + (float)(hair.hairId % 4) * 0.02f;
+						float num9 = RootBehaviour<Game>.Instance.curveManager.sprayColorAffectanceCurve.Evaluate(num7 / _currentPaintSize.spraySize);
+						_colorLerpVals[num8] = Mathf.Min((_colorLerpVals[num8] + 0.5f * dt) * num9, 1f);
+						Color32 color32 = Color32.Lerp(character.characterHairs.hairRenderer.colors[k], color2, _colorLerpVals[num8] / _currentPaintSize.spraySize);
+						character.characterHairs.hairRenderer.colors[k] = color32;
+						character.characterHairs.hairRenderer.colors[k + 1] = color32;
+						if (num > k)
+						{
+							num = k;
+						}
+						num4 = k;
+						_didAffectHair = true;
+					}
+				}
+			}
+		}
+		_paintCurrentSize = Mathf.Min(_paintCurrentSize + 0.003f * dt, _paintMaxSize);
+		if (_didAffectHair)
+		{
+			hair.isPainted = true;
+			float percentageOnHair = Mathf.Clamp01((float)(num - hair.customLineRenderer.indexOffset) / (float)(2 * SharedGameState.numberOfPointsPerHair));
+			hair.minLengthToRootPainted = Mathf.Min(hair.minLengthToRootPainted, percentageOnHair * hair.length);
+		}
+		if (num3 < 0 || num4 < 0)
+		{
+			return;
+		}
+		if (!hair.isBackHair)
+		{
+			Vector2 vector2 = hair.p[1].normalized;
+			float positiveLerpVal = (0f - vector2.y + 1f) * 0.5f;
+			hair.UpdateRootColor(positiveLerpVal);
+		}
+		hair.UpdateColors();
+	}
+
+	public void SetPaintSize(PaintSizeType paintSize)
+	{
+		if (_currentPaintSize != null && _currentPaintSize.paintSize != paintSize && _currentPaintSize.particleSystem != null)
+		{
+			_currentPaintSize.particleSystem.Stop();
+		}
+		for (int i = 0; i < paintSizes.Length; i++)
+		{
+			if (paintSizes[i].paintSize == paintSize)
+			{
+				_currentPaintSize = paintSizes[i];
+				break;
+			}
+		}
+		this.paintSize = _currentPaintSize.paintSize;
+		_paintActionStartSound = _currentPaintSize.paintActionStartSound;
+		_paintActionEndSound = _currentPaintSize.paintActionEndSound;
+		toolSelectSound = _currentPaintSize.canSelectSound;
+		toolActionLoopSound = _currentPaintSize.paintActionLoop;
+		_selectSoundPan = _currentPaintSize.canSelectSoundPan;
+	}
+
+	private void PositionParticleSystems(Vector3 touchWorldPos)
+	{
+		_sprayTime += Game.deltaTime * 10f;
+		if (_sprayTime > 1f)
+		{
+			_sprayTime %= 1f;
+		}
+		_currentPaintSize.particleSystem.SetPosition(_particleEffectsManager.WorldPositionToParticlePlane(touchWorldPos));
+		if (!_currentPaintSize.particleSystem.isPlaying)
+		{
+			_currentPaintSize.particleSystem.Play();
+		}
+		Color color = SharedGameState.Instance.activeColorGradient.Evaluate(_sprayTime) * 1.1f;
+		_currentPaintSize.particleSystem.SetColor(color);
+	}
+}
+
+[Serializable]
+public class PaintSizeConfig
+{
+	public PaintSizeType paintSize;
+
+	public float spraySize;
+
+	public SAEffect canSelectSound;
+
+	public float canSelectSoundPan;
+
+	public SALoop paintActionLoop;
+
+	public SAEffect paintActionStartSound;
+
+	public SAEffect paintActionEndSound;
+
+	public ParticleSystem particleSystemPrefab;
+
+	[NonSerialized]
+	public ToolParticleSystem particleSystem;
+}

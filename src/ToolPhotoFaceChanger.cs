@@ -1,0 +1,7 @@
+public class ToolPhotoFaceChanger : Tool
+{
+	public override void Select()
+	{
+		_isSelected = false;
+	}
+}
