@@ -1,0 +1,81 @@
+// Stand-in for Unity's MonoBehaviour (coroutines, Invoke, print), YieldInstruction, WaitForSeconds and
+// Coroutine. Coroutines are resumed by EngineLoop once per frame after Update; WaitForSeconds uses scaled time.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		public MonoBehaviour() { }
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (go is null || destroyed || !go.activeInHierarchy) {
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			Coroutine co = new Coroutine(this, routine);
+			EngineLoop.coroutines.Add(co);
+			EngineLoop.StepCoroutine(co);
+			return co;
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null && routine.owner == this) routine.done = true;
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			foreach (Coroutine co in EngineLoop.coroutines)
+				if (co.owner == this && co.routine == routine) co.done = true;
+		}
+
+		public void StopAllCoroutines()
+		{
+			EngineLoop.StopCoroutines(this);
+		}
+
+		public void Invoke(string methodName, float time)
+		{
+			EngineLoop.invokes.Add(new EngineLoop.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
+		}
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+	}
+
+	public class YieldInstruction
+	{
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+
+		public WaitForSeconds(float seconds)
+		{
+			this.seconds = seconds;
+		}
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal readonly MonoBehaviour owner;
+		internal readonly IEnumerator routine;
+		internal bool done;
+		internal object waitFor;
+		internal int yieldFrame;
+		internal float resumeTime;
+
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			this.owner = owner;
+			this.routine = routine;
+		}
+	}
+}

@@ -1,0 +1,33 @@
+// Stand-in for Unity's ParticleSystem (UnityEngine): play state and settings kept, no particles simulated.
+// Not Unity: emittedCount counts the particles asked for by Emit, for the host and tests.
+using System;
+
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+		public float emissionRate = 10f;
+		public Color startColor = Color.white;
+		public float startSize = 1f;
+		[NonSerialized] bool playing;
+		[NonSerialized] public int emittedCount;
+
+		public bool isPlaying { get { return playing; } }
+
+		public void Play() { playing = true; }
+
+		public void Stop() { playing = false; }
+
+		public void Emit(int count) { emittedCount += count; }
+
+		public void Emit(EmitParams emitParams, int count) { emittedCount += count; }
+
+		public struct EmitParams
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public Color32 startColor { get; set; }
+			public float startSize { get; set; }
+		}
+	}
+}

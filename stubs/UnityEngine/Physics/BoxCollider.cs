@@ -1,0 +1,57 @@
+// Stand-in for Unity's BoxCollider (UnityEngine): a box (center, size) in the object's local space, so the
+// transform's position, rotation and scale apply.
+namespace UnityEngine
+{
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+
+		internal override Bounds WorldBounds()
+		{
+			Matrix4x4 m = transform.localToWorldMatrix;
+			Vector3 e = size * 0.5f;
+			Bounds b = new Bounds(m.MultiplyPoint3x4(center), Vector3.zero);
+			for (int i = 0; i < 8; i++) {
+				Vector3 corner = center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
+				b.Encapsulate(m.MultiplyPoint3x4(corner));
+			}
+			return b;
+		}
+
+		internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
+		{
+			distance = 0f;
+			normal = Vector3.zero;
+			Matrix4x4 w2l = transform.worldToLocalMatrix;
+			// The same parameter t walks the local ray and the world ray (the map is affine).
+			Vector3 o = w2l.MultiplyPoint3x4(ray.origin);
+			Vector3 d = w2l.MultiplyVector(ray.direction);
+			Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
+			float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
+			int axis = -1;
+			for (int i = 0; i < 3; i++) {
+				float oi = o[i], di = d[i], lo = Mathf.Min(min[i], max[i]), hi = Mathf.Max(min[i], max[i]);
+				if (Mathf.Abs(di) < 1e-12f) {
+					if (oi < lo || oi > hi) return false;
+					continue;
+				}
+				float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
+				if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
+				if (t1 > tNear) { tNear = t1; axis = i; }
+				if (t2 < tFar) tFar = t2;
+				if (tNear > tFar) return false;
+			}
+			if (axis < 0 || tNear < 0f) return false;
+			Vector3 n = Vector3.zero;
+			n[axis] = d[axis] > 0f ? -1f : 1f;
+			// Normals go to world space by the inverse transpose.
+			normal = new Vector3(
+				w2l.m00 * n.x + w2l.m10 * n.y + w2l.m20 * n.z,
+				w2l.m01 * n.x + w2l.m11 * n.y + w2l.m21 * n.z,
+				w2l.m02 * n.x + w2l.m12 * n.y + w2l.m22 * n.z).normalized;
+			distance = tNear;
+			return true;
+		}
+	}
+}

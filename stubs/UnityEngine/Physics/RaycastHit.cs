@@ -1,0 +1,11 @@
+// Stand-in for Unity's RaycastHit (UnityEngine): what a raycast hit.
+namespace UnityEngine
+{
+	public struct RaycastHit
+	{
+		public Collider collider { get; internal set; }
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+	}
+}
