@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public class ToolBraider : ToolCurlStraightenFrizz
 {
+    public enum BraidSizeType { Small, Big }
+
     [Serializable]
     public class BraidTypeConfig
     {

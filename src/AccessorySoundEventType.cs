@@ -1,0 +1,5 @@
+public enum AccessorySoundEventType
+{
+	In,
+	Out
+}

@@ -1,0 +1,6 @@
+// Kinds of accessory; Clothing replaces the character's clothes.
+public enum AccessoryType
+{
+	Prop,
+	Clothing
+}

@@ -1,0 +1,5 @@
+// SharedGameState.activeTool.
+public enum ActiveTool
+{
+	kComb
+}

@@ -1,0 +1,6 @@
+// Groups of the character's animation distorters.
+public enum AnimationGroup
+{
+	kAnimationGroupAlways,
+	kAnimationGroupBlowDry
+}

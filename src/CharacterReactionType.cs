@@ -1,0 +1,37 @@
+// Kinds of character animation. CharacterAnimationEvent matches clip names against these names
+// (lower-cased, prefixes and "loop"/"left"/"reaction"... rules), first match in this order wins.
+public enum CharacterReactionType
+{
+	None = 0,
+	CharacterSelect,
+	IdleLoop,
+	IdleBreakup,
+	BlowdryLoop,
+	TowelLoop,
+	Enter,
+	StyleStart,
+	ChairMoveLeft,
+	ChairMoveRight,
+	FacesprayStart,
+	FacesprayLoop,
+	ShowerStart,
+	ShowerLoop,
+	BeardGrowingStart,
+	BeardGrowingLoop,
+	HairGrowingStart,
+	HairGrowingLoop,
+	BeardClippingStart,
+	BeardClippingLoop,
+	BeardClippingEnd,
+	ReactionBeardClipping,
+	PropsPoseStart,
+	PropsPoseLoop,
+	PropsPoseEnd,
+	PropsPoseReaction,
+	ReactionSmallStart,
+	ReactionSmallIdle,
+	ReactionSmallEnd,
+	ReactionBigStart,
+	ReactionBigIdle,
+	ReactionBigEnd
+}

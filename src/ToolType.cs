@@ -1,0 +1,30 @@
+// One value per tool in ToolManager.tools (Tool.type); None is the empty tool ToolManager starts with.
+public enum ToolType
+{
+	None = 0,
+	Comb,
+	Brush,
+	BeardBrush,
+	Cut,
+	Trimmer,
+	Razor,
+	ToolRazorHead,
+	Blowdryier,
+	Curl,
+	Straighten,
+	Frizz,
+	Afro,
+	Band,
+	Braider,
+	Shampoo,
+	ShavingFoam,
+	Shower,
+	Towel,
+	Paint,
+	Grow,
+	BeardGrowingLotion,
+	AccessoriesPlacer,
+	Photo,
+	PhotoBackgroundSelector,
+	PhotoFaceChanger
+}
