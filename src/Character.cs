@@ -112,7 +112,7 @@ public class Character : MasterBehaviour
 		rimmedPoint.x *= 1.5f;
 		rimmedPoint.y = worldPoint.y;
 
-		_hidePosition = transform.InverseTransformPoint(rimmedPoint);
+		_hidePosition = transform.parent.InverseTransformPoint(rimmedPoint);
 		transform.localPosition = _hidePosition;
 		_showTime = 0;
 	}

@@ -404,12 +404,12 @@ public class CharacterAnimationSystem
 				Vector3 touchPosition;
 				if (_isSalon)
 				{
-					touchPosition = RootBehaviour<Game>.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(RootBehaviour<Game>.Instance.cameraManager.mainCamera.transform.position.z);
+					touchPosition = RootBehaviour<Game>.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
 				}
 				else
 				{
 					lookSpeed = 10f;
-					touchPosition = RootBehaviour<MainMenuManager>.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(RootBehaviour<MainMenuManager>.Instance.cameraManager.mainCamera.transform.position.z);
+					touchPosition = RootBehaviour<MainMenuManager>.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
 				}
 				_lookAtTouch = Vector3.Lerp(_lookAtTouch, touchPosition, Time.deltaTime * lookSpeed);
 			}
@@ -556,6 +556,7 @@ public class CharacterAnimationSystem
 
 	public void ToolReactionExpression(CharacterReactionExpression expression, float probabilityToReact = 1f, float expressionIdleLength = 1.5f)
 	{
+		expression = (expression == CharacterReactionExpression.Minor) ? CharacterReactionExpression.Small : ((expression == CharacterReactionExpression.Mega) ? CharacterReactionExpression.Big : expression);
 		if (!_isEntering && Time.time > ((expression == CharacterReactionExpression.Small) ? _lastTimeExpressionSmall : _lastTimeExpressionBig) + _lastExpressionLength + _reactionPenaltyTime && WillReact(probabilityToReact))
 		{
 			_expressionIdleLength = expressionIdleLength;
@@ -696,7 +697,7 @@ public class CharacterAnimationSystem
 		reactions.TryGetValue(reaction, out clips);
 		if (clips != null && clips.Count > 0)
 		{
-			string randomAnimationName = GetRandomAnimationName(clips);
+			string randomAnimationName = (reaction == CharacterReactionType.Enter) ? clips[_selectedEnterAnimation].name : GetRandomAnimationName(clips);
 			CrossFadeQueued(randomAnimationName, 0.2f, QueueMode.PlayNow);
 			CrossFadeQueued(GetRandomAnimationName(_idleLoops), 0.2f, QueueMode.CompleteOthers);
 			if (RootBehaviour<Game>.Instance != null)
