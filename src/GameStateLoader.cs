@@ -17,5 +17,6 @@ public class GameStateLoader : MasterBehaviour
 	public void Awake()
 	{
 		Game.Instance.stationManager.Select(startingStation);
+		Game.Instance.timeOfDayManager.SetDebugDate(hour, day, month == ProbabilityTemporalModifier.CustomDate.MonthEnum.None ? -1 : (int)month + 1);
 	}
 }	
