@@ -116,7 +116,7 @@ public class MainMenuCharacterLoader : SubComponent
             _thrownInPolaroidsPool = new ThrownPolaroidPicture[_thrownPolaroidPoolCount];
             for(int i=0; i<_thrownInPolaroidsPool.Length; i++)
             {
-                _thrownInPolaroidsPool[i] = ((GameObject)Instantiate(polaroidPrefab, polaroidOrigin.position, polaroidOrigin.rotation)).GetComponent<ThrownPolaroidPicture>();
+                _thrownInPolaroidsPool[i] = ((GameObject)UnityEngine.Object.Instantiate(polaroidPrefab, polaroidOrigin.position, polaroidOrigin.rotation)).GetComponent<ThrownPolaroidPicture>();
                 _thrownInPolaroidsPool[i].Init();
             }
 
@@ -219,7 +219,7 @@ public class MainMenuCharacterLoader : SubComponent
             bool isFirstInstantiation = true;
             if (instantiatedGO == null)
             {
-                instantiatedGO = Instantiate(prefabGO, characterTarget.position, characterTarget.rotation) as GameObject;
+                instantiatedGO = UnityEngine.Object.Instantiate(prefabGO, characterTarget.position, characterTarget.rotation) as GameObject;
                 Character c = instantiatedGO.GetComponent<Character>();
 
                 for (int j = 0; j < c.characterClothes.clothTypeToMeshDatas.Length; j++)
@@ -445,7 +445,7 @@ public class MainMenuCharacterLoader : SubComponent
             
             _selectAnimationTime += Time.deltaTime / _selectAnimationDuration;
             _selectAnimationTime = Mathf.Clamp01(_selectAnimationTime);
-            float scale = pressCharacterAnimationCurve.Evaluate(_animatingTimes[_shuffledPositionIndexes[_selectedCharacterIndex]]);
+            float scale = pressCharacterAnimationCurve.Evaluate(_animatingTimes[_selectedCharacterIndex]);
             scale *= selectedCharacterAnimationCurve.Evaluate(_selectAnimationTime);
             Vector3 s2 = Vector3.one * scale;
             Transform t = polaroidTableTargets[_shuffledPositionIndexes[_selectedCharacterIndex]].parentTransform;
