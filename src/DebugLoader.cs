@@ -34,6 +34,7 @@ public class DebugLoader : MonoBehaviour
 
     public static void ToggleDebugContent()
     {
+        _instance.ToggleDebugContentPrivate();
     }
 
     void InstantiateMarketingPrefabs()
