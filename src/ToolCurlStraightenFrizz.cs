@@ -100,14 +100,14 @@ public class ToolCurlStraightenFrizz : Tool
 				{
 					hair.hairTypeFactor = HairType.afroFactorToTransitionAt * 1.01f;
 					hair.hairType = hairTypeTarget;
-					hair.StartPopTransition(enable: true);
+					hair.StartPopTransition(usePopInCurve: true);
 					OnHairPop(hair);
 				}
 			}
 			else if (HairTypeManager.HairTypeHasPopTransition(hair.hairType) && hair.hairTypeFactor < HairType.afroFactorToTransitionAt)
 			{
 				hair.hairType = hairTypeTarget;
-				hair.StartPopTransition(enable: false);
+				hair.StartPopTransition(usePopInCurve: false);
 			}
 		}
 		else

@@ -124,8 +124,8 @@ public class ToolRazor : Tool
 		else if (!extraCuttingDueToFoamParticle || num2 < 2)
 		{
 			hair.UpdateHairTypeBasedOnCut();
-			hair.CutOffHairFromIndex(Vector3.zero);
-			hair.TryRemoveAccessoriesAboveIndex();
+			hair.CutOffHairFromIndex(Vector3.zero, 0);
+			hair.TryRemoveAccessoriesAboveIndex(0);
 			hair.isShaved = true;
 			hair.length = 0.08f;
 			hair.wetFactor = 0f;
