@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /**
 	The scene's root master (Game in the salon, MainMenuManager in the menu). The scene creates it
 	first. Awake: Instance, Root.SetRoot, register, own Init (with its SubComponents), so other
@@ -21,12 +19,12 @@ public class RootBehaviour<T> : MasterBehaviour where T : RootBehaviour<T>
 
 	protected virtual void Start()
 	{
-		List<MasterBehaviour> masters = Root.MasterBehaviours;
-		for (int i = 0; i < masters.Count; i++)
+		MasterBehaviour[] masters = Root.MasterBehaviours.ToArray();
+		for (int i = 0; i < masters.Length; i++)
 			masters[i].DoInit();
-		for (int i = 0; i < masters.Count; i++)
+		for (int i = 0; i < masters.Length; i++)
 			masters[i].DoSetup();
-		for (int i = 0; i < masters.Count; i++)
+		for (int i = 0; i < masters.Length; i++)
 			masters[i].DoLateSetup();
 	}
 

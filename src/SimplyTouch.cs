@@ -63,8 +63,8 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 		_running = true;
 	}
 
-	// The first touch in that state (and not used, when onlyUnused), or null.
-	public static STTouch FilterTouch(STTouchState state, bool onlyUnused = true)
+	// The first touch in that state (a used one too, when includeUsed), or null.
+	public static STTouch FilterTouch(STTouchState state, bool includeUsed = false)
 	{
 		SimplyTouch simplyTouch = Instance;
 		if (simplyTouch == null)
@@ -73,7 +73,7 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 		for (int i = 0; i < simplyTouch._touches.Count; i++)
 		{
 			STTouch touch = simplyTouch._touches[i];
-			if (touch.State == state && !(onlyUnused && touch.Used))
+			if (touch.State == state && (includeUsed || !touch.Used))
 				return touch;
 		}
 		return null;

@@ -411,11 +411,10 @@ namespace UnityEngine
 					Send(c, "OnDisable");
 				}
 			}
-			foreach (Component c in list) {
-				if (c.destroyed) continue;
-				if (c.awoken && c is MonoBehaviour) Send(c, "OnDestroy");
-				FinishComponent(c);
-			}
+			foreach (Component c in list)
+				if (!c.destroyed && c.awoken && c is MonoBehaviour) Send(c, "OnDestroy");
+			foreach (Component c in list)
+				if (!c.destroyed) FinishComponent(c);
 			foreach (GameObject root in roots) {
 				Transform t = root.transform;
 				if (!(t.parentInternal is null)) {

@@ -1,0 +1,70 @@
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+/// <summary>The host's `look` and `state` commands.</summary>
+public static class StatePrinter
+{
+	/// <summary>
+	/// Each active collider's object name with its screen point, through the camera that sees its layer
+	/// (the highest-depth enabled camera culling that layer with the point in front of it and on screen).
+	/// </summary>
+	public static void Look(TextWriter w)
+	{
+		Camera[] cameras = Object.FindObjectsOfType<Camera>();
+		foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+		{
+			if (!collider.enabled)
+			{
+				continue;
+			}
+			Camera seenBy = null;
+			Vector3 point = Vector3.zero;
+			foreach (Camera camera in cameras)
+			{
+				if (!camera.enabled || (camera.cullingMask & (1 << collider.gameObject.layer)) == 0 || (seenBy != null && seenBy.depth >= camera.depth))
+				{
+					continue;
+				}
+				Vector3 screen = camera.WorldToScreenPoint(collider.bounds.center);
+				if (screen.z > 0 && screen.x >= 0 && screen.y >= 0 && screen.x <= Screen.width && screen.y <= Screen.height)
+				{
+					seenBy = camera;
+					point = screen;
+				}
+			}
+			if (seenBy != null)
+			{
+				w.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1:0} {2:0}", collider.gameObject.name, point.x, point.y));
+			}
+		}
+	}
+
+	public static void State(TextWriter w)
+	{
+		w.WriteLine(string.Format(CultureInfo.InvariantCulture, "level {0} frame {1} time {2:0.00}", Application.loadedLevel, Time.frameCount, Time.time));
+		if (EngineLoop.QuitCalled)
+		{
+			w.WriteLine("application quit");
+		}
+		switch (Application.loadedLevel)
+		{
+		case 0:
+			IntroScene.State(w);
+			break;
+		case 1:
+			MenuScene.State(w);
+			break;
+		case 2:
+			SalonScene.State(w);
+			break;
+		}
+		if (MelreDor.Controller.Instance != null)
+		{
+			foreach (object analyticsEvent in MelreDor.Controller.Instance.Analytics.Events)
+			{
+				w.WriteLine("analytics " + analyticsEvent);
+			}
+		}
+	}
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Runs a scene the way the host does (its scene builders and script commands) and keeps the
+/// exceptions the engine logged, so that a test fails when a frame throws.
+/// </summary>
+public sealed class HostRun : IDisposable
+{
+	private readonly ScriptRunner _runner = new ScriptRunner(TextWriter.Null);
+	public readonly List<string> exceptions = new List<string>();
+
+	public HostRun(string scene)
+	{
+		EngineLoop.LogToConsole = false;
+		Application.logMessageReceived += OnLog;
+		UnityEngine.Random.InitState(1);
+		Scenes.Start(Program.SceneLevel(scene));
+	}
+
+	private void OnLog(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception)
+		{
+			exceptions.Add(condition + "\n" + stackTrace);
+		}
+	}
+
+	/// <summary>Runs script commands, e.g. "frames 30", "drag 100 100 300 100 10".</summary>
+	public void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			_runner.Execute(line);
+		}
+	}
+
+	public void Frames(int count)
+	{
+		Run("frames " + count);
+	}
+
+	/// <summary>The screen point of a collider's object as `look` prints it.</summary>
+	public Vector2 Point(string objectName)
+	{
+		StringWriter look = new StringWriter();
+		StatePrinter.Look(look);
+		foreach (string line in look.ToString().Split('\n'))
+		{
+			string[] words = line.Trim().Split(' ');
+			if (words.Length >= 3 && string.Join(" ", words, 0, words.Length - 2) == objectName)
+			{
+				return new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
+			}
+		}
+		throw new Xunit.Sdk.XunitException("not in look: " + objectName + "\n" + look);
+	}
+
+	/// <summary>Touches an object where `look` shows it, holds it for a few frames and lets go.</summary>
+	public void Tap(string objectName, int holdFrames = 2)
+	{
+		Vector2 p = Point(objectName);
+		Run(Format("touch 0 {0} {1}", p.x, p.y), "frames " + holdFrames, "release 0", "frames 2");
+	}
+
+	public string State()
+	{
+		StringWriter state = new StringWriter();
+		StatePrinter.State(state);
+		return state.ToString();
+	}
+
+	public static string Format(string format, params object[] args)
+	{
+		return string.Format(CultureInfo.InvariantCulture, format, args);
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= OnLog;
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+}
