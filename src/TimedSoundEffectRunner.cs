@@ -52,7 +52,7 @@ public class TimedSoundEffectRunner {
 
         if(_currentTime >= _sortedSoundFx[_nextIndex].triggerTime + _startDelay)
         {
-            float normalizedTime = _longestTriggerTime > 0f ? (_currentTime - _startDelay) / _longestTriggerTime : 1f;
+            float normalizedTime = _currentTime / _longestTriggerTime;
             float stereoPan = _timedSoundEffectsReference.stereoPan.Evaluate(normalizedTime);
             float volume = _timedSoundEffectsReference.volume.Evaluate(normalizedTime);
 
