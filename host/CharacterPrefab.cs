@@ -216,6 +216,8 @@ public static class CharacterPrefab
 		ClothAccessory cloth = character.characterClothes.GetCloth();
 		w.WriteLine("character " + character.name + " anim " + (playing.Count > 0 ? string.Join(",", playing) : "none")
 			+ " loop " + character.characterAnimation.currentLoopType + " cloth " + (cloth != null ? cloth.name : "none"));
+		w.WriteLine("variation hair " + (character.hairVariation != null ? character.hairVariation.name : "none") + " animation "
+			+ (character.animationVariation != null ? character.animationVariation.name : "none") + " voice " + (character.voiceVariation != null ? character.voiceVariation.name : "none"));
 
 		Hair[] hairs = character.characterHairs.hairs;
 		List<Accessory> accessories = character.characterAccessories.accessories;

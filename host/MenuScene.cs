@@ -145,6 +145,45 @@ public static class MenuScene
 		_fpsCounter.uiText = _fpsCounter.gameObject.AddComponent<Text>();
 		new GameObject("VertGraphUpdater").AddComponent<VertGraphUpdater>();
 		new GameObject("ParameterTweaker").AddComponent<ParameterTweaker>();
+		BuildLogViewer();
+		ParentalLockResources();
+	}
+
+	// The on-screen log viewer: a Content list (ContentSizeFitter) in a closed panel, one LogEntry per message.
+	private static void BuildLogViewer()
+	{
+		LogViewer viewer = new GameObject("LogViewer").AddComponent<LogViewer>();
+		viewer.contentGroup = Art.Child(viewer.transform, "ContentGroup", Vector3.zero);
+		viewer.contentGroup.SetActive(false);
+		GameObject content = Art.Child(viewer.contentGroup.transform, "Content", Vector3.zero);
+		viewer.Content = content.AddComponent<RectTransform>();
+		content.AddComponent<ContentSizeFitter>();
+		viewer.StackTraceText = Art.Child<Text>(viewer.contentGroup.transform, "StackTrace", Vector3.zero);
+		viewer.toggleOpen = Art.Child<Toggle>(viewer.transform, "ToggleOpen", Vector3.zero);
+		viewer.Log = new Sprite { name = "log" };
+		viewer.Warning = new Sprite { name = "warning" };
+		viewer.Error = new Sprite { name = "error" };
+
+		LogEntry entry = new GameObject("LogEntry").AddComponent<LogEntry>();
+		entry.gameObject.AddComponent<RectTransform>();
+		entry.gameObject.AddComponent<Outline>();
+		entry.errorColor = Color.red;
+		entry.background = entry.gameObject.AddComponent<Image>();
+		entry.image = Art.Child<Image>(entry.transform, "Icon", Vector3.zero);
+		entry.text = Art.Child<Text>(entry.transform, "Text", Vector3.zero);
+		viewer.LogEntryPrefab = Art.Prefab(entry).gameObject;
+	}
+
+	// What ParentalLock.Show loads from Resources: the gestures initializer, the gate prefab, its textures and font.
+	private static void ParentalLockResources()
+	{
+		EngineLoop.RegisterResource("AndroidGestures/AK Finger Gestures Initializer",
+			Art.Prefab(new GameObject("AK Finger Gestures Initializer").AddComponent<AKFingerGestures.AKFingerGesturesInitializer>()).gameObject);
+		EngineLoop.RegisterResource("ParentalLock", Art.Prefab(new GameObject("ParentalLock").AddComponent<ParentalLock>()).gameObject);
+		EngineLoop.RegisterResource("parental_lock", Art.Texture("parental_lock", 256, 160));
+		EngineLoop.RegisterResource("parental_lock-hd", Art.Texture("parental_lock-hd", 512, 320));
+		EngineLoop.RegisterResource("parental_lock-hd2", Art.Texture("parental_lock-hd2", 1024, 640));
+		EngineLoop.RegisterResource("Fonts/ParentalLock", new Font { name = "ParentalLock" });
 	}
 
 	// The radio above the cards, bouncing to the menu song's beat (its track rail runs along world x).

@@ -19,6 +19,10 @@ public sealed class HostRun : IDisposable
 		EngineLoop.LogToConsole = false;
 		Application.logMessageReceived += OnLog;
 		UnityEngine.Random.InitState(1);
+		// The game's statics as a fresh start has them (the engine's Reset does not know them).
+		SharedGameState.loadedLevel = 0;
+		SharedGameState.previousLoadedLevel = -1;
+		CharacterManager.characterToLoadPrefab = null;
 		Scenes.Start(Program.SceneLevel(scene));
 	}
 

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using AKFingerGestures;
+using MelreDor;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The outside-SDK stand-ins as the game uses them: analytics, device info, the parental gate, the debug tools.</summary>
+public class SdkTests
+{
+	[Fact]
+	public void PhotoTakenEventReachesAnalyticsWithItsData()
+	{
+		Environment.SetEnvironmentVariable("HAIRSALON_ALBUM_DIR", Path.Combine(Path.GetTempPath(), "hairsalon-sdk-tests"));
+		using (var run = new HostRun("salon"))
+		{
+			run.Frames(130);
+			for (int i = 0; i < 5; i++)
+			{
+				run.Run("drag 200 150 800 150 20", "frames 30");
+			}
+			run.Tap("PhotoIcon");
+			run.Frames(30);
+			AnalyticsEvent photo = Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Photo Taken");
+			Assert.NotNull(photo);
+			Assert.Equal("Anton", photo.Data["Character Name"]);
+			Assert.Equal(Game.Instance.characterManager.characterInstance.characterClothes.GetCloth().name, photo.Data["Clothes Name"]);
+		}
+	}
+
+	[Fact]
+	public void DeviceInfoReturnsTheDeviceValues()
+	{
+		using (var run = new HostRun("menu"))
+		{
+			Dictionary<string, object> info = Facade.DeviceInfo();
+			Assert.Equal(1024, info["ScreenWidth"]);
+			Assert.Equal(768, info["ScreenHeight"]);
+			Assert.Equal("4:3", info["AspectRatioType"]);
+			Assert.False(string.IsNullOrEmpty((string)info["Language"]));
+		}
+	}
+
+	// Opens the gate, waits a little, runs the given input and returns what the gate called back with.
+	private static bool? Gate(HostRun run, Func<AKFingerGestures.AKFingerGestures.SwipeDirection, string[]> input)
+	{
+		bool? result = null;
+		ParentalLock.Show(success => result = success);
+		run.Frames(2);
+		var asked = (AKFingerGestures.AKFingerGestures.SwipeDirection)typeof(ParentalLock)
+			.GetField("direction", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType<ParentalLock>());
+		run.Run(input(asked));
+		run.Frames(20);
+		Assert.False(ParentalLock.visible);
+		return result;
+	}
+
+	// A two-finger swipe of 200 pixels in the asked direction (right) or the opposite one (wrong).
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ParentalGateAnswersTheTwoFingerSwipe(bool right)
+	{
+		using (var run = new HostRun("menu"))
+		{
+			bool? result = Gate(run, asked => {
+				Vector2 d = asked == AKFingerGestures.AKFingerGestures.SwipeDirection.Right ? Vector2.right
+					: asked == AKFingerGestures.AKFingerGestures.SwipeDirection.Left ? Vector2.left
+					: asked == AKFingerGestures.AKFingerGestures.SwipeDirection.Up ? Vector2.up : Vector2.down;
+				d *= right ? 200f : -200f;
+				return new[] {
+					"touch 0 400 400", "touch 1 500 400", "frames 2",
+					HostRun.Format("move 0 {0} {1}", 400 + d.x, 400 + d.y), HostRun.Format("move 1 {0} {1}", 500 + d.x, 400 + d.y), "frames 2",
+					"release 0", "release 1", "frames 1"
+				};
+			});
+			Assert.Equal(right, result);
+		}
+	}
+
+	[Fact]
+	public void ParentalGateClosesOnEscape()
+	{
+		using (var run = new HostRun("menu"))
+		{
+			Assert.Equal(false, Gate(run, asked => new[] { "key Escape", "frames 1" }));
+		}
+	}
+
+	[Fact]
+	public void DebugButtonTogglesTheDebugTools()
+	{
+		using (var run = new HostRun("menu"))
+		{
+			FPSCounter fps = UnityEngine.Object.FindObjectOfType<FPSCounter>();
+			run.Frames(5);
+			run.Tap("DebugMenuEnableButton");
+			Assert.True(FPSCounter.active && VertGraphUpdater.active && ParameterTweaker.enabled);
+			Assert.True(fps.gameObject.activeSelf);
+			run.Frames(20);
+			Assert.Equal("30", fps.uiText.text);
+			run.Tap("DebugMenuEnableButton");
+			Assert.False(FPSCounter.active || VertGraphUpdater.active || ParameterTweaker.enabled);
+			Assert.False(fps.gameObject.activeSelf);
+		}
+	}
+
+	// A message lists an entry; an error also colours it and opens the panel.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void LogViewerListsLoggedMessages(bool error)
+	{
+		using (var run = new HostRun("menu"))
+		{
+			LogViewer viewer = UnityEngine.Object.FindObjectOfType<LogViewer>();
+			run.Frames(2);
+			if (error)
+			{
+				Debug.LogError("test message");
+			}
+			else
+			{
+				Debug.Log("test message");
+			}
+			run.Frames(1);
+			LogEntry entry = Array.Find(viewer.Content.GetComponentsInChildren<LogEntry>(true), e => e.text.text == "test message");
+			Assert.NotNull(entry);
+			Assert.Equal(error, viewer.toggleOpen.isOn);
+			Assert.Equal(error ? entry.errorColor : Color.white, entry.background.color);
+		}
+	}
+}
