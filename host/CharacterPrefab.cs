@@ -90,6 +90,7 @@ public static class CharacterPrefab
 		Event(animation, clips, CharacterReactionType.IdleLoop, "boy1_idle_loop", 2f, WrapMode.Loop);
 		Event(animation, clips, CharacterReactionType.IdleBreakup, "boy1_idle_breakup", 1.5f, WrapMode.Once);
 		Event(animation, clips, CharacterReactionType.Enter, "boy1_enter", 1.2f, WrapMode.Once);
+		Event(animation, clips, CharacterReactionType.Enter, "boy1_enter_wave", 1.8f, WrapMode.Once);
 		Event(animation, clips, CharacterReactionType.CharacterSelect, "boy1_character_select", 1f, WrapMode.Once);
 		Event(animation, clips, CharacterReactionType.StyleStart, "boy1_style_start", 1f, WrapMode.Once);
 		Event(animation, clips, CharacterReactionType.ReactionSmallStart, "reaction_small_start", 0.4f, WrapMode.Once);
@@ -201,7 +202,8 @@ public static class CharacterPrefab
 		return variations;
 	}
 
-	/// <summary>The character's animation, cloth, accessories and one line per strand (in the hairs[] order).</summary>
+	/// <summary>The character's animation, cloth, position, accessories and one line per strand (in the hairs[] order; `end` is
+	/// the strand's last control point in its own space).</summary>
 	public static void State(Character character, TextWriter w)
 	{
 		Animation animation = character.characterGameObject.GetComponent<Animation>();
@@ -215,7 +217,8 @@ public static class CharacterPrefab
 		}
 		ClothAccessory cloth = character.characterClothes.GetCloth();
 		w.WriteLine("character " + character.name + " anim " + (playing.Count > 0 ? string.Join(",", playing) : "none")
-			+ " loop " + character.characterAnimation.currentLoopType + " cloth " + (cloth != null ? cloth.name : "none"));
+			+ " loop " + character.characterAnimation.currentLoopType + " cloth " + (cloth != null ? cloth.name : "none")
+			+ string.Format(CultureInfo.InvariantCulture, " at {0:0.00} {1:0.00} {2:0.00}", character.transform.position.x, character.transform.position.y, character.transform.position.z));
 		w.WriteLine("variation hair " + (character.hairVariation != null ? character.hairVariation.name : "none") + " animation "
 			+ (character.animationVariation != null ? character.animationVariation.name : "none") + " voice " + (character.voiceVariation != null ? character.voiceVariation.name : "none"));
 
@@ -246,10 +249,11 @@ public static class CharacterPrefab
 				}
 			}
 			w.WriteLine(string.Format(CultureInfo.InvariantCulture,
-				"strand {0} {1} {2} {3:0.00} len {4:0.000} root {5} tip {6} wet {7:0.00} shampoo {8} foam {9} shaved {10} invisible {11}",
+				"strand {0} {1} {2} {3:0.00} len {4:0.000} root {5} tip {6} wet {7:0.00} shampoo {8} foam {9} shaved {10} invisible {11} end {12:0.000} {13:0.000}",
 				i, h.isBeard ? "beard" : h.isMustache ? "moustache" : "head", h.hairType, h.hairTypeFactor, h.length,
 				colors != null ? Hex(colors[line.indexOffset]) : "-", colors != null ? Hex(colors[line.indexOffset + (line.vertexCount - 1) * 2]) : "-",
-				h.wetFactor, shampoo, foam, h.isShaved ? h.shaveFactor.ToString("0.00", CultureInfo.InvariantCulture) : "no", line.isInvisible ? "yes" : "no"));
+				h.wetFactor, shampoo, foam, h.isShaved ? h.shaveFactor.ToString("0.00", CultureInfo.InvariantCulture) : "no", line.isInvisible ? "yes" : "no",
+				h.p[h.hairPointsCount - 1].x, h.p[h.hairPointsCount - 1].y));
 		}
 	}
 

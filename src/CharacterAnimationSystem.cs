@@ -556,7 +556,6 @@ public class CharacterAnimationSystem
 
 	public void ToolReactionExpression(CharacterReactionExpression expression, float probabilityToReact = 1f, float expressionIdleLength = 1.5f)
 	{
-		expression = (expression == CharacterReactionExpression.Minor) ? CharacterReactionExpression.Small : ((expression == CharacterReactionExpression.Mega) ? CharacterReactionExpression.Big : expression);
 		if (!_isEntering && Time.time > ((expression == CharacterReactionExpression.Small) ? _lastTimeExpressionSmall : _lastTimeExpressionBig) + _lastExpressionLength + _reactionPenaltyTime && WillReact(probabilityToReact))
 		{
 			_expressionIdleLength = expressionIdleLength;

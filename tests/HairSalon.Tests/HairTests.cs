@@ -1,0 +1,67 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The customer's hair strands in the salon: the hair variation they start with, and falling back after a comb.</summary>
+public class HairTests
+{
+	[Fact]
+	public void StrandsStartWithTheHairVariation()
+	{
+		using (HostRun run = new HostRun("salon"))
+		{
+			run.Frames(2);
+			Character character = Game.Instance.characterManager.characterInstance;
+			SerializedHairStrand[] saved = character.hairVariation.hairs;
+			Hair[] hairs = character.characterHairs.hairs;
+
+			Assert.Equal(saved.Length, hairs.Length);
+			for (int i = 0; i < hairs.Length; i++)
+			{
+				CustomLineRenderer line = hairs[i].customLineRenderer;
+				Color32[] colors = line.hairRenderer.colors;
+				Color32[] savedColors = saved[i].hairColor.meshColors;
+				Assert.Equal(saved[i].length, hairs[i].length);
+				Assert.Equal(saved[i].pointPositions[3], hairs[i].p[3]);
+				Assert.Equal(savedColors[savedColors.Length - 1], colors[line.indexOffset + line.vertexCount * 2 - 1]);
+				Assert.Equal(savedColors[4], colors[line.indexOffset + 4]);
+			}
+		}
+	}
+
+	[Fact]
+	public void CombedStrandsFallBackDown()
+	{
+		using (HostRun run = new HostRun("salon"))
+		{
+			run.Frames(170);
+			Hair[] hairs = Game.Instance.characterManager.characterInstance.characterHairs.hairs;
+			Vector2 icon = run.Point("CombIcon");
+			run.Run(HostRun.Format("touch 0 {0} {1}", icon.x, icon.y), "frames 2", HostRun.Format("move 0 {0} 250", icon.x), "frames 2");
+			for (int y = 360; y <= 510; y += 30)
+			{
+				run.Run("move 0 580 " + y, "frames 1");
+			}
+			// The strand the comb lifted highest
+			Hair hair = hairs[0];
+			for (int i = 0; i < hairs.Length; i++)
+			{
+				if (TipY(hairs[i]) > TipY(hair))
+				{
+					hair = hairs[i];
+				}
+			}
+			run.Run("release 0", "frames 1");
+			float lifted = TipY(hair);
+			Assert.True(hair.goDownFramesLeft > 0);
+
+			run.Frames(30);
+			Assert.Equal(0, hair.goDownFramesLeft);
+			Assert.True(TipY(hair) < lifted - 0.02f, lifted + " -> " + TipY(hair));
+		}
+	}
+
+	private static float TipY(Hair hair)
+	{
+		return hair.trans.TransformPoint(hair.p[hair.hairPointsCount - 1]).y;
+	}
+}
