@@ -24,6 +24,7 @@ public class RootBehaviour<T> : MasterBehaviour where T : RootBehaviour<T>
 			masters[i].DoInit();
 		for (int i = 0; i < masters.Length; i++)
 			masters[i].DoSetup();
+		// again from the list: masters made during Setup (the Character) get their LateSetup too
 		masters = Root.MasterBehaviours.ToArray();
 		for (int i = 0; i < masters.Length; i++)
 			masters[i].DoLateSetup();
