@@ -25,18 +25,7 @@ public static class MenuScene
 	{
 		new GameObject("SimplyTouch").AddComponent<SimplyTouch>();
 
-		HS3LockFilterManager lockFilters = new GameObject("HS3LockFilterManager").AddComponent<HS3LockFilterManager>();
-		lockFilters.lowEndHairFilter = new DeviceLockFilter();
-		lockFilters.antialiasingFilter = new DeviceLockFilter();
-		lockFilters.loadLevelSynchronouslyFilter = new DeviceLockFilter();
-		lockFilters.adrenoFilter = new DeviceLockFilterAndroidGraphicsDevice();
-		lockFilters.tegraFilter = new DeviceLockFilterAndroidGraphicsDevice();
-		lockFilters.hairMaterial = Art.Material("hair", Color.white);
-		lockFilters.hairMaterialLowEnd = Art.Material("hair_low", Color.white);
-		lockFilters.sprayCanMaterial = Art.Material("spray_can", Color.white);
-		lockFilters.sprayCanMaterialAdreno = Art.Material("spray_can_adreno", Color.white);
-		lockFilters.antialiasing = 4;
-		lockFilters.antialiasingLowEnd = 0;
+		SalonScene.HS3LockFilters();
 
 		new GameObject("MelreDor Controller").AddComponent<MelreDor.Controller>();
 		new GameObject("SimplyAudio").AddComponent<SimplyAudio>();

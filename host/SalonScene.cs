@@ -277,7 +277,8 @@ public static class SalonScene
 		Set(radio, "_trackRailCollider", rail);
 	}
 
-	private static void HS3LockFilters()
+	// The device-lock filters (none matches the stand-in's device) and the materials they choose between.
+	public static void HS3LockFilters()
 	{
 		HS3LockFilterManager filters = new GameObject("HS3LockFilterManager").AddComponent<HS3LockFilterManager>();
 		filters.lowEndHairFilter = new DeviceLockFilter();
