@@ -150,7 +150,7 @@ public class ToolPaint : Tool
 			}
 		}
 		_paintCurrentSize = Mathf.Min(_paintCurrentSize + 0.003f * dt, _paintMaxSize);
-		if (_didAffectHair)
+		if (num4 >= 0)
 		{
 			hair.isPainted = true;
 			float percentageOnHair = Mathf.Clamp01((float)(num - hair.customLineRenderer.indexOffset) / (float)(2 * SharedGameState.numberOfPointsPerHair));
