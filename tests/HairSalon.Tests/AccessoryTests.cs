@@ -1,0 +1,162 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The accessory station: items dragged out of the boxes onto the hair, the body or off the character.
+public class AccessoryTests
+{
+	// Starts the salon and slides the strip left to the accessory station, its boxes open.
+	static HostRun AtAccessories()
+	{
+		HostRun run = new HostRun("salon");
+		run.Frames(125);
+		for (int i = 0; i < 4; i++)
+		{
+			run.Run("drag 200 150 800 150 10", "frames 5");
+		}
+		run.Frames(30);
+		return run;
+	}
+
+	static ToolGUIAccessoryPlacer Box(string name)
+	{
+		foreach (ToolGUIAccessoryPlacer box in Object.FindObjectsOfType<ToolGUIAccessoryPlacer>())
+		{
+			if (box.name == name)
+			{
+				return box;
+			}
+		}
+		return null;
+	}
+
+	// The item the box is offering.
+	static Accessory InBox(ToolGUIAccessoryPlacer box)
+	{
+		foreach (Accessory accessory in Object.FindObjectsOfType<Accessory>())
+		{
+			if (accessory.insideBox && System.Array.IndexOf(box.accessoriesList, accessory.accessoryPrefab) >= 0)
+			{
+				return accessory;
+			}
+		}
+		return null;
+	}
+
+	// Presses the box, lifts the finger straight up, moves it to (x, y) and lets go.
+	static void DragOut(HostRun run, string box, float x, float y)
+	{
+		Vector2 p = run.Point(box);
+		run.Run(HostRun.Format("touch 0 {0} {1}", p.x, p.y), "frames 2", HostRun.Format("move 0 {0} 250", p.x), "frames 3",
+			HostRun.Format("move 0 {0} {1}", x, y), "frames 5", "release 0", "frames 2");
+	}
+
+	static Character Anton()
+	{
+		return Game.Instance.characterManager.characterInstance;
+	}
+
+	[Fact]
+	public void ItemDroppedOnHairAttachesToAStrandAndTheBoxSpawnsTheNext()
+	{
+		using (HostRun run = AtAccessories())
+		{
+			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
+			Accessory clip = InBox(box);
+			DragOut(run, "PropsBoxIcon", 512, 330);
+
+			Assert.Equal(new List<Accessory> { clip }, Anton().characterAccessories.accessories);
+			Assert.NotNull(clip.hairObjectToFollow);
+			Accessory next = InBox(box);
+			Assert.NotSame(clip, next);
+			Assert.Same(clip.accessoryPrefab, next.accessoryPrefab);
+		}
+	}
+
+	[Fact]
+	public void ClothDroppedOnTheBodyChangesTheWornCloth()
+	{
+		using (HostRun run = AtAccessories())
+		{
+			ClothAccessory cloth = (ClothAccessory)InBox(Box("ClothesBoxIcon")).accessoryPrefab;
+			Vector2 body = run.Point("Body");
+			DragOut(run, "ClothesBoxIcon", body.x, body.y);
+			run.Frames(40);
+
+			Assert.Same(cloth, Anton().characterClothes.GetCloth());
+			foreach (ClothTypeToCharacterMeshData data in Anton().characterClothes.clothTypeToMeshDatas)
+			{
+				Assert.Equal(data.clothType == cloth.clothType, data.meshRenderer.gameObject.activeSelf);
+			}
+		}
+	}
+
+	[Fact]
+	public void ItemDroppedOffTheCharacterFallsAndIsFreed()
+	{
+		using (HostRun run = AtAccessories())
+		{
+			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
+			Accessory clip = InBox(box);
+			DragOut(run, "PropsBoxIcon", 850, 500);
+
+			Assert.Empty(Anton().characterAccessories.accessories);
+			Assert.True(clip.falling);
+			// A dropped item moves the box on to the next item of its list.
+			Assert.Same(box.accessoriesList[1], InBox(box).accessoryPrefab);
+			run.Frames(125);
+			Assert.True(clip == null);
+		}
+	}
+
+	[Fact]
+	public void ItemDroppedOnTheBodyAwayFromTheHairAttachesToTheBody()
+	{
+		using (HostRun run = AtAccessories())
+		{
+			Accessory clip = InBox(Box("PropsBoxIcon"));
+			DragOut(run, "PropsBoxIcon", 450, 330);
+
+			Assert.Equal(new List<Accessory> { clip }, Anton().characterAccessories.accessories);
+			Assert.Null(clip.hairObjectToFollow);
+			Assert.Same(Anton().characterAccessories.bodyCollider.transform, clip.transform.parent);
+		}
+	}
+
+	[Fact]
+	public void PlacedItemIsOfferedAgainUntilItsCopiesAreUsed()
+	{
+		using (HostRun run = AtAccessories())
+		{
+			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
+			int copies = box.accessoriesList[0].itemsToSpawnWhilePlacing;
+			for (int i = 0; i < copies; i++)
+			{
+				Assert.Same(box.accessoriesList[0], InBox(box).accessoryPrefab);
+				DragOut(run, "PropsBoxIcon", 512, 330);
+			}
+
+			Assert.Equal(copies, Anton().characterAccessories.accessoriesCount);
+			Assert.Same(box.accessoriesList[1], InBox(box).accessoryPrefab);
+		}
+	}
+
+	[Fact]
+	public void CutAboveAnAccessorysPointMakesItFallOff()
+	{
+		using (HostRun run = AtAccessories())
+		{
+			Accessory clip = InBox(Box("PropsBoxIcon"));
+			DragOut(run, "PropsBoxIcon", 512, 330);
+			Hair hair = clip.hairObjectToFollow;
+			Assert.True(clip.pointIndex > 0);
+
+			hair.TryRemoveAccessoriesAboveIndex(clip.pointIndex);
+			Assert.Contains(clip, Anton().characterAccessories.accessories);
+			hair.TryRemoveAccessoriesAboveIndex(clip.pointIndex - 1);
+			Assert.Empty(Anton().characterAccessories.accessories);
+			Assert.DoesNotContain(clip, hair.accessories);
+			Assert.True(clip.falling);
+		}
+	}
+}
