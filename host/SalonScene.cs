@@ -25,6 +25,7 @@ public static class SalonScene
 
 		GameObject gameObject = new GameObject("Game");
 		Game game = gameObject.AddComponent<Game>();
+		DebugDate();
 		game.curveManager = Curves(gameObject.AddComponent<AnimationCurveManager>());
 		game.particleEffectsManager = gameObject.AddComponent<ParticleEffectsManager>();
 		game.particleEffectsManager.particleFx = CharacterPrefab.ParticleEffects();
@@ -145,8 +146,43 @@ public static class SalonScene
 			Weather("Sunny", 1f, Color.white, false),
 			Weather("Cloudy", 0.5f, new Color(0.8f, 0.8f, 0.85f), false),
 			Weather("Rainy", 0.25f, new Color(0.6f, 0.6f, 0.7f), true),
+			Weather("Snowy", 0f, new Color(0.9f, 0.95f, 1f), false),
 		};
+		// December snows: the others have no chance then, and snow none at other times
+		for (int i = 0; i < manager.weathers.Length; i++)
+		{
+			manager.weathers[i].probabilityModifiers = new ProbabilityTemporalModifier[] { December(i == manager.weathers.Length - 1 ? 1f : 0f) };
+		}
 		return manager;
+	}
+
+	private static ProbabilityTemporalModifier December(float probability)
+	{
+		ProbabilityTemporalModifier modifier = new ProbabilityTemporalModifier();
+		modifier.probability = probability;
+		modifier.startDate = new ProbabilityTemporalModifier.CustomDate();
+		modifier.startDate.month = ProbabilityTemporalModifier.CustomDate.MonthEnum.December;
+		modifier.startDate.day = 1;
+		modifier.endDate = new ProbabilityTemporalModifier.CustomDate();
+		modifier.endDate.month = ProbabilityTemporalModifier.CustomDate.MonthEnum.December;
+		modifier.endDate.day = 31;
+		return modifier;
+	}
+
+	// The optional GameStateLoader (its Awake must follow Game's), when the setting HAIRSALON_DATE (environment
+	// variable) gives a debug date "month-day hour", e.g. "12-24 21"; without it the device clock decides.
+	private static void DebugDate()
+	{
+		string date = Environment.GetEnvironmentVariable("HAIRSALON_DATE");
+		if (string.IsNullOrEmpty(date))
+		{
+			return;
+		}
+		string[] parts = date.Split(new char[] { '-', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		GameStateLoader loader = new GameObject("GameStateLoader").AddComponent<GameStateLoader>();
+		loader.month = (ProbabilityTemporalModifier.CustomDate.MonthEnum)(int.Parse(parts[0], CultureInfo.InvariantCulture) - 1);
+		loader.day = int.Parse(parts[1], CultureInfo.InvariantCulture);
+		loader.hour = int.Parse(parts[2], CultureInfo.InvariantCulture);
 	}
 
 	private static TimeOfDayContent TimeOfDay(string name, float startTime, Color tint, bool dark)
