@@ -40,12 +40,7 @@ public static class MenuScene
 		cameraMovement.startScreenPose = Art.Child(null, "StartScreenPose", new Vector3(0f, 2f, -10f)).transform;
 		cameraMovement.characterSelectPose = Art.Child(null, "CharacterSelectPose", new Vector3(0f, 0f, -10f)).transform;
 
-		Camera guiCamera = Art.Child<Camera>(null, "GUI Camera", new Vector3(0f, 100f, -10f));
-		guiCamera.orthographic = true;
-		guiCamera.orthographicSize = 5f;
-		guiCamera.cullingMask = 1 << UILayer;
-		guiCamera.depth = 1;
-		guiCamera.clearFlags = CameraClearFlags.Depth;
+		Camera guiCamera = SalonScene.GuiCamera();
 
 		// GUI
 		MainMenuGUIManager gui = new GameObject("MainMenuGUI").AddComponent<MainMenuGUIManager>();

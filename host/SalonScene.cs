@@ -274,7 +274,7 @@ public static class SalonScene
 		return camera;
 	}
 
-	private static Camera GuiCamera()
+	public static Camera GuiCamera()
 	{
 		Camera camera = Art.Child<Camera>(null, "GUI Camera", new Vector3(0f, 100f, -10f));
 		camera.orthographic = true;

@@ -50,8 +50,6 @@ namespace UnityEngine
 			return i >= 0 ? clips[i] : null;
 		}
 
-		public int GetClipCount() { return clips.Count; }
-
 		public AnimationState this[string name] {
 			get {
 				EnsureAutoPlay();
@@ -79,10 +77,6 @@ namespace UnityEngine
 			foreach (AnimationState s in All()) if (s.enabled && s.baseName == name) return true;
 			return false;
 		}
-
-		public bool Play() { return clip != null && Play(DefaultName()); }
-
-		public bool Play(PlayMode mode) { return clip != null && Play(DefaultName(), mode); }
 
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 
@@ -133,10 +127,8 @@ namespace UnityEngine
 			return c;
 		}
 
-		public AnimationState CrossFadeQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return PlayQueued(animation, queue, PlayMode.StopSameLayer); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) { return PlayQueued(animation, queue, mode); }
 
 		// Stops and rewinds everything, queued copies included.
 		public void Stop()

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		float _length;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool legacy = true;
 		internal readonly List<ClipCurve> curves = new List<ClipCurve>();
 		internal readonly List<AnimationEvent> clipEvents = new List<AnimationEvent>();
 

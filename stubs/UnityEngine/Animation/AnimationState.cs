@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public sealed class AnimationState
 	{
-		internal readonly Animation owner;
 		internal readonly string baseName;       // the clip's name in the component (queued clones keep it)
 		internal readonly bool isClone;
 		internal bool fresh;                     // just started: events at the current time fire too
@@ -23,7 +22,6 @@ namespace UnityEngine
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name, bool isClone)
 		{
-			this.owner = owner;
 			_clip = clip;
 			baseName = name;
 			this.isClone = isClone;
@@ -50,7 +48,6 @@ namespace UnityEngine
 
 		// Masks are not modelled: the whole object is animated.
 		public void AddMixingTransform(Transform mix) { }
-		public void AddMixingTransform(Transform mix, bool recursive) { }
 
 		internal WrapMode Mode { get { return wrapMode == WrapMode.Default ? WrapMode.Once : wrapMode; } }
 	}

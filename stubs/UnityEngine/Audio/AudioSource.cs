@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 		public float pitch = 1f;
 		public float panStereo;
 		public int priority = 128;
@@ -78,8 +77,6 @@ namespace UnityEngine
 
 	public enum AudioRolloffMode
 	{
-		Logarithmic = 0,
-		Linear = 1,
-		Custom = 2
+		Logarithmic = 0
 	}
 }

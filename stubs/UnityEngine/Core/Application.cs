@@ -10,7 +10,6 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
 		internal static int loadedLevelIndex = -1;
-		internal static string loadedLevelNameValue = "";
 
 		public static event LogCallback logMessageReceived;
 		public static event LogCallback logMessageReceivedThreaded;
@@ -23,7 +22,6 @@ namespace UnityEngine
 		public static string version { get { return "1.0"; } }
 
 		public static int loadedLevel { get { return loadedLevelIndex; } }
-		public static string loadedLevelName { get { return loadedLevelNameValue; } }
 
 		public static void LoadLevel(int index)
 		{
@@ -74,12 +72,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13
+		Android = 11
 	}
 }

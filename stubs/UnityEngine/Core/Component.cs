@@ -22,25 +22,13 @@ namespace UnityEngine
 			set { if (go is null) base.name = value; else go.name = value; }
 		}
 
-		public string tag {
-			get { return go.tag; }
-			set { go.tag = value; }
-		}
-
 		public bool CompareTag(string tag) { return go.CompareTag(tag); }
 
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 
 		// Engine hook: once per frame after Update and coroutines, before LateUpdate (see EngineLoop.Frame).
 		internal virtual void EngineUpdate() { }
@@ -61,7 +49,5 @@ namespace UnityEngine
 				EngineLoop.RefreshComponent(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return enabledFlag && !(go is null) && go.activeInHierarchy; } }
 	}
 }

@@ -59,7 +59,6 @@ namespace UnityEngine
 			DestroyHierarchies(roots);
 			Compact();
 			Application.loadedLevelIndex = level;
-			Application.loadedLevelNameValue = scene.Key;
 			Build(scene.Value);
 		}
 
@@ -97,13 +96,6 @@ namespace UnityEngine
 		public static void SetTouch(int fingerId, Vector2 pos) { Input.SetTouch(fingerId, pos); }
 		public static void ReleaseTouch(int fingerId) { Input.ReleaseTouch(fingerId); }
 		public static void PressKey(KeyCode key) { Input.PressKey(key); }
-
-		// Sends OnApplicationPause(paused) to the scene's active scripts, as when the app goes to or leaves the background.
-		public static void SetApplicationPause(bool paused)
-		{
-			foreach (Component c in components.ToArray())
-				if (c.live && c is MonoBehaviour) Send(c, "OnApplicationPause", paused);
-		}
 
 		// ---- the frame ----
 
@@ -277,7 +269,6 @@ namespace UnityEngine
 			Time.ResetTime();
 			Input.ResetInput();
 			Application.loadedLevelIndex = -1;
-			Application.loadedLevelNameValue = "";
 			Application.targetFrameRate = -1;
 			Screen.SetResolution(1024, 768, true);
 			QualitySettings.antiAliasing = 0;

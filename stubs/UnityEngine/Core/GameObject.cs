@@ -15,8 +15,6 @@ namespace UnityEngine
 		string _tag = "Untagged";
 		int _layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -24,14 +22,7 @@ namespace UnityEngine
 			EngineLoop.AddComponentInternal(this, typeof(Transform));
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return (Transform)components[0]; } }
-
-		public GameObject gameObject { get { return this; } }
 
 		public int layer {
 			get { return _layer; }
@@ -77,10 +68,8 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true)) {
-				foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) is null) AddComponent(req);
-			}
+			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(rc.m_Type0) is null) AddComponent(rc.m_Type0);
 			Component c = EngineLoop.AddComponentInternal(this, componentType);
 			EngineLoop.RefreshComponent(c);
 			return c;
@@ -150,28 +139,5 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-
-		// ---- messages ----
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Component c in components.ToArray()) {
-				if (c.destroyed || !(c is MonoBehaviour)) continue;
-				if (EngineLoop.SendMessageTo(c, methodName, value)) received = true;
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-	}
-
-	public enum SendMessageOptions
-	{
-		RequireReceiver = 0,
-		DontRequireReceiver = 1
 	}
 }

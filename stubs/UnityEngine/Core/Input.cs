@@ -25,12 +25,8 @@ namespace UnityEngine
 		public static bool multiTouchEnabled = true;
 
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-		public static int touchCount { get { return current.Length; } }
-
-		public static Touch GetTouch(int index) { return current[index]; }
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
 
 		internal static void SetTouch(int fingerId, Vector2 pos)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's MonoBehaviour (coroutines, Invoke, print), YieldInstruction, WaitForSeconds and
+// Stand-in for Unity's MonoBehaviour (coroutines, Invoke), YieldInstruction, WaitForSeconds and
 // Coroutine. Coroutines are resumed by EngineLoop once per frame after Update; WaitForSeconds uses scaled time.
 using System;
 using System.Collections;
@@ -22,17 +22,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.owner == this) routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in EngineLoop.coroutines)
-				if (co.owner == this && co.routine == routine) co.done = true;
-		}
-
 		public void StopAllCoroutines()
 		{
 			EngineLoop.StopCoroutines(this);
@@ -41,11 +30,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			EngineLoop.invokes.Add(new EngineLoop.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 

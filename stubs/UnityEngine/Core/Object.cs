@@ -29,8 +29,6 @@ namespace UnityEngine
 			set { _hideFlags = value; }
 		}
 
-		public int GetInstanceID() { return instanceID; }
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
@@ -115,14 +113,6 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
 		HideAndDontSave = 61
 	}
 }

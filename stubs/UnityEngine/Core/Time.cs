@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static float time { get { return inFixedStep ? (float)fixedTimeD : (float)timeD; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDelta : delta; } }
 		public static float smoothDeltaTime { get { return delta; } }
-		public static float fixedTime { get { return (float)fixedTimeD; } }
 		public static int frameCount { get { return frames; } }
 		public static float realtimeSinceStartup { get { return (float)realtimeD; } }
 

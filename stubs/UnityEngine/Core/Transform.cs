@@ -34,11 +34,6 @@ namespace UnityEngine
 			set { localScl = value; }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return localRot.eulerAngles; }
-			set { localRot = Quaternion.Euler(value); }
-		}
-
 		// ---- world ----
 
 		public Vector3 position {
@@ -69,7 +64,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 right { get { return rotation * new Vector3(1f, 0f, 0f); } }
 		public Vector3 up { get { return rotation * new Vector3(0f, 1f, 0f); } }
 		public Vector3 forward { get { return rotation * new Vector3(0f, 0f, 1f); } }
 
@@ -104,8 +98,6 @@ namespace UnityEngine
 			return parentInternal is null ? p : parentInternal.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = parentInternal is null ? position : parentInternal.InverseTransformPoint(position);
@@ -138,8 +130,6 @@ namespace UnityEngine
 				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
 
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, new Vector3(0f, 1f, 0f)); }
-
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 dir = worldPosition - position;
@@ -152,8 +142,6 @@ namespace UnityEngine
 			get { return parentInternal; }
 			set { SetParent(value, true); }
 		}
-
-		public void SetParent(Transform parent) { SetParent(parent, true); }
 
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
@@ -189,14 +177,6 @@ namespace UnityEngine
 			EngineLoop.Refresh(gameObject);
 		}
 
-		public Transform root {
-			get {
-				Transform t = this;
-				while (!(t.parentInternal is null)) t = t.parentInternal;
-				return t;
-			}
-		}
-
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index) { return children[index]; }
@@ -212,13 +192,6 @@ namespace UnityEngine
 				t = found;
 			}
 			return t;
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; !(t is null); t = t.parentInternal)
-				if (ReferenceEquals(t, parent)) return true;
-			return false;
 		}
 
 		public IEnumerator GetEnumerator()

@@ -1,6 +1,5 @@
 // Stand-in for Unity's AnimationCurve (UnityEngine): keys sorted by time, Hermite evaluation, clamped outside the keys.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -31,21 +30,6 @@ namespace UnityEngine
 		}
 
 		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		// Index of the new key, or -1 when a key already exists at that time.
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_Keys.Length && m_Keys[i].time < key.time) i++;
-			if (i < m_Keys.Length && m_Keys[i].time == key.time) return -1;
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			list.Insert(i, key);
-			m_Keys = list.ToArray();
-			return i;
-		}
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
 		public float Evaluate(float time)
 		{

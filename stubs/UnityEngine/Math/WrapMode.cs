@@ -7,7 +7,6 @@ namespace UnityEngine
 		Loop = 2,
 		PingPong = 4,
 		Default = 0,
-		ClampForever = 8,
-		Clamp = 1
+		ClampForever = 8
 	}
 }

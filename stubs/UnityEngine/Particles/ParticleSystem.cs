@@ -24,10 +24,6 @@ namespace UnityEngine
 
 		public struct EmitParams
 		{
-			public Vector3 position { get; set; }
-			public Vector3 velocity { get; set; }
-			public Color32 startColor { get; set; }
-			public float startSize { get; set; }
 		}
 	}
 }

@@ -19,10 +19,9 @@ namespace UnityEngine
 			return b;
 		}
 
-		internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
+		internal override bool Intersect(Ray ray, out float distance)
 		{
 			distance = 0f;
-			normal = Vector3.zero;
 			Matrix4x4 w2l = transform.worldToLocalMatrix;
 			// The same parameter t walks the local ray and the world ray (the map is affine).
 			Vector3 o = w2l.MultiplyPoint3x4(ray.origin);
@@ -43,13 +42,6 @@ namespace UnityEngine
 				if (tNear > tFar) return false;
 			}
 			if (axis < 0 || tNear < 0f) return false;
-			Vector3 n = Vector3.zero;
-			n[axis] = d[axis] > 0f ? -1f : 1f;
-			// Normals go to world space by the inverse transpose.
-			normal = new Vector3(
-				w2l.m00 * n.x + w2l.m10 * n.y + w2l.m20 * n.z,
-				w2l.m01 * n.x + w2l.m11 * n.y + w2l.m21 * n.z,
-				w2l.m02 * n.x + w2l.m12 * n.y + w2l.m22 * n.z).normalized;
 			distance = tNear;
 			return true;
 		}

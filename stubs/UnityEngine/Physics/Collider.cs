@@ -19,12 +19,9 @@ namespace UnityEngine
 			hitInfo = new RaycastHit();
 			if (!IsLive()) return false;
 			float distance;
-			Vector3 normal;
-			if (!Intersect(ray, out distance, out normal) || distance > maxDistance) return false;
+			if (!Intersect(ray, out distance) || distance > maxDistance) return false;
 			hitInfo.collider = this;
 			hitInfo.distance = distance;
-			hitInfo.point = ray.GetPoint(distance);
-			hitInfo.normal = normal;
 			return true;
 		}
 
@@ -36,10 +33,9 @@ namespace UnityEngine
 		internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
 
 		// Nearest entry point along the (unit) ray direction, in world distance.
-		internal virtual bool Intersect(Ray ray, out float distance, out Vector3 normal)
+		internal virtual bool Intersect(Ray ray, out float distance)
 		{
 			distance = 0f;
-			normal = Vector3.zero;
 			return false;
 		}
 	}

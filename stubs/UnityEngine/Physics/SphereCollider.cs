@@ -22,10 +22,9 @@ namespace UnityEngine
 			return new Bounds(c, Vector3.one * (2f * r));
 		}
 
-		internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
+		internal override bool Intersect(Ray ray, out float distance)
 		{
 			distance = 0f;
-			normal = Vector3.zero;
 			Vector3 c;
 			float r;
 			World(out c, out r);
@@ -36,7 +35,6 @@ namespace UnityEngine
 			float t = -b - Mathf.Sqrt(disc);
 			if (t < 0f) return false;
 			distance = t;
-			normal = (ray.GetPoint(t) - c).normalized;
 			return true;
 		}
 	}

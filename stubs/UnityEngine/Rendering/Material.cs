@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
-		Shader _shader;
 		int _renderQueue = -1;
 		Dictionary<int, Color> colors = new Dictionary<int, Color>();
 		Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -15,24 +14,17 @@ namespace UnityEngine
 
 		public Material(Shader shader)
 		{
-			_shader = shader;
 			name = shader != null ? shader.name : "";
 		}
 
 		public Material(Material source)
 		{
-			_shader = source._shader;
 			_renderQueue = source._renderQueue;
 			name = source.name;
 			colors = new Dictionary<int, Color>(source.colors);
 			floats = new Dictionary<int, float>(source.floats);
 			vectors = new Dictionary<int, Vector4>(source.vectors);
 			textures = new Dictionary<int, Texture>(source.textures);
-		}
-
-		public Shader shader {
-			get { return _shader; }
-			set { _shader = value; }
 		}
 
 		// -1 means the shader's queue (2000, Geometry, here).
@@ -50,13 +42,6 @@ namespace UnityEngine
 			get { return GetTexture("_MainTex"); }
 			set { SetTexture("_MainTex", value); }
 		}
-
-		public bool HasProperty(int nameID)
-		{
-			return colors.ContainsKey(nameID) || floats.ContainsKey(nameID) || vectors.ContainsKey(nameID) || textures.ContainsKey(nameID);
-		}
-
-		public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
 
 		public void SetColor(int nameID, Color value) { colors[nameID] = value; }
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
@@ -78,18 +63,7 @@ namespace UnityEngine
 			return floats.TryGetValue(nameID, out f) ? f : 0f;
 		}
 
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-
 		public void SetVector(int nameID, Vector4 value) { vectors[nameID] = value; }
-		public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-
-		public Vector4 GetVector(int nameID)
-		{
-			Vector4 v;
-			return vectors.TryGetValue(nameID, out v) ? v : Vector4.zero;
-		}
-
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
 
 		public void SetTexture(int nameID, Texture value) { textures[nameID] = value; }
 		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }

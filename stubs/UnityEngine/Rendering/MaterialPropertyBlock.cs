@@ -8,7 +8,6 @@ namespace UnityEngine
 		internal Dictionary<int, Color> colors = new Dictionary<int, Color>();
 
 		public void SetColor(int nameID, Color value) { colors[nameID] = value; }
-		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 
 		public Color GetColor(int nameID)
 		{

@@ -25,13 +25,6 @@ namespace UnityEngine
 			set { _vertices = Copy(value); }
 		}
 
-		public int vertexCount { get { return _vertices.Length; } }
-
-		public Vector3[] normals {
-			get { return (Vector3[])_normals.Clone(); }
-			set { _normals = Copy(value); }
-		}
-
 		public Color32[] colors32 {
 			get { return (Color32[])_colors.Clone(); }
 			set { _colors = Copy(value); }
@@ -57,15 +50,6 @@ namespace UnityEngine
 			set { _bindposes = Copy(value); }
 		}
 
-		public int subMeshCount {
-			get { return _subMeshes.Length; }
-			set {
-				int[][] s = new int[Math.Max(1, value)][];
-				for (int i = 0; i < s.Length; i++) s[i] = i < _subMeshes.Length ? _subMeshes[i] : new int[0];
-				_subMeshes = s;
-			}
-		}
-
 		// All sub-meshes, one after the other; setting makes one sub-mesh.
 		public int[] triangles {
 			get {
@@ -79,8 +63,6 @@ namespace UnityEngine
 				RecalculateBounds();
 			}
 		}
-
-		public void SetTriangles(int[] triangles, int submesh) { SetSubMesh(Copy(triangles), submesh); }
 
 		public void SetTriangles(List<int> triangles, int submesh) { SetSubMesh(triangles.ToArray(), submesh); }
 
@@ -143,18 +125,6 @@ namespace UnityEngine
 		public void MarkDynamic() { }
 
 		public void Optimize() { }
-
-		public void Clear()
-		{
-			_vertices = new Vector3[0];
-			_normals = new Vector3[0];
-			_colors = new Color32[0];
-			_uv = new Vector2[0];
-			_uv2 = new Vector2[0];
-			_boneWeights = new BoneWeight[0];
-			_subMeshes = new int[][] { new int[0] };
-			_bounds = new Bounds();
-		}
 
 		internal Mesh Duplicate()
 		{

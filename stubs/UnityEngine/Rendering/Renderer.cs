@@ -10,7 +10,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool receiveShadows = true;
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
-		public int sortingOrder;
 		Material[] mats = new Material[0];
 		[NonSerialized] Material[] owned = new Material[0];   // the copies this renderer made
 		[NonSerialized] MaterialPropertyBlock block;

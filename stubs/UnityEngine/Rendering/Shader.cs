@@ -32,14 +32,5 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalVector(int nameID, Vector4 vec) { globalVectors[nameID] = vec; }
-		public static void SetGlobalVector(string name, Vector4 vec) { SetGlobalVector(PropertyToID(name), vec); }
-
-		public static Vector4 GetGlobalVector(int nameID)
-		{
-			Vector4 v;
-			return globalVectors.TryGetValue(nameID, out v) ? v : Vector4.zero;
-		}
-
-		public static Vector4 GetGlobalVector(string name) { return GetGlobalVector(PropertyToID(name)); }
 	}
 }

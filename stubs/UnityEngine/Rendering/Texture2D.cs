@@ -23,8 +23,6 @@ namespace UnityEngine
 			if (!HasAlpha()) for (int i = 0; i < pixels.Length; i++) pixels[i].a = 255;
 		}
 
-		public TextureFormat format { get { return _format; } }
-
 		bool HasAlpha() { return _format != TextureFormat.RGB24; }
 
 		Color32 Store(Color32 c)
@@ -62,8 +60,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-
-		public void Apply(bool updateMipmaps) { }
 
 		public byte[] EncodeToPNG()
 		{
@@ -136,8 +132,6 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB32 = 5,
 		RGB24 = 3,
 		RGBA32 = 4
 	}
