@@ -5,19 +5,6 @@ using Xunit;
 // The accessory station: items dragged out of the boxes onto the hair, the body or off the character.
 public class AccessoryTests
 {
-	// Starts the salon and slides the strip left to the accessory station, its boxes open.
-	static HostRun AtAccessories()
-	{
-		HostRun run = new HostRun("salon");
-		run.Frames(125);
-		for (int i = 0; i < 4; i++)
-		{
-			run.Run("drag 200 150 800 150 10", "frames 5");
-		}
-		run.Frames(30);
-		return run;
-	}
-
 	static ToolGUIAccessoryPlacer Box(string name)
 	{
 		foreach (ToolGUIAccessoryPlacer box in Object.FindObjectsOfType<ToolGUIAccessoryPlacer>())
@@ -59,7 +46,7 @@ public class AccessoryTests
 	[Fact]
 	public void ItemDroppedOnHairAttachesToAStrandAndTheBoxSpawnsTheNext()
 	{
-		using (HostRun run = AtAccessories())
+		using (HostRun run = HostRun.Salon(4))
 		{
 			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
 			Accessory clip = InBox(box);
@@ -76,7 +63,7 @@ public class AccessoryTests
 	[Fact]
 	public void ClothDroppedOnTheBodyChangesTheWornCloth()
 	{
-		using (HostRun run = AtAccessories())
+		using (HostRun run = HostRun.Salon(4))
 		{
 			ClothAccessory cloth = (ClothAccessory)InBox(Box("ClothesBoxIcon")).accessoryPrefab;
 			Vector2 body = run.Point("Body");
@@ -94,7 +81,7 @@ public class AccessoryTests
 	[Fact]
 	public void ItemDroppedOffTheCharacterFallsAndIsFreed()
 	{
-		using (HostRun run = AtAccessories())
+		using (HostRun run = HostRun.Salon(4))
 		{
 			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
 			Accessory clip = InBox(box);
@@ -112,7 +99,7 @@ public class AccessoryTests
 	[Fact]
 	public void ItemDroppedOnTheBodyAwayFromTheHairAttachesToTheBody()
 	{
-		using (HostRun run = AtAccessories())
+		using (HostRun run = HostRun.Salon(4))
 		{
 			Accessory clip = InBox(Box("PropsBoxIcon"));
 			DragOut(run, "PropsBoxIcon", 450, 330);
@@ -126,7 +113,7 @@ public class AccessoryTests
 	[Fact]
 	public void PlacedItemIsOfferedAgainUntilItsCopiesAreUsed()
 	{
-		using (HostRun run = AtAccessories())
+		using (HostRun run = HostRun.Salon(4))
 		{
 			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
 			int copies = box.accessoriesList[0].itemsToSpawnWhilePlacing;
@@ -144,7 +131,7 @@ public class AccessoryTests
 	[Fact]
 	public void CutAboveAnAccessorysPointMakesItFallOff()
 	{
-		using (HostRun run = AtAccessories())
+		using (HostRun run = HostRun.Salon(4))
 		{
 			Accessory clip = InBox(Box("PropsBoxIcon"));
 			DragOut(run, "PropsBoxIcon", 512, 330);

@@ -34,6 +34,27 @@ public sealed class HostRun : IDisposable
 		}
 	}
 
+	/// <summary>
+	/// The salon once its entry has played, slid the given number of stations to the left
+	/// (0 Cutting, 1 Washing, 2 Colouring, 3 Beard, 4 Accessories, 5 Photo).
+	/// </summary>
+	public static HostRun Salon(int stations = 0)
+	{
+		HostRun run = new HostRun("salon");
+		run.Frames(130);
+		for (int i = 0; i < stations; i++)
+		{
+			run.Run("drag 200 150 800 150 20", "frames 40");
+		}
+		return run;
+	}
+
+	/// <summary>The salon character's strands.</summary>
+	public static Hair[] Hairs
+	{
+		get { return Game.Instance.characterManager.characterInstance.characterHairs.hairs; }
+	}
+
 	/// <summary>Runs script commands, e.g. "frames 30", "drag 100 100 300 100 10".</summary>
 	public void Run(params string[] lines)
 	{

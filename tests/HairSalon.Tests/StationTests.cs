@@ -13,17 +13,6 @@ public class StationTests
 {
 	const string StripDrag = "drag 200 150 800 150 20";
 
-	static HostRun Salon(int station = 0)
-	{
-		HostRun run = new HostRun("salon");
-		run.Frames(130);
-		for (int i = 0; i < station; i++)
-		{
-			run.Run(StripDrag, "frames 30");
-		}
-		return run;
-	}
-
 	static Game Game
 	{
 		get { return Game.Instance; }
@@ -92,7 +81,7 @@ public class StationTests
 	[InlineData(63)]    // starts on the BrushIcon
 	public void Slide_SelectsTheNextStationAndItsTool(int y)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			Station cutting = Current;
 			run.Run(HostRun.Format("drag 163 {0} 763 {0} 20", y), "frames 30");
@@ -110,7 +99,7 @@ public class StationTests
 	[Fact]
 	public void BeardStation_OpensTheFlapForAVisibleBeard()
 	{
-		using (HostRun run = Salon(3))
+		using (HostRun run = HostRun.Salon(3))
 		{
 			BeardStation beard = (BeardStation)Current;
 			Assert.False(Field<bool>(beard, "_flapClosed"));
@@ -125,7 +114,7 @@ public class StationTests
 	[Fact]
 	public void ColorPicker_PicksTheGradientThePaintUses()
 	{
-		using (HostRun run = Salon(2))
+		using (HostRun run = HostRun.Salon(2))
 		{
 			ToolGUIColorPicker picker = UnityEngine.Object.FindObjectOfType<ToolGUIColorPicker>();
 			Hair hair = Game.characterManager.characterInstance.characterHairs.hairs[9];
@@ -148,7 +137,7 @@ public class StationTests
 	[Fact]
 	public void PhotoCalendar_CyclesTheBackdrops()
 	{
-		using (HostRun run = Salon(5))
+		using (HostRun run = HostRun.Salon(5))
 		{
 			ToolGUIPhotoBackgroundSelector selector = UnityEngine.Object.FindObjectOfType<ToolGUIPhotoBackgroundSelector>();
 			MeshFilter onPhoto = Field<MeshFilter>(selector, "_backgroundOnPhotoMesh");
@@ -193,7 +182,7 @@ public class StationTests
 	[InlineData("drag 800 150 200 150 20", false)]
 	public void Slide_StaysWhenTheNearestStationIsTheSame(string drag, bool moved)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Run(drag);
 			Assert.Equal(moved, CameraX < -0.01f);
@@ -209,7 +198,7 @@ public class StationTests
 	[Fact]
 	public void ColorPicker_BlocksTheSlideOfItsTouchOnly()
 	{
-		using (HostRun run = Salon(2))
+		using (HostRun run = HostRun.Salon(2))
 		{
 			run.Run("drag 550 100 150 100 20", "frames 20");
 			Assert.Equal(StationType.Colouring, Current.type);
@@ -280,7 +269,7 @@ public class StationTests
 	[Fact]
 	public void BackButton_LeavesOnlyWhenReleasedOnIt()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Run("touch 0 51 714", "frames 2", "move 0 300 600", "frames 2", "release 0", "frames 40");
 			Assert.Equal(2, Application.loadedLevel);
@@ -298,7 +287,7 @@ public class StationTests
 	[Fact]
 	public void Radio_IgnoresALongPress()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Tap("Radio", 20);
 			Assert.Equal(0, Game.musicManager.GetCurrentTrack());

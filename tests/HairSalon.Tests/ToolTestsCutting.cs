@@ -14,22 +14,6 @@ public class ToolTestsCutting
 	const string AcrossTop = "drag 440 490 590 490 20";     // crosses the top strands, not the sides nor the beard
 	const string AcrossBeard = "drag 470 335 560 335 20";
 
-	static Hair[] Hairs()
-	{
-		return Game.Instance.characterManager.characterInstance.characterHairs.hairs;
-	}
-
-	static HostRun Salon(bool beardStation = false)
-	{
-		HostRun run = new HostRun("salon");
-		run.Frames(130);
-		for (int i = 0; beardStation && i < 3; i++)
-		{
-			run.Run("drag 200 150 800 150 20", "frames 30");
-		}
-		return run;
-	}
-
 	static Vector2[] Points(Hair h)
 	{
 		return (Vector2[])h.p.Clone();
@@ -37,12 +21,12 @@ public class ToolTestsCutting
 
 	static float[] Lengths()
 	{
-		return Hairs().Select(h => h.length).ToArray();
+		return HostRun.Hairs.Select(h => h.length).ToArray();
 	}
 
 	static void AssertBeardUnchanged(float[] before)
 	{
-		Hair[] hairs = Hairs();
+		Hair[] hairs = HostRun.Hairs;
 		for (int i = 28; i < 34; i++)
 		{
 			Assert.Equal(before[i], hairs[i].length);
@@ -56,9 +40,9 @@ public class ToolTestsCutting
 	[InlineData("BrushIcon")]
 	public void CombAndBrush_MoveCrossedStrands_ThenTheyFallBack(string icon)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Vector2[] top = Points(hairs[Top]), left = Points(hairs[Left]), beard = Points(hairs[Beard]);
 			run.Tap(icon);
 			run.Run(AcrossTop);
@@ -75,9 +59,9 @@ public class ToolTestsCutting
 	[Fact]
 	public void BeardBrush_MovesBeard_NotHead()
 	{
-		using (HostRun run = Salon(true))
+		using (HostRun run = HostRun.Salon(3))
 		{
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Vector2[] beard = Points(hairs[Beard]), top = Points(hairs[Top]);
 			run.Tap("BeardBrushIcon");
 			run.Run(AcrossBeard);
@@ -89,12 +73,12 @@ public class ToolTestsCutting
 	[Fact]
 	public void Scissors_ShortenCrossedStrands_AndDropPieces()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			float[] before = Lengths();
 			run.Tap("ScissorsIcon");
 			run.Run(AcrossTop.Replace(" 20", " 10"));
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.True(Object.FindObjectsOfType<HairCutoff>().Length > 0);
 			Assert.True(hairs[Top].length < before[Top] - 0.1f);
 			Assert.Equal(before[Left], hairs[Left].length);
@@ -106,11 +90,11 @@ public class ToolTestsCutting
 	[Fact]
 	public void Trimmer_ShavesToStubbleNearTheRoot()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Tap("TrimmerIcon");
 			run.Run("drag 440 460 590 460 20");
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.True(hairs[Top].isShaved);
 			Assert.Equal(0.08f, hairs[Top].length, 3);
 			Assert.False(hairs[Left].isShaved);
@@ -121,12 +105,12 @@ public class ToolTestsCutting
 	[Fact]
 	public void HeadRazor_ShortensCrossedHeadStrandsOnce()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			float[] before = Lengths();
 			run.Tap("HeadRazorIcon");
 			run.Run(AcrossTop);
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.Equal(before[Top] - 0.049f, hairs[Top].length, 3);
 			Assert.False(hairs[Top].isShaved);
 			Assert.Equal(before[Left], hairs[Left].length);
@@ -137,11 +121,11 @@ public class ToolTestsCutting
 	[Fact]
 	public void ShavingFoam_AddsFoamToCrossedBeard()
 	{
-		using (HostRun run = Salon(true))
+		using (HostRun run = HostRun.Salon(3))
 		{
 			run.Tap("ShavingFoamIcon");
 			run.Run(AcrossBeard);
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.Contains(hairs[Beard].attachedParticles, p => p.type == HairAttachedParticleType.ShavingFoam);
 			Assert.Empty(hairs[Top].attachedParticles);
 		}
@@ -153,7 +137,7 @@ public class ToolTestsCutting
 	[InlineData(true)]
 	public void BeardRazor_ShortensBare_ShavesFoamed(bool foam)
 	{
-		using (HostRun run = Salon(true))
+		using (HostRun run = HostRun.Salon(3))
 		{
 			float[] before = Lengths();
 			if (foam)
@@ -163,11 +147,11 @@ public class ToolTestsCutting
 			}
 			run.Tap("BeardRazorIcon");
 			run.Run(AcrossBeard);
-			Hair beard = Hairs()[Beard];
+			Hair beard = HostRun.Hairs[Beard];
 			Assert.Equal(foam, beard.isShaved);
 			Assert.Equal(foam, beard.customLineRenderer.isInvisible);
 			Assert.Equal(foam ? 0.08f : before[Beard] - 0.049f, beard.length, 3);
-			Assert.Equal(before[Top], Hairs()[Top].length);
+			Assert.Equal(before[Top], HostRun.Hairs[Top].length);
 		}
 	}
 
@@ -175,17 +159,17 @@ public class ToolTestsCutting
 	[Fact]
 	public void GrowLotion_LengthensCutStrands_UpToTheirMaximum()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			float[] before = Lengths();
 			run.Tap("ScissorsIcon");
 			run.Run("drag 440 490 510 490 10");
-			float cut = Hairs()[Top].length;
+			float cut = HostRun.Hairs[Top].length;
 			Assert.True(cut < before[Top]);
-			Assert.Equal(before[Right], Hairs()[Right].length);
+			Assert.Equal(before[Right], HostRun.Hairs[Right].length);
 			run.Tap("GrowIcon");
 			run.Run("drag 440 480 630 480 40");
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.True(hairs[Top].length > cut + 0.1f);
 			Assert.Equal(before[21], hairs[21].length);   // crossed, at its maximum
 			Assert.Equal(before[Left], hairs[Left].length);
@@ -196,16 +180,16 @@ public class ToolTestsCutting
 	[Fact]
 	public void BeardLotion_LengthensBeardOnly()
 	{
-		using (HostRun run = Salon(true))
+		using (HostRun run = HostRun.Salon(3))
 		{
 			float[] before = Lengths();
 			run.Tap("BeardScissorsIcon");
 			run.Run(AcrossBeard);
-			float cut = Hairs()[Beard].length;
+			float cut = HostRun.Hairs[Beard].length;
 			Assert.True(cut < before[Beard]);
 			run.Tap("BeardLotionIcon");
 			run.Run("drag 470 335 560 335 20", "drag 420 470 600 470 20");
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.True(hairs[Beard].length > cut + 0.02f);
 			Assert.Equal(before[Top], hairs[Top].length);
 		}
@@ -216,12 +200,12 @@ public class ToolTestsCutting
 	[InlineData("BraidBigIcon", ToolBraider.BraidSizeType.Big)]
 	public void Braider_BraidsOneStrand(string icon, ToolBraider.BraidSizeType size)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Tap(icon);
 			run.Run("touch 0 503 500", "frames 5", "move 0 520 540", "frames 30", "release 0", "frames 10");
 			Assert.Equal(size, ((ToolBraider)Game.Instance.toolManager.selectedTool).activeBraidType.braidSizeType);
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Assert.Equal(HairTypeEnum.Braid, hairs[Top].hairType);
 			Assert.Single(hairs, h => h.hairType == HairTypeEnum.Braid);
 		}
@@ -231,9 +215,9 @@ public class ToolTestsCutting
 	[Fact]
 	public void Band_HooksAndReleasesStrand()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
-			Hair[] hairs = Hairs();
+			Hair[] hairs = HostRun.Hairs;
 			Vector2[] left = Points(hairs[Left]);
 			run.Tap("BandIcon");
 			run.Run("touch 0 503 500", "frames 3", "move 0 503 510", "frames 5");
@@ -257,12 +241,12 @@ public class ToolTestsCutting
 	[InlineData("RazorIcon", true)]
 	public void Razor_LocationFilter(string icon, bool beardAffected)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			float[] before = Lengths();
 			run.Tap(icon);
 			run.Run(AcrossBeard);
-			Assert.Equal(beardAffected, Hairs()[Beard].length < before[Beard]);
+			Assert.Equal(beardAffected, HostRun.Hairs[Beard].length < before[Beard]);
 		}
 	}
 
@@ -272,12 +256,12 @@ public class ToolTestsCutting
 	[InlineData(495, false)]
 	public void Trimmer_ShaveThreshold(int y, bool shaved)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
-			float before = Hairs()[Top].length;
+			float before = HostRun.Hairs[Top].length;
 			run.Tap("TrimmerIcon");
 			run.Run(HostRun.Format("drag 440 {0} 590 {0} 20", y));
-			Hair top = Hairs()[Top];
+			Hair top = HostRun.Hairs[Top];
 			Assert.Equal(shaved, top.isShaved);
 			Assert.True(top.length < before);
 		}
@@ -287,11 +271,11 @@ public class ToolTestsCutting
 	[Fact]
 	public void Scissors_KeepMinimumLength()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Tap("ScissorsIcon");
 			run.Run("drag 490 469 530 469 5");
-			Assert.Equal(0.1f, Hairs()[Top].length, 3);
+			Assert.Equal(0.1f, HostRun.Hairs[Top].length, 3);
 		}
 	}
 }

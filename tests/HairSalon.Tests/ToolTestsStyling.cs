@@ -11,24 +11,6 @@ using Xunit;
 /// </summary>
 public class ToolTestsStyling
 {
-	const string StripDrag = "drag 200 150 800 150 20";
-
-	static HostRun Salon(int station = 0)
-	{
-		HostRun run = new HostRun("salon");
-		run.Frames(130);
-		for (int i = 0; i < station; i++)
-		{
-			run.Run(StripDrag, "frames 40");
-		}
-		return run;
-	}
-
-	static Hair[] Hairs
-	{
-		get { return Game.Instance.characterManager.characterInstance.characterHairs.hairs; }
-	}
-
 	static Tool Selected
 	{
 		get { return Game.Instance.toolManager.selectedTool; }
@@ -53,21 +35,21 @@ public class ToolTestsStyling
 	[InlineData("AfroIcon", HairTypeEnum.Afro)]
 	public void HairTypeTool_ChangesTheCrossedStrands(string icon, HairTypeEnum type)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Tap(icon);
 			DragLeftOfHead(run);
 
-			Assert.Equal(type, Hairs[5].hairType);
-			Assert.True(Hairs[5].hairTypeFactor > 0f);
-			Assert.Equal(HairTypeEnum.Straight, Hairs[24].hairType);
+			Assert.Equal(type, HostRun.Hairs[5].hairType);
+			Assert.True(HostRun.Hairs[5].hairTypeFactor > 0f);
+			Assert.Equal(HairTypeEnum.Straight, HostRun.Hairs[24].hairType);
 		}
 	}
 
 	[Fact]
 	public void Straighten_MakesCurledStrandsStraight()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
 			run.Tap("CurlIcon");
 			DragLeftOfHead(run);
@@ -75,33 +57,33 @@ public class ToolTestsStyling
 			DragLeftOfHead(run, 40);
 
 			Assert.Equal(ToolType.Straighten, Selected.type);
-			Assert.Equal(HairTypeEnum.Straight, Hairs[5].hairType);
-			Assert.Equal(0f, Hairs[5].hairTypeFactor);
+			Assert.Equal(HairTypeEnum.Straight, HostRun.Hairs[5].hairType);
+			Assert.Equal(0f, HostRun.Hairs[5].hairTypeFactor);
 		}
 	}
 
 	[Fact]
 	public void Paint_ColoursSprayedStrandsWithThePickedGradient()
 	{
-		using (HostRun run = Salon(2))
+		using (HostRun run = HostRun.Salon(2))
 		{
 			run.Run("touch 0 300 70", "frames 2", "release 0", "frames 20");
 			run.Tap("CanBigIcon");
-			Color32 before = Tip(Hairs[24]);
+			Color32 before = Tip(HostRun.Hairs[24]);
 			DragLeftOfHead(run);
 
 			ToolPaint paint = (ToolPaint)Selected;
 			Assert.Equal(PaintSizeType.Big, paint.paintSize);
-			Assert.True(Tip(Hairs[9]).b > Tip(Hairs[9]).r, "the picked blue shows on the tip");
-			Assert.Equal(before, Tip(Hairs[24]));
-			Assert.True(Hairs[9].isPainted);
+			Assert.True(Tip(HostRun.Hairs[9]).b > Tip(HostRun.Hairs[9]).r, "the picked blue shows on the tip");
+			Assert.Equal(before, Tip(HostRun.Hairs[24]));
+			Assert.True(HostRun.Hairs[9].isPainted);
 		}
 	}
 
 	[Fact]
 	public void Shower_WetsOnlyTheStrandsUnderTheHandle()
 	{
-		using (HostRun run = Salon(1))
+		using (HostRun run = HostRun.Salon(1))
 		{
 			Vector2 icon = run.Point("ShowerIcon");
 			run.Run(HostRun.Format("touch 0 {0} {1}", icon.x, icon.y), "frames 2", HostRun.Format("move 0 {0} 300", icon.x), "frames 2", "move 0 512 520", "frames 40");
@@ -109,10 +91,10 @@ public class ToolTestsStyling
 			Assert.True(((ToolShower)Selected).showerHandleGrabbed);
 			run.Run("release 0", "frames 5");
 
-			Assert.True(Hairs[14].wetFactor > 0.1f);
-			Assert.True(Hairs[30].wetFactor > 0.1f, "the beard is under the handle too");
-			Assert.Equal(0f, Hairs[24].wetFactor);
-			Assert.Equal(0f, Hairs[27].wetFactor);
+			Assert.True(HostRun.Hairs[14].wetFactor > 0.1f);
+			Assert.True(HostRun.Hairs[30].wetFactor > 0.1f, "the beard is under the handle too");
+			Assert.Equal(0f, HostRun.Hairs[24].wetFactor);
+			Assert.Equal(0f, HostRun.Hairs[27].wetFactor);
 			Assert.Equal(ToolType.None, Selected.type);
 		}
 	}
@@ -121,7 +103,7 @@ public class ToolTestsStyling
 	// the strands are made wet and soaped here directly.
 	static void WetAndSoap()
 	{
-		foreach (Hair hair in Hairs)
+		foreach (Hair hair in HostRun.Hairs)
 		{
 			hair.wetFactor = 0.3f;
 			hair.shampooFactor = 60f;
@@ -131,29 +113,29 @@ public class ToolTestsStyling
 	[Fact]
 	public void Towel_DriesAndClearsShampooOnTheCrossedStrands()
 	{
-		using (HostRun run = Salon(1))
+		using (HostRun run = HostRun.Salon(1))
 		{
 			run.Tap("TowelIcon");
 			WetAndSoap();
 			DragLeftOfHead(run);
 
-			Assert.True(Hairs[5].wetFactor < 0.3f);
-			Assert.True(Hairs[5].shampooFactor < 0f);
-			Assert.Equal(0.3f, Hairs[30].wetFactor);
-			Assert.Equal(60f, Hairs[30].shampooFactor);
+			Assert.True(HostRun.Hairs[5].wetFactor < 0.3f);
+			Assert.True(HostRun.Hairs[5].shampooFactor < 0f);
+			Assert.Equal(0.3f, HostRun.Hairs[30].wetFactor);
+			Assert.Equal(60f, HostRun.Hairs[30].shampooFactor);
 		}
 	}
 
 	[Fact]
 	public void Blowdryer_DriesAndClearsShampooOnEveryStrand()
 	{
-		using (HostRun run = Salon(1))
+		using (HostRun run = HostRun.Salon(1))
 		{
 			run.Tap("BlowdryierIcon");
 			WetAndSoap();
 			DragLeftOfHead(run);
 
-			foreach (Hair hair in Hairs)
+			foreach (Hair hair in HostRun.Hairs)
 			{
 				Assert.Equal(0f, hair.wetFactor);
 				Assert.True(hair.shampooFactor < 0f);
@@ -164,21 +146,21 @@ public class ToolTestsStyling
 	[Fact]
 	public void Shampoo_IsSelectedAndListedAsUnimplemented()
 	{
-		using (HostRun run = Salon(1))
+		using (HostRun run = HostRun.Salon(1))
 		{
 			run.Tap("ShampooIcon");
 			DragLeftOfHead(run);
 
 			Assert.Equal(ToolType.Shampoo, Selected.type);
 			Assert.Contains(ToolType.Shampoo, Game.Instance.toolManager.GetUnimplementedToolTypes());
-			Assert.Equal(HairTypeEnum.Straight, Hairs[5].hairType);
+			Assert.Equal(HairTypeEnum.Straight, HostRun.Hairs[5].hairType);
 		}
 	}
 
 	[Fact]
 	public void AccessoryPlacer_IsSelectedFromTheBox()
 	{
-		using (HostRun run = Salon(4))
+		using (HostRun run = HostRun.Salon(4))
 		{
 			run.Tap("PropsBoxIcon");
 
@@ -193,7 +175,7 @@ public class ToolTestsStyling
 		Environment.SetEnvironmentVariable("HAIRSALON_ALBUM_DIR", album);
 		try
 		{
-			using (HostRun run = Salon(5))
+			using (HostRun run = HostRun.Salon(5))
 			{
 				run.Tap("PhotoIcon");
 				run.Frames(30);
@@ -217,7 +199,7 @@ public class ToolTestsStyling
 	[Fact]
 	public void BackgroundSelector_ChangesTheBackdrop()
 	{
-		using (HostRun run = Salon(5))
+		using (HostRun run = HostRun.Salon(5))
 		{
 			ToolGUIPhotoBackgroundSelector selector = UnityEngine.Object.FindObjectOfType<ToolGUIPhotoBackgroundSelector>();
 			FieldInfo index = typeof(ToolGUIPhotoBackgroundSelector).GetField("_currentIndex", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -233,7 +215,7 @@ public class ToolTestsStyling
 	[Fact]
 	public void FaceChanger_ChangesThePose()
 	{
-		using (HostRun run = Salon(5))
+		using (HostRun run = HostRun.Salon(5))
 		{
 			run.Tap("FaceChangerIcon");
 			run.Frames(20);
@@ -249,14 +231,14 @@ public class ToolTestsStyling
 	[Fact]
 	public void Paint_MarksOnlySprayedStrandsPainted()
 	{
-		using (HostRun run = Salon(2))
+		using (HostRun run = HostRun.Salon(2))
 		{
 			run.Tap("CanSmallIcon");
 			DragLeftOfHead(run);
 
-			Assert.True(Hairs[9].isPainted);
-			Assert.False(Hairs[24].isPainted);
-			Assert.False(Hairs[30].isPainted);
+			Assert.True(HostRun.Hairs[9].isPainted);
+			Assert.False(HostRun.Hairs[24].isPainted);
+			Assert.False(HostRun.Hairs[30].isPainted);
 		}
 	}
 
@@ -264,14 +246,14 @@ public class ToolTestsStyling
 	[Fact]
 	public void HairTypeTool_LeavesShavedStrands()
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
-			Hairs[5].isShaved = true;
+			HostRun.Hairs[5].isShaved = true;
 			run.Tap("CurlIcon");
 			DragLeftOfHead(run);
 
-			Assert.Equal(HairTypeEnum.Straight, Hairs[5].hairType);
-			Assert.Equal(HairTypeEnum.Curly, Hairs[6].hairType);
+			Assert.Equal(HairTypeEnum.Straight, HostRun.Hairs[5].hairType);
+			Assert.Equal(HairTypeEnum.Curly, HostRun.Hairs[6].hairType);
 		}
 	}
 
@@ -281,12 +263,12 @@ public class ToolTestsStyling
 	[InlineData(-0.3f, 0f)]
 	public void WetFactor_IsClampedToItsRange(float wet, float expected)
 	{
-		using (HostRun run = Salon())
+		using (HostRun run = HostRun.Salon())
 		{
-			Hairs[5].wetFactor = wet;
-			Hairs[5].UpdateColors();
+			HostRun.Hairs[5].wetFactor = wet;
+			HostRun.Hairs[5].UpdateColors();
 
-			Assert.Equal(expected, Hairs[5].wetFactor);
+			Assert.Equal(expected, HostRun.Hairs[5].wetFactor);
 		}
 	}
 }
