@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the host's script commands, one a line ('#' starts a comment):
-/// frames N | touch F X Y | move F X Y | release F | drag X0 Y0 X1 Y1 N | key NAME | look | state
+/// frames N | touch F X Y | move F X Y | release F | drag X0 Y0 X1 Y1 N | key NAME | pause | resume | look | state
 /// </summary>
 public class ScriptRunner
 {
@@ -54,6 +54,10 @@ public class ScriptRunner
 			break;
 		case "key":
 			EngineLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+			break;
+		case "pause":
+		case "resume":
+			EngineLoop.Pause(words[0] == "pause");
 			break;
 		case "look":
 			StatePrinter.Look(_output);

@@ -31,6 +31,20 @@ public class SdkTests
 		}
 	}
 
+	// Going to the background sends the frame rates sampled so far, the lowest with the selected tool.
+	[Fact]
+	public void PauseSendsTheFrameRateEvents()
+	{
+		using (var run = HostRun.Salon())
+		{
+			run.Tap("ScissorsIcon");
+			run.Run("drag 440 490 510 490 10", "frames 30", "pause");
+			Assert.Equal(30, Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Performance-FPS-Median").Data["Session Median FPS"]);
+			Assert.Equal("30 Cut", Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Performance-FPS-Lowest").Data["Session Lowest FPS"]);
+			run.Run("resume", "frames 10");
+		}
+	}
+
 	[Fact]
 	public void DeviceInfoReturnsTheDeviceValues()
 	{

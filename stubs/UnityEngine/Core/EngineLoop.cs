@@ -137,6 +137,12 @@ namespace UnityEngine
 			EndOfFrame();
 		}
 
+		// The app goes to the background (true) or comes back (false): OnApplicationPause to the active behaviours.
+		public static void Pause(bool pause)
+		{
+			SendToStarted("OnApplicationPause", pause);
+		}
+
 		static void StartPass()
 		{
 			for (int i = 0; i < components.Count; i++) {
@@ -147,13 +153,13 @@ namespace UnityEngine
 			}
 		}
 
-		static void SendToStarted(string message)
+		static void SendToStarted(string message, object arg = null)
 		{
 			int n = components.Count;
 			for (int i = 0; i < n; i++) {
 				MonoBehaviour mb = components[i] as MonoBehaviour;
 				if (mb is null || !mb.started || !mb.live || mb.destroyed || mb.go.isAsset) continue;
-				Send(mb, message);
+				Send(mb, message, arg);
 			}
 		}
 
