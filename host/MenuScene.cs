@@ -18,6 +18,7 @@ public static class MenuScene
 	private const int UILayer = 5;
 
 	private static FPSCounter _fpsCounter;
+	private static LogViewer _logViewer;
 	private static Logo _logo;
 	private static Radio _radio;
 
@@ -129,6 +130,7 @@ public static class MenuScene
 		_fpsCounter.uiText = _fpsCounter.gameObject.AddComponent<Text>();
 		new GameObject("VertGraphUpdater").AddComponent<VertGraphUpdater>();
 		new GameObject("ParameterTweaker").AddComponent<ParameterTweaker>();
+		new GameObject("CharacterDebugLoader").AddComponent<CharacterDebugLoader>();
 		BuildLogViewer();
 		ParentalLockResources();
 	}
@@ -137,6 +139,7 @@ public static class MenuScene
 	private static void BuildLogViewer()
 	{
 		LogViewer viewer = new GameObject("LogViewer").AddComponent<LogViewer>();
+		_logViewer = viewer;
 		viewer.contentGroup = Art.Child(viewer.transform, "ContentGroup", Vector3.zero);
 		viewer.contentGroup.SetActive(false);
 		GameObject content = Art.Child(viewer.contentGroup.transform, "Content", Vector3.zero);
@@ -322,6 +325,12 @@ public static class MenuScene
 		w.WriteLine(string.Format("debug menu {0} fps counter {1} '{2}' vert graph {3} parameter tweaker {4}",
 			typeof(DebugMenuEnableButton).GetField("active", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null),
 			FPSCounter.active, _fpsCounter != null && _fpsCounter.uiText != null ? _fpsCounter.uiText.text : "", VertGraphUpdater.active, ParameterTweaker.enabled));
+		if (_logViewer != null)
+		{
+			LogEntry[] entries = _logViewer.Content.GetComponentsInChildren<LogEntry>(true);
+			w.WriteLine(string.Format("log viewer entries {0} open {1} last '{2}'", entries.Length, _logViewer.toggleOpen.isOn,
+				entries.Length > 0 ? entries[entries.Length - 1].text.text : ""));
+		}
 	}
 
 	private static string Shown(GUIButton button)

@@ -87,6 +87,10 @@ public static class SalonScene
 
 		SalonStations.Build(game);
 		Gui(game);
+
+		// Debug panel: shown when the main menu's debug button turned it on
+		new GameObject("ParameterTweaker").AddComponent<ParameterTweaker>();
+		new GameObject("HairTweaking").AddComponent<HairTweaking>();
 	}
 
 	// ---- Game object parts ----

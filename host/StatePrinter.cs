@@ -38,6 +38,13 @@ public static class StatePrinter
 				w.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1:0} {2:0}", collider.gameObject.name, point.x, point.y));
 			}
 		}
+		foreach (EngineLoop.GuiControl control in EngineLoop.GuiControls)
+		{
+			if (control.kind != "label")
+			{
+				w.WriteLine(string.Format(CultureInfo.InvariantCulture, "gui {0} {1:0} {2:0}", control.text, control.screenPoint.x, control.screenPoint.y));
+			}
+		}
 	}
 
 	public static void State(TextWriter w)
@@ -59,12 +66,37 @@ public static class StatePrinter
 			SalonScene.State(w);
 			break;
 		}
+		if (ParameterTweaker.Instance != null && ParameterTweaker.Instance.showing)
+		{
+			Tweaker(w);
+		}
 		if (MelreDor.Controller.Instance != null)
 		{
 			foreach (object analyticsEvent in MelreDor.Controller.Instance.Analytics.Events)
 			{
 				w.WriteLine("analytics " + analyticsEvent);
 			}
+		}
+	}
+
+	// The debug panel's rows as the last frame laid them out; a toggle as [x] or [ ].
+	private static void Tweaker(TextWriter w)
+	{
+		string line = null;
+		int row = -1;
+		foreach (EngineLoop.GuiControl control in EngineLoop.GuiControls)
+		{
+			if (control.row != row && line != null)
+			{
+				w.WriteLine("tweaker" + line);
+				line = null;
+			}
+			row = control.row;
+			line += control.kind == "toggle" ? (control.on ? " [x] " : " [ ] ") + control.text : " " + control.text;
+		}
+		if (line != null)
+		{
+			w.WriteLine("tweaker" + line);
 		}
 	}
 }

@@ -90,6 +90,8 @@ public class CharacterDebugLoader : MonoBehaviour
                     _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
                     characterVariations.voiceVariations.EmotionToVoiceIndex(emotionType);
                 _voiceVariationIndex = 0;
+                _voiceVariationIndexMax = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
+                    characterVariations.voiceVariations.voiceSets[_voiceEmotionTypeIndex].voices.Length;
             }
         }
 

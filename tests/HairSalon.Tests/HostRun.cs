@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,8 @@ public sealed class HostRun : IDisposable
 		SharedGameState.loadedLevel = 0;
 		SharedGameState.previousLoadedLevel = -1;
 		CharacterManager.characterToLoadPrefab = null;
+		ParameterTweaker.enabled = false;
+		typeof(DebugMenuEnableButton).GetField("active", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Scenes.Start(Program.SceneLevel(scene));
 	}
 

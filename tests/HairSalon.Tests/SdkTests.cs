@@ -122,6 +122,28 @@ public class SdkTests
 		}
 	}
 
+	// The debug panel's rows step the character and its hair; the Load toggle loads the salon with them.
+	[Fact]
+	public void DebugPanelLoadsTheSalonWithTheSteppedCharacter()
+	{
+		using (var run = new HostRun("menu"))
+		{
+			run.Frames(5);
+			run.Tap("DebugMenuEnableButton");
+			run.Tap("gui Tweak");
+			foreach (int row in new int[] { 0, 0, 1 })
+			{
+				Vector2 next = EngineLoop.GuiControls.FindAll(c => c.text == ">")[row].screenPoint;
+				run.Run(HostRun.Format("touch 0 {0} {1}", next.x, next.y), "frames 2", "release 0", "frames 2");
+			}
+			run.Tap("gui Load");
+			run.Frames(120);
+			Character character = Game.Instance.characterManager.characterInstance;
+			Assert.Equal("Carlos(Clone)", character.name);
+			Assert.Equal("CarlosBlond", character.hairVariation.name);
+		}
+	}
+
 	// A message lists an entry; an error also colours it and opens the panel.
 	[Theory]
 	[InlineData(false)]

@@ -30,6 +30,19 @@ namespace UnityEngine
 		internal static int pendingLevel = -1;
 		internal static AsyncOperation pendingAsync;
 
+		// A GUILayout control of the last frame's OnGUI pass: kind (button, toggle, label), its text, a toggle's
+		// value, its layout row and its centre in screen pixels (origin bottom-left).
+		public class GuiControl
+		{
+			public string kind;
+			public string text;
+			public bool on;
+			public int row;
+			public Vector2 screenPoint;
+		}
+
+		public static readonly List<GuiControl> GuiControls = new List<GuiControl>();
+
 		internal class PendingInvoke
 		{
 			public MonoBehaviour owner;
@@ -133,6 +146,7 @@ namespace UnityEngine
 				}
 			}
 			SendToStarted("LateUpdate");
+			GUILayout.BeginPass();
 			SendToStarted("OnGUI");
 			EndOfFrame();
 		}
@@ -265,6 +279,7 @@ namespace UnityEngine
 			pendingScriptableObjects.Clear();
 			coroutines.Clear();
 			invokes.Clear();
+			GuiControls.Clear();
 			resources.Clear();
 			scenes.Clear();
 			building = 0;
