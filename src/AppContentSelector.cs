@@ -8,11 +8,15 @@ public class AppContentSelector : MonoBehaviour
 	{
 		EditorContentSelector editorSelector = FindObjectOfType<EditorContentSelector>();
 		if (editorSelector != null)
+		{
 			return editorSelector.appType;
+		}
 
 		GlobalAppContent globalContent = FindObjectOfType<GlobalAppContent>();
 		if (globalContent != null)
+		{
 			return globalContent.contentType;
+		}
 
 		Debug.LogWarning("No EditorContentSelector or GlobalAppContent in the scene.");
 		return default(AppContentSelectorEnum);
@@ -25,7 +29,9 @@ public class AppContentSelector : MonoBehaviour
 		for (int i = 0; i < contents.Length; i++)
 		{
 			if (((int)contents[i].contentType & appType) != 0)
+			{
 				return contents[i];
+			}
 		}
 		return contents.Length > 0 ? contents[0] : null;
 	}

@@ -10,8 +10,9 @@ public class BackgroundMeshPool {
 
 	public void Setup(Mesh mesh) {
 		_current = 0;
-		for (int i = 0; i < meshFilters.Length; i++)
+		for (int i = 0; i < meshFilters.Length; i++) {
 			meshFilters[i].sharedMesh = mesh;
+		}
 	}
 
 	public void Show() {
@@ -28,7 +29,8 @@ public class BackgroundMeshPool {
 	}
 
 	private void SetVisible(bool visible) {
-		for (int i = 0; i < meshFilters.Length; i++)
+		for (int i = 0; i < meshFilters.Length; i++) {
 			meshFilters[i].GetComponent<Renderer>().enabled = visible;
+		}
 	}
 }

@@ -42,13 +42,15 @@ public class CameraMainMenuMovement : MonoBehaviour {
 	}
 
 	void Update() {
-		if (_targetPose == null)
+		if (_targetPose == null) {
 			return;
+		}
 		_glideTime += Time.deltaTime;
 		float t = Mathf.SmoothStep(0f, 1f, _glideTime / glideDuration);
 		transform.position = Vector3.Lerp(_fromPosition, _targetPose.position, t);
 		transform.rotation = Quaternion.Slerp(_fromRotation, _targetPose.rotation, t);
-		if (_glideTime >= glideDuration)
+		if (_glideTime >= glideDuration) {
 			_targetPose = null;
+		}
 	}
 }

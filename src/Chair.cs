@@ -26,7 +26,9 @@ public class Chair : MonoBehaviour
 		Vector3 position = transform.position;
 		float x = _camera.position.x + _cameraOffsetX;
 		if (Time.deltaTime > 0f)
+		{
 			_character.characterAnimation.Lean((x - position.x) / Time.deltaTime * leanPerSpeed);
+		}
 		position.x = x;
 		transform.position = position;
 	}

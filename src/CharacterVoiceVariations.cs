@@ -22,7 +22,9 @@ public class CharacterVoiceVariations
 	public void ShuffleVoiceIndexes()
 	{
 		if (_shuffledVoiceIndexes != null && _shuffledVoiceIndexes.Length == voiceSets.Length)
+		{
 			return;
+		}
 
 		_shuffledVoiceIndexes = new int[voiceSets.Length][];
 		_currentVoiceShuffleIndexes = new int[voiceSets.Length];
@@ -43,7 +45,9 @@ public class CharacterVoiceVariations
 		for (int i = 0; i < voiceSets.Length; i++)
 		{
 			if (voiceSets[i].emotionType == emotionType)
+			{
 				return i;
+			}
 		}
 		Debug.LogWarning("No voice set for emotion " + emotionType + ", using the first one.");
 		return 0;
@@ -52,12 +56,16 @@ public class CharacterVoiceVariations
 	public CharacterVoice GetNextRandomVoice(CharacterEmotionType emotionType)
 	{
 		if (voiceSets.Length == 0)
+		{
 			return null;
+		}
 
 		int set = EmotionToVoiceIndex(emotionType);
 		int[] order = _shuffledVoiceIndexes[set];
 		if (order.Length == 0)
+		{
 			return null;
+		}
 
 		CharacterVoice voice = voiceSets[set].voices[order[_currentVoiceShuffleIndexes[set]]];
 		_currentVoiceShuffleIndexes[set] = (_currentVoiceShuffleIndexes[set] + 1) % order.Length;

@@ -20,8 +20,9 @@ public class FullscreenOverlay : MonoBehaviour {
 	}
 
 	public void FadeIn(Action onDone, bool fromClear) {
-		if (fromClear)
+		if (fromClear) {
 			_fade = 0f;
+		}
 		StartFade(1f, fadeInSpeed, onDone);
 	}
 
@@ -49,10 +50,12 @@ public class FullscreenOverlay : MonoBehaviour {
 	}
 
 	void OnGUI() {
-		if (_fade <= 0f)
+		if (_fade <= 0f) {
 			return;
-		if (_texture == null)
+		}
+		if (_texture == null) {
 			_texture = new Texture2D(1, 1);
+		}
 		_texture.SetPixels32(new Color32[] { new Color(Color.r, Color.g, Color.b, Color.a * _fade) });
 		_texture.Apply();
 		GUI.depth = GUIDepth;

@@ -16,18 +16,22 @@ public class MainMenuGUIManager : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if (SimplyTouch.Instance != null)
+		if (SimplyTouch.Instance != null) {
 			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
+		}
 	}
 
 	void OnTouch(List<STTouch> touches) {
 		MainMenuManager menu = MainMenuManager.Instance;
-		if (playButton.UpdateTouches(touches))
+		if (playButton.UpdateTouches(touches)) {
 			menu.GotoCharacterSelect();
-		if (backButton.UpdateTouches(touches))
+		}
+		if (backButton.UpdateTouches(touches)) {
 			menu.GotoStartScreen();
-		if (randomButton.UpdateTouches(touches))
+		}
+		if (randomButton.UpdateTouches(touches)) {
 			menu.characterLoader.ThrowInCards();
+		}
 	}
 
 	public void AppearStartScreenGUI() {

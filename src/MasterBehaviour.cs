@@ -40,13 +40,17 @@ public class MasterBehaviour : MonoBehaviour
 	public T InitPublicSubComponent<T>(ref T subComponent) where T : SubComponent, new()
 	{
 		if (subComponent == null)
+		{
 			subComponent = new T();
+		}
 
 		subComponent.master = this;
 		subComponent.trans = transform;
 
 		if (_subComponents == null)
+		{
 			_subComponents = new List<SubComponent>();
+		}
 		_subComponents.Add(subComponent);
 
 		subComponent.Init();
@@ -69,13 +73,17 @@ public class MasterBehaviour : MonoBehaviour
 	protected virtual void OnDestroy()
 	{
 		if (phase >= 2)
+		{
 			Unsetup();
+		}
 	}
 
 	internal void Register()
 	{
 		if (registered)
+		{
 			return;
+		}
 
 		trans = transform;
 		registered = true;
@@ -90,7 +98,9 @@ public class MasterBehaviour : MonoBehaviour
 	internal void DoInit()
 	{
 		if (phase != 0)
+		{
 			return;
+		}
 
 		phase = 1;
 		trans = transform;
@@ -100,7 +110,9 @@ public class MasterBehaviour : MonoBehaviour
 	internal void DoSetup()
 	{
 		if (phase != 1)
+		{
 			return;
+		}
 
 		phase = 2;
 		Setup();
@@ -115,7 +127,9 @@ public class MasterBehaviour : MonoBehaviour
 	internal void DoLateSetup()
 	{
 		if (phase != 2)
+		{
 			return;
+		}
 
 		phase = 3;
 		LateSetup();
@@ -130,7 +144,9 @@ public class MasterBehaviour : MonoBehaviour
 	internal void DoTick()
 	{
 		if (phase != 3 || !registered)
+		{
 			return;
+		}
 
 		Tick();
 		SetupNewMasters();
@@ -144,7 +160,9 @@ public class MasterBehaviour : MonoBehaviour
 	internal void DoLateTick()
 	{
 		if (phase != 3 || !registered)
+		{
 			return;
+		}
 
 		LateTick();
 		SetupNewMasters();
@@ -158,7 +176,9 @@ public class MasterBehaviour : MonoBehaviour
 	internal void DoFixedTick()
 	{
 		if (phase != 3 || !registered)
+		{
 			return;
+		}
 
 		FixedTick();
 		SetupNewMasters();
@@ -174,22 +194,32 @@ public class MasterBehaviour : MonoBehaviour
 	private static void SetupNewMasters()
 	{
 		if (!_newMasters || Root.MasterBehaviours == null)
+		{
 			return;
+		}
 
 		_newMasters = false;
 		List<MasterBehaviour> newMasters = Root.MasterBehaviours.FindAll(m => m.phase == 0);
 		if (newMasters.Count == 0)
+		{
 			return;
+		}
 
 		MasterBehaviour root = Root.root as MasterBehaviour;
 		for (int i = 0; i < newMasters.Count; i++)
+		{
 			newMasters[i].DoInit();
+		}
 		for (int i = 0; i < newMasters.Count; i++)
+		{
 			newMasters[i].DoSetup();
+		}
 		if (root != null && root.phase == 3)
 		{
 			for (int i = 0; i < newMasters.Count; i++)
+			{
 				newMasters[i].DoLateSetup();
+			}
 		}
 	}
 

@@ -21,42 +21,58 @@ public class RootBehaviour<T> : MasterBehaviour where T : RootBehaviour<T>
 	{
 		MasterBehaviour[] masters = Root.MasterBehaviours.ToArray();
 		for (int i = 0; i < masters.Length; i++)
+		{
 			masters[i].DoInit();
+		}
 		for (int i = 0; i < masters.Length; i++)
+		{
 			masters[i].DoSetup();
+		}
 		// again from the list: masters made during Setup (the Character) get their LateSetup too
 		masters = Root.MasterBehaviours.ToArray();
 		for (int i = 0; i < masters.Length; i++)
+		{
 			masters[i].DoLateSetup();
+		}
 	}
 
 	protected virtual void Update()
 	{
 		MasterBehaviour[] masters = Root.MasterBehaviours.ToArray();
 		for (int i = 0; i < masters.Length; i++)
+		{
 			masters[i].DoTick();
+		}
 	}
 
 	protected virtual void LateUpdate()
 	{
 		MasterBehaviour[] masters = Root.MasterBehaviours.ToArray();
 		for (int i = 0; i < masters.Length; i++)
+		{
 			masters[i].DoLateTick();
+		}
 	}
 
 	protected virtual void FixedUpdate()
 	{
 		MasterBehaviour[] masters = Root.MasterBehaviours.ToArray();
 		for (int i = 0; i < masters.Length; i++)
+		{
 			masters[i].DoFixedTick();
+		}
 	}
 
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
 		if ((object)Instance == this)
+		{
 			Instance = null;
+		}
 		if (Root.root == (object)this)
+		{
 			Root.SetRoot(null);
+		}
 	}
 }

@@ -33,7 +33,9 @@ public class STTouch
 	public Ray ToRay(Camera camera = null)
 	{
 		if (camera == null)
+		{
 			camera = Camera.main;
+		}
 		return camera.ScreenPointToRay(Position);
 	}
 

@@ -16,7 +16,9 @@ public class SafeTransform
 	public void Update(Transform transform)
 	{
 		if (transform == null)
+		{
 			return;
+		}
 
 		position = transform.position;
 		localToWorldMatrix = transform.localToWorldMatrix;

@@ -10,8 +10,9 @@ public class SalonDots : MonoBehaviour {
 	private float _cameraWeight = 1f;
 
 	void Awake() {
-		for (int i = 0; i < dots.Length; i++)
+		for (int i = 0; i < dots.Length; i++) {
 			dots[i].gameObject.SetActive(false);
+		}
 		movingDot.gameObject.SetActive(false);
 	}
 
@@ -20,8 +21,9 @@ public class SalonDots : MonoBehaviour {
 	}
 
 	public void Show() {
-		for (int i = 0; i < dots.Length; i++)
+		for (int i = 0; i < dots.Length; i++) {
 			dots[i].gameObject.SetActive(true);
+		}
 	}
 
 	public void ShowMovingDot() {

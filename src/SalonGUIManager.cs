@@ -13,8 +13,9 @@ public class SalonGUIManager : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		if (SimplyTouch.Instance != null)
+		if (SimplyTouch.Instance != null) {
 			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
+		}
 	}
 
 	void OnTouch(List<STTouch> touches) {

@@ -35,7 +35,9 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 	{
 		int index = 0;
 		while (index < _delegates.Count && _delegates[index].priority >= priority)
+		{
 			index++;
+		}
 		_delegates.Insert(index, new TouchDelegate { callback = callback, priority = priority });
 	}
 
@@ -48,7 +50,9 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 	public void ReleaseAll()
 	{
 		for (int i = 0; i < _touches.Count; i++)
+		{
 			_touches[i].State = STTouchState.Release;
+		}
 		_fingers.Clear();
 	}
 
@@ -68,13 +72,17 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 	{
 		SimplyTouch simplyTouch = Instance;
 		if (simplyTouch == null)
+		{
 			return null;
+		}
 
 		for (int i = 0; i < simplyTouch._touches.Count; i++)
 		{
 			STTouch touch = simplyTouch._touches[i];
 			if (touch.State == state && (includeUsed || !touch.Used))
+			{
 				return touch;
+			}
 		}
 		return null;
 	}
@@ -82,7 +90,9 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 	void Update()
 	{
 		if (!_running)
+		{
 			return;
+		}
 
 		_touches.RemoveAll(t => t.State == STTouchState.Release);
 
@@ -102,12 +112,16 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 				bool ended = touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled;
 				stTouch.Move(touch.position, ended ? STTouchState.Release : STTouchState.Hold);
 				if (ended)
+				{
 					_fingers.Remove(touch.fingerId);
+				}
 			}
 		}
 
 		TouchDelegate[] delegates = _delegates.ToArray();
 		for (int i = 0; i < delegates.Length; i++)
+		{
 			delegates[i].callback(_touches);
+		}
 	}
 }

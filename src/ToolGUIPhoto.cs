@@ -14,8 +14,9 @@ public class ToolGUIPhoto : ToolGUI {
 	public override void Press(STTouch touch) {
 		base.Press(touch);
 		// the press on station entry has no touch: no photo then
-		if (touch == null || takingPhoto)
+		if (touch == null || takingPhoto) {
 			return;
+		}
 		takingPhoto = true;
 		_photoTime = Time.time;
 		ToolPhoto toolPhoto = _toolManager.ToolTypeToTool(tool) as ToolPhoto;
@@ -25,7 +26,8 @@ public class ToolGUIPhoto : ToolGUI {
 
 	public override void Tick() {
 		base.Tick();
-		if (takingPhoto && Time.time > _photoTime + photoDuration)
+		if (takingPhoto && Time.time > _photoTime + photoDuration) {
 			takingPhoto = false;
+		}
 	}
 }

@@ -39,11 +39,15 @@ public static class Utils
 		{
 			Transform child = parent.GetChild(i);
 			if (child.name == name)
+			{
 				return child;
+			}
 
 			Transform found = FindChildRecursively(child, name);
 			if (found != null)
+			{
 				return found;
+			}
 		}
 		return null;
 	}
