@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Level 1, the main menu: SimplyTouch first, the lock filters, then the MainMenuManager root with its
 /// character loader (four polaroid cards on a table at z 0, a pool of thrown cards), music, camera poses,
-/// GUI (overlay, stencil wipe, play/back/random buttons seen by the GUI camera), the logo and the debug objects.
+/// GUI (overlay, stencil wipe, play/back/random buttons seen by the GUI camera, the corner ones pinned to the view's
+/// corners), the logo and the debug objects; the cards and the radio move outward on a wider screen.
 /// Main camera: fov 10.7 (a 2.5 wide view at 10 units, as the aspect manager expects), at the start-screen pose
 /// (0, 2, -10) looking at the logo, or the character-select pose (0, 0, -10) looking at the cards.
 /// </summary>
@@ -54,6 +55,9 @@ public static class MenuScene
 		gui.playButton = Button(gui.transform, "PlayButton", new Vector3(0f, 97f, 0f), new Vector3(3f, 1.2f, 0.1f));
 		gui.backButton = Button(gui.transform, "BackButton", new Vector3(-5.5f, 104f, 0f), new Vector3(1.2f, 1.2f, 0.1f));
 		gui.randomButton = Button(gui.transform, "RandomButton", new Vector3(5.5f, 96f, 0f), new Vector3(1.2f, 1.2f, 0.1f));
+		// the corner buttons keep their distance to their corners (the view at 1024x768: x -6.667..6.667, y 95..105)
+		Anchor(gui.backButton, guiCamera, 0, 2, new Vector2(1.1667f, -1f));
+		Anchor(gui.randomButton, guiCamera, 2, 0, new Vector2(-1.1667f, 1f));
 
 		// Table with the four cards; the thrown cards fly in from below the view
 		Transform table = new GameObject("Table").transform;
@@ -122,9 +126,11 @@ public static class MenuScene
 		}
 		menu.characterLoader = loader;
 
-		// Debug objects (after the root: the button is a master)
+		// Debug objects and the radio's aspect anchor (after the root: they are masters)
 		BoxCollider debugBox = Art.Box(null, "DebugMenuEnableButton", new Vector3(6.2f, 104.4f, 0f), new Vector3(0.6f, 0.6f, 0.1f), UILayer);
 		debugBox.gameObject.AddComponent<DebugMenuEnableButton>();
+		Anchor(debugBox, guiCamera, 2, 2, new Vector2(-0.4667f, -0.6f));
+		RadioAspectAnchor(table);
 		_fpsCounter = new GameObject("FPSCounter").AddComponent<FPSCounter>();
 		_fpsCounter.uiText = _fpsCounter.gameObject.AddComponent<Text>();
 		new GameObject("VertGraphUpdater").AddComponent<VertGraphUpdater>();
@@ -193,6 +199,25 @@ public static class MenuScene
 		Set(_radio, "_animation", Art.Animation(go, Art.Clip("upBeat", 0.5f), Art.Clip("downBeat", 0.5f), Art.Clip("switch", 0.4f)));
 		Set(_radio, "_trackIndicatorRenderer", Art.Renderer(indicator, Color.red));
 		Set(_radio, "_trackRailCollider", rail);
+	}
+
+	// On the widest screen the radio stands a little to the right and larger (a 4:3 screen keeps its pose).
+	private static void RadioAspectAnchor(Transform table)
+	{
+		ScreenAspectTransformAnchor anchor = _radio.gameObject.AddComponent<ScreenAspectTransformAnchor>();
+		anchor.maxAspectTransform = Art.Child(table, "RadioMaxAspect", new Vector3(0.3f, 0.75f, 0.1f)).transform;
+		anchor.maxAspectTransform.localRotation = _radio.transform.localRotation;
+		anchor.maxAspectTransform.localScale = new Vector3(0.36f, 0.36f, 0.36f);
+	}
+
+	// Pins a GUI object to a corner of the GUI camera's view (x, y: 0 left or bottom, 2 right or top), offset in world units.
+	private static void Anchor(Component target, Camera guiCamera, int x, int y, Vector2 offset)
+	{
+		ViewportAnchor anchor = target.gameObject.AddComponent<ViewportAnchor>();
+		anchor.ViewportCamera = guiCamera;
+		anchor.XAnchor = x;
+		anchor.YAnchor = y;
+		anchor.Anchor = offset;
 	}
 
 	private static void Set(object target, string field, object value)

@@ -17,6 +17,11 @@ public static class SalonScene
 	// z + 1, which meet where the character stands at z = -1/0.9.
 	public const float CharacterZ = -10f / 9f;
 
+	// The device model the low-end lists name (the setting HAIRSALON_DEVICE_MODEL picks the running one).
+	public const string LowEndModel = "Low-End Phone";
+
+	private static GameObject _weatherEffect;
+
 	public static void Build()
 	{
 		// SimplyTouch updates before the root; the lock filters before anything reads SharedGameState.Instance
@@ -72,12 +77,15 @@ public static class SalonScene
 		GameObject background = Art.Child(null, "Background", new Vector3(0f, 1.5f, 4f));
 		background.transform.localScale = new Vector3(30f, 8f, 1f);
 		Art.Renderer(background, Color.white).sharedMaterial = game.backgroundManager.tintMaterial;
+		// Weather particles over the sky, kept on tablets only: low-end devices go without them
+		_weatherEffect = Art.Child<ParticleSystem>(sky.transform, "Weather Effect", Vector3.zero).gameObject;
+		_weatherEffect.AddComponent<DeviceLock>().LockFilter = Devices("Tablet");
 
 		game.lightManager = new LightManager();
 		game.lightManager.lightTrans = Art.Child(null, "Light", new Vector3(0f, 4f, -3f)).transform;
 		game.salonEnterManager = new SalonEnterManager();
 		game.deviceLockFilterManager = new DeviceLockFilterManager();
-		game.deviceLockFilterManager.hairSway = new DeviceLockFilter();
+		game.deviceLockFilterManager.hairSway = Devices(LowEndModel);
 
 		Radio();
 		new GameObject("SimplyAudio").AddComponent<SimplyAudio>();
@@ -313,21 +321,31 @@ public static class SalonScene
 		Set(radio, "_trackRailCollider", rail);
 	}
 
-	// The device-lock filters (none matches the stand-in's device) and the materials they choose between.
+	// The device-lock filters (the low-end model, the Adreno 2xx and Tegra 3 GPUs; the settings HAIRSALON_DEVICE_MODEL
+	// and HAIRSALON_GPU name the running device) and the materials they choose between.
 	public static void HS3LockFilters()
 	{
 		HS3LockFilterManager filters = new GameObject("HS3LockFilterManager").AddComponent<HS3LockFilterManager>();
-		filters.lowEndHairFilter = new DeviceLockFilter();
-		filters.antialiasingFilter = new DeviceLockFilter();
-		filters.loadLevelSynchronouslyFilter = new DeviceLockFilter();
+		filters.lowEndHairFilter = Devices(LowEndModel);
+		filters.antialiasingFilter = Devices(LowEndModel);
+		filters.loadLevelSynchronouslyFilter = Devices(LowEndModel);
 		filters.adrenoFilter = new DeviceLockFilterAndroidGraphicsDevice();
+		filters.adrenoFilter.graphicsDevices = new string[] { "Adreno (TM) 2" };
 		filters.tegraFilter = new DeviceLockFilterAndroidGraphicsDevice();
+		filters.tegraFilter.graphicsDevices = new string[] { "Tegra 3" };
 		filters.hairMaterial = Art.Material("Hair", Color.white);
 		filters.hairMaterialLowEnd = Art.Material("Hair Low End", Color.white);
 		filters.sprayCanMaterial = Art.Material("Spray Can", Color.white);
 		filters.sprayCanMaterialAdreno = Art.Material("Spray Can Adreno", Color.white);
 		filters.antialiasing = 4;
 		filters.antialiasingLowEnd = 0;
+	}
+
+	private static DeviceLockFilter Devices(string model)
+	{
+		DeviceLockFilter filter = new DeviceLockFilter();
+		filter.deviceModels = new string[] { model };
+		return filter;
 	}
 
 	// The overlay, one dot per station (ordered as StationManager sorts them: descending x) and the back
@@ -424,6 +442,7 @@ public static class SalonScene
 		WeatherDescriptor weather = UnityEngine.Object.FindObjectOfType<WeatherDescriptor>();
 		w.WriteLine("time of day " + (timeOfDay != null ? timeOfDay.name : "none") + " weather " + (weather != null ? weather.name : "none")
 			+ " dark " + TimeOfDayManager.darkDayTime);
+		w.WriteLine("device lock " + _weatherEffect.name + " active " + _weatherEffect.activeSelf);
 
 		SalonGUIManager gui = game.guiManager;
 		w.WriteLine(Format("back button {0} overlay {1:0.00} changing scene {2}",

@@ -59,6 +59,13 @@ public static class StatePrinter
 			SalonScene.State(w);
 			break;
 		}
+		HS3LockFilterManager filters = HS3LockFilterManager.Instance;
+		if (filters != null)
+		{
+			w.WriteLine(string.Format(CultureInfo.InvariantCulture, "lock filters hair material {0} cut-off {1:0.000} antialiasing {2} load synchronously {3} spray can {4} tegra {5}",
+				filters.finalHairMaterial.name, filters.finalAlphaCutOffInCharacterSelect, QualitySettings.antiAliasing, filters.loadLevelSynchronously,
+				filters.finalSprayCanMaterial.name, filters.hasTegraProblems));
+		}
 		if (MelreDor.Controller.Instance != null)
 		{
 			foreach (object analyticsEvent in MelreDor.Controller.Instance.Analytics.Events)

@@ -270,7 +270,7 @@ namespace UnityEngine
 			Input.ResetInput();
 			Application.loadedLevelIndex = -1;
 			Application.targetFrameRate = -1;
-			Screen.SetResolution(1024, 768, true);
+			Screen.ResetResolution();
 			QualitySettings.antiAliasing = 0;
 			PlayerPrefs.DeleteAll();
 		}
