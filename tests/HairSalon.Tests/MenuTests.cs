@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -102,5 +103,73 @@ public class MenuTests
 			run.Frames(1);
 			Assert.True(EngineLoop.QuitCalled);
 		}
+	}
+
+	// A listed low-end model with an Adreno 2xx GPU (the settings the host reads): the cards wear the low-end hair and
+	// cut-off, the salon still loads from a card, its spray cans get the Adreno material and its weather effect is off.
+	[Fact]
+	public void LowEndDeviceTakesTheLowEndBranches()
+	{
+		Environment.SetEnvironmentVariable("HAIRSALON_DEVICE_MODEL", SalonScene.LowEndModel);
+		Environment.SetEnvironmentVariable("HAIRSALON_GPU", "Adreno (TM) 205");
+		try
+		{
+			using (var run = CharacterSelect())
+			{
+				Material hair = MainMenuManager.Instance.characterLoader.polaroidTableTargets[1].parentTransform.GetComponentInChildren<HairRenderer>().skinnedMesh.sharedMaterial;
+				Assert.Equal("Hair Low End", hair.name);
+				Assert.Equal(0.118f, hair.GetFloat(Shader.PropertyToID("_Cutoff")));
+				run.Tap("Polaroid1");
+				run.Frames(60);
+				Assert.Equal(2, Application.loadedLevel);
+				Assert.Equal("Spray Can Adreno", UnityEngine.Object.FindObjectOfType<ToolGUIColorPicker>().canRenderers[0].sharedMaterial.name);
+				Assert.Contains("device lock Weather Effect active False", run.State());
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HAIRSALON_DEVICE_MODEL", null);
+			Environment.SetEnvironmentVariable("HAIRSALON_GPU", null);
+		}
+	}
+
+	private static readonly string[] Anchored = { "BackButton", "RandomButton", "DebugMenuEnableButton", "Polaroid0", "Polaroid3", "Radio" };
+
+	// Where character select shows the Anchored objects, measured from the screen's centre.
+	private static Vector2[] FromCentre()
+	{
+		using (var run = CharacterSelect())
+		{
+			Vector2[] points = new Vector2[Anchored.Length];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = run.Point(Anchored[i]) - new Vector2(Screen.width / 2, Screen.height / 2);
+			}
+			return points;
+		}
+	}
+
+	// A 1366x768 screen (the HAIRSALON_SCREEN setting), 171 pixels wider each side than 1024x768: the corner buttons
+	// keep their place at their corners, the outer cards spread by the aspect multiplier (1.11) and the radio moves.
+	[Fact]
+	public void WideScreenKeepsCornerButtonsAndMovesCardsAndRadio()
+	{
+		Vector2[] narrow = FromCentre();
+		Vector2[] wide;
+		Environment.SetEnvironmentVariable("HAIRSALON_SCREEN", "1366x768");
+		try
+		{
+			wide = FromCentre();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HAIRSALON_SCREEN", null);
+		}
+		Assert.Equal(narrow[0] + new Vector2(-171f, 0f), wide[0]);
+		Assert.Equal(narrow[1] + new Vector2(171f, 0f), wide[1]);
+		Assert.Equal(narrow[2] + new Vector2(171f, 0f), wide[2]);
+		Assert.InRange(wide[3].x, narrow[3].x * 1.11f - 1f, narrow[3].x * 1.11f + 1f);
+		Assert.InRange(wide[4].x, narrow[4].x * 1.11f - 1f, narrow[4].x * 1.11f + 1f);
+		Assert.True(wide[5].x > narrow[5].x + 100f, "radio " + narrow[5] + " " + wide[5]);
 	}
 }
