@@ -41,14 +41,11 @@ public class ParameterTweaker : MonoBehaviour
 		AddRow(RowType.Header, null, text, 0, 0);
 	}
 
-	public int PaintParameter(string key, string label, int value, int max)
+	public int PaintParamter(string key, string label, int value, int max)
 	{
 		AddRow(RowType.Int, key, label, value, max);
 		return TakeChange(key, value);
 	}
-
-	// The spelling CharacterDebugLoader calls.
-	public int PaintParamter(string key, string label, int value, int max) { return PaintParameter(key, label, value, max); }
 
 	public bool PaintParameter(string label, bool value)
 	{
@@ -68,7 +65,13 @@ public class ParameterTweaker : MonoBehaviour
 			_rows.Clear();
 			_rowsFrame = Time.frameCount;
 		}
-		_rows.Add(new Row { type = type, key = key, label = label, value = value, max = max });
+		Row row = new Row();
+		row.type = type;
+		row.key = key;
+		row.label = label;
+		row.value = value;
+		row.max = max;
+		_rows.Add(row);
 	}
 
 	int TakeChange(string key, int value)

@@ -45,7 +45,7 @@ public class STTouch
 		return ScreenPositionAtZ(Position, z);
 	}
 
-	// The same as ScreenPositionAtZ (the name CharacterAnimationSystem uses).
+	// The world point under the touch on the plane z, as ScreenPositionAtZ.
 	public Vector3 ScreenPositionAtDepth(float z)
 	{
 		return ScreenPositionAtZ(Position, z);

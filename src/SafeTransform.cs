@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /**
-	A snapshot of a Transform, taken on the main thread by Update, so the (originally threaded)
-	tool and hair code can do the transform's maths without touching the Transform.
+	A snapshot of a Transform, taken on the main thread by Update, so the tool and hair code
+	can do the transform's maths without touching the Transform.
 	Update(null) keeps the previous snapshot (identity at first).
 */
 public class SafeTransform

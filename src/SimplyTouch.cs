@@ -38,7 +38,10 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 		{
 			index++;
 		}
-		_delegates.Insert(index, new TouchDelegate { callback = callback, priority = priority });
+		TouchDelegate touchDelegate = new TouchDelegate();
+		touchDelegate.callback = callback;
+		touchDelegate.priority = priority;
+		_delegates.Insert(index, touchDelegate);
 	}
 
 	public void RemoveTouchDelegate(Action<List<STTouch>> callback)

@@ -24,7 +24,9 @@ public class TimeOfDayManager : MonoBehaviour {
     [NonSerialized] static float lastWeatherUpdateTime = -1000000f;
     [NonSerialized] static WeatherContent currentWeather = null;
     public void SetDebugDate(int hour, int day, int month) {
-        _hour = hour; _day = day; _month = month;
+        _hour = hour;
+        _day = day;
+        _month = month;
     }
 
     public void Setup (Transform trans) {

@@ -1,6 +1,6 @@
 /**
-	Runs the selected tool's hair work (Tool.ThreadedUpdateDelegate) for Tool's hold frames.
-	The original ran it on a worker thread; here it runs at once on the calling thread.
+	Runs the selected tool's hair work (Tool.ThreadedUpdateDelegate) for Tool's hold frames,
+	at once on the calling thread.
 */
 public class UpdateManager
 {

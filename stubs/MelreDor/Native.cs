@@ -1,6 +1,6 @@
 // Stand-in for the MelreDor SDK's native bridge (Controller.Instance.Native): the device properties come from the
 // engine's Screen/SystemInfo/Application and the machine (.NET); the language from the setting HAIRSALON_LANGUAGE
-// (environment variable, e.g. "de"), else the machine's UI language. Movie, web-view and crash-report calls are
+// (environment variable, e.g. "en"), else the machine's UI language. Movie, web-view and crash-report calls are
 // recorded in Controller.Calls; nothing is shown, so no view is ever visible.
 using System;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator (UnityEngine), reduced to one layer of named states, each playing one clip:
-// Play(stateName) switches state (without rewinding the current one), time advances by Time.deltaTime*speed,
+// Play(stateName) switches state (without rewinding the current one), time advances by Time.deltaTime,
 // the clip's events fire and its field curves are written (ClipPlayer). A clip whose wrapMode is Loop loops;
 // any other holds its last frame. Not Unity: the host registers states with AddState(name, clip); the first
 // state added is the default one, entered on the first update if nothing was played; currentStateName.
@@ -10,7 +10,6 @@ namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		public float speed = 1f;
 		List<string> stateNames = new List<string>();
 		List<AnimationClip> stateClips = new List<AnimationClip>();
 		[NonSerialized] int current = -1;
@@ -54,7 +53,7 @@ namespace UnityEngine
 			AnimationClip clip = stateClips[current];
 			if (clip == null) return;
 			bool looping = clip.wrapMode == WrapMode.Loop;
-			float from = time, to = time + Time.deltaTime * speed;
+			float from = time, to = time + Time.deltaTime;
 			bool wasFresh = fresh;
 			fresh = false;
 			time = to;

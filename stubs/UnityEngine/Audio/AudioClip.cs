@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
@@ -15,7 +14,6 @@ namespace UnityEngine
 			AudioClip c = new AudioClip();
 			c.name = name;
 			c.samples = lengthSamples;
-			c.channels = channels;
 			c.frequency = frequency;
 			return c;
 		}

@@ -22,8 +22,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static Touch[] current = new Touch[0];
 
-		public static bool multiTouchEnabled = true;
-
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
@@ -71,9 +69,6 @@ namespace UnityEngine
 				Touch t = new Touch();
 				t.fingerId = f.id;
 				t.position = f.pos;
-				t.deltaPosition = f.pos - f.lastPos;
-				t.deltaTime = Time.deltaTime;
-				t.tapCount = 1;
 				t.phase = phase;
 				list.Add(t);
 				f.lastPos = f.pos;
@@ -90,7 +85,6 @@ namespace UnityEngine
 			pressed.Clear();
 			keysDown.Clear();
 			current = new Touch[0];
-			multiTouchEnabled = true;
 		}
 	}
 
@@ -98,9 +92,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -115,16 +106,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Menu = 319
+		Escape = 27
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's ParticleSystem (UnityEngine): play state and settings kept, no particles simulated.
-// Not Unity: emittedCount counts the particles asked for by Emit, for the host and tests.
 using System;
 
 namespace UnityEngine
@@ -10,7 +9,6 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public float startSize = 1f;
 		[NonSerialized] bool playing;
-		[NonSerialized] public int emittedCount;
 
 		public bool isPlaying { get { return playing; } }
 
@@ -18,9 +16,9 @@ namespace UnityEngine
 
 		public void Stop() { playing = false; }
 
-		public void Emit(int count) { emittedCount += count; }
+		public void Emit(int count) { }
 
-		public void Emit(EmitParams emitParams, int count) { emittedCount += count; }
+		public void Emit(EmitParams emitParams, int count) { }
 
 		public struct EmitParams
 		{
