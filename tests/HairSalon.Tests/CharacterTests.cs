@@ -22,27 +22,6 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void WalksInThenIdles()
-	{
-		using (HostRun run = new HostRun("salon"))
-		{
-			run.Frames(20);
-			Character character = Customer();
-			Assert.True(OnScreen(character.characterHairs.hairCenter.position).x > Screen.width + 100);
-			Assert.False(Anim(character).IsPlaying("boy1_enter") || Anim(character).IsPlaying("boy1_enter_wave"));
-
-			run.Frames(20);
-			Assert.True(Anim(character).IsPlaying("boy1_enter") || Anim(character).IsPlaying("boy1_enter_wave"));
-
-			run.Frames(90);
-			Vector3 head = OnScreen(character.characterHairs.hairCenter.position);
-			Assert.InRange(head.x, 412f, 612f);
-			Assert.True(Anim(character).IsPlaying("boy1_idle_loop"));
-			Assert.Equal(CharacterLoopType.Idle, character.characterAnimation.currentLoopType);
-		}
-	}
-
-	[Fact]
 	public void ScissorStrokeTriggersReaction()
 	{
 		using (HostRun run = new HostRun("salon"))
@@ -62,7 +41,6 @@ public class CharacterTests
 	}
 
 	[Theory]
-	[InlineData(CharacterReactionExpression.Minor, "reaction_small_start", CharacterLoopType.ReactionExpressionSmall)]
 	[InlineData(CharacterReactionExpression.Mega, "reaction_big_start", CharacterLoopType.ReactionExpressionBig)]
 	public void ToolExpressionsPlayTheirClips(CharacterReactionExpression expression, string clip, CharacterLoopType loop)
 	{

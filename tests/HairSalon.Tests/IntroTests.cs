@@ -6,7 +6,7 @@ using Xunit;
 public class IntroTests
 {
 	// The intro fades in, loads the menu behind it, ends the scissors, fades out with the quad's alpha following
-	// `fade`, and lets the menu in on its start screen.
+	// `fade`, and lets the menu in on its start screen, whose play button then shows.
 	[Fact]
 	public void IntroRunsItsStatesAndOpensTheMenu()
 	{
@@ -35,6 +35,8 @@ public class IntroTests
 			run.Frames(2);
 			Assert.Equal(1, Application.loadedLevel);
 			Assert.True(MainMenuManager.Instance.IsInStartScreen());
+			run.Frames(60);
+			Assert.True(MainMenuManager.Instance.guiManager.playButton.visible);
 		}
 	}
 }

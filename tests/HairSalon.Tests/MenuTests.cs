@@ -15,18 +15,7 @@ public class MenuTests
 		return run;
 	}
 
-	[Fact]
-	public void FromIntroStartsOnStartScreen()
-	{
-		using (var run = new HostRun("intro"))
-		{
-			run.Frames(200);
-			Assert.Equal(1, Application.loadedLevel);
-			Assert.True(MainMenuManager.Instance.IsInStartScreen());
-			Assert.True(MainMenuManager.Instance.guiManager.playButton.visible);
-		}
-	}
-
+	// The back button's click leaves the salon (changingScene, the station ended) for the menu's character select.
 	[Fact]
 	public void BackFromSalonStartsOnCharacterSelect()
 	{
@@ -34,6 +23,8 @@ public class MenuTests
 		{
 			run.Frames(130);
 			run.Tap("Back Button");
+			Assert.True(Game.Instance.changingScene);
+			Assert.False(Game.Instance.stationManager.station.stationStarted);
 			run.Frames(60);
 			Assert.Equal(1, Application.loadedLevel);
 			Assert.False(MainMenuManager.Instance.IsInStartScreen());

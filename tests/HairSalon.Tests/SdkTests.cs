@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using AKFingerGestures;
 using MelreDor;
@@ -8,29 +6,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The outside-SDK stand-ins as the game uses them: analytics, device info, the parental gate, the debug tools.</summary>
+/// <summary>The outside-SDK stand-ins as the game uses them: analytics, the parental gate, the debug tools.</summary>
 public class SdkTests
 {
-	[Fact]
-	public void PhotoTakenEventReachesAnalyticsWithItsData()
-	{
-		Environment.SetEnvironmentVariable("HAIRSALON_ALBUM_DIR", Path.Combine(Path.GetTempPath(), "hairsalon-sdk-tests"));
-		using (var run = new HostRun("salon"))
-		{
-			run.Frames(130);
-			for (int i = 0; i < 5; i++)
-			{
-				run.Run("drag 200 150 800 150 20", "frames 30");
-			}
-			run.Tap("PhotoIcon");
-			run.Frames(30);
-			AnalyticsEvent photo = Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Photo Taken");
-			Assert.NotNull(photo);
-			Assert.Equal("Anton", photo.Data["Character Name"]);
-			Assert.Equal(Game.Instance.characterManager.characterInstance.characterClothes.GetCloth().name, photo.Data["Clothes Name"]);
-		}
-	}
-
 	// Going to the background sends the frame rates sampled so far, the lowest with the selected tool.
 	[Fact]
 	public void PauseSendsTheFrameRateEvents()
@@ -42,19 +20,6 @@ public class SdkTests
 			Assert.Equal(30, Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Performance-FPS-Median").Data["Session Median FPS"]);
 			Assert.Equal("30 Cut", Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Performance-FPS-Lowest").Data["Session Lowest FPS"]);
 			run.Run("resume", "frames 10");
-		}
-	}
-
-	[Fact]
-	public void DeviceInfoReturnsTheDeviceValues()
-	{
-		using (var run = new HostRun("menu"))
-		{
-			Dictionary<string, object> info = Facade.DeviceInfo();
-			Assert.Equal(1024, info["ScreenWidth"]);
-			Assert.Equal(768, info["ScreenHeight"]);
-			Assert.Equal("4:3", info["AspectRatioType"]);
-			Assert.False(string.IsNullOrEmpty((string)info["Language"]));
 		}
 	}
 

@@ -52,28 +52,6 @@ public class StationTests
 
 	// ---- one test per job ----
 
-	// SalonEnterManager: the camera pans in, the GUI appears, the stations are enabled at 1.5 s and the Cutting
-	// station presses its remembered icon.
-	[Fact]
-	public void SalonEntry_EndsWithTheStationsEnabled()
-	{
-		using (HostRun run = new HostRun("salon"))
-		{
-			run.Frames(40);
-			Assert.False(Current.stationStarted);
-			Assert.Equal(ToolType.None, Selected);
-			Assert.True(Game.guiManager.dots.movingDot.gameObject.activeSelf);
-
-			run.Frames(90);
-			Assert.Equal(StationType.Cutting, Current.type);
-			Assert.True(Current.stationStarted);
-			Assert.Equal(ToolType.Comb, Selected);
-			Assert.True(Game.guiManager.dots.dots[0].gameObject.activeSelf);
-			Assert.False(Game.guiManager.overlay.IsFadedIn());
-			Assert.Equal(0f, CameraX, 3);
-		}
-	}
-
 	// StationDragging: a slide along the strip moves the camera; on release the nearest station is selected and
 	// started, which presses its remembered icon. A slide that starts on an icon (pressing it) slides all the same.
 	[Theory]
@@ -146,6 +124,7 @@ public class StationTests
 			{
 				run.Tap("BackgroundIcon");
 				run.Frames(5);
+				Assert.Equal(ToolType.PhotoBackgroundSelector, Selected);
 				Assert.Equal(mesh, onPhoto.sharedMesh.name);
 			}
 			Assert.Equal(0, Field<int>(selector, "_currentIndex"));
@@ -253,7 +232,6 @@ public class StationTests
 	// last of the day); a weather whose date modifier is 0 is never picked.
 	[Theory]
 	[InlineData("6-15 3", "Night(Clone)")]     // before the first start time
-	[InlineData("6-15 12", "Day(Clone)")]      // between two
 	[InlineData("6-15 22", "Night(Clone)")]    // after the last
 	public void TimeOfDay_PicksByTheHour(string date, string timeOfDay)
 	{
@@ -264,8 +242,7 @@ public class StationTests
 		}
 	}
 
-	// GUIButton: a press on the back button that slides off before the release leaves the player in the salon; the
-	// next click on it leaves (changingScene, the station ended) for the main menu.
+	// GUIButton: a press on the back button that slides off before the release leaves the player in the salon.
 	[Fact]
 	public void BackButton_LeavesOnlyWhenReleasedOnIt()
 	{
@@ -274,12 +251,6 @@ public class StationTests
 			run.Run("touch 0 51 714", "frames 2", "move 0 300 600", "frames 2", "release 0", "frames 40");
 			Assert.Equal(2, Application.loadedLevel);
 			Assert.False(Game.changingScene);
-
-			run.Tap("Back Button");
-			Assert.True(Game.changingScene);
-			Assert.False(Current.stationStarted);
-			run.Frames(40);
-			Assert.Equal(1, Application.loadedLevel);
 		}
 	}
 

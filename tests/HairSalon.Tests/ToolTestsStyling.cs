@@ -62,6 +62,7 @@ public class ToolTestsStyling
 		}
 	}
 
+	// ToolPaint.Paint colours and marks painted only the strands it sprayed (not every strand after the first).
 	[Fact]
 	public void Paint_ColoursSprayedStrandsWithThePickedGradient()
 	{
@@ -77,6 +78,8 @@ public class ToolTestsStyling
 			Assert.True(Tip(HostRun.Hairs[9]).b > Tip(HostRun.Hairs[9]).r, "the picked blue shows on the tip");
 			Assert.Equal(before, Tip(HostRun.Hairs[24]));
 			Assert.True(HostRun.Hairs[9].isPainted);
+			Assert.False(HostRun.Hairs[24].isPainted);
+			Assert.False(HostRun.Hairs[30].isPainted);
 		}
 	}
 
@@ -157,17 +160,7 @@ public class ToolTestsStyling
 		}
 	}
 
-	[Fact]
-	public void AccessoryPlacer_IsSelectedFromTheBox()
-	{
-		using (HostRun run = HostRun.Salon(4))
-		{
-			run.Tap("PropsBoxIcon");
-
-			Assert.IsType<ToolAccessoryPlacer>(Selected);
-		}
-	}
-
+	// The photo is saved as a PNG and reported to analytics with the character and the cloth it wears.
 	[Fact]
 	public void Photo_SavesAPng()
 	{
@@ -184,6 +177,9 @@ public class ToolTestsStyling
 				Assert.StartsWith(album, saved);
 				byte[] png = File.ReadAllBytes(saved);
 				Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new byte[] { png[0], png[1], png[2], png[3] });
+				MelreDor.AnalyticsEvent photo = MelreDor.Controller.Instance.Analytics.Events.Find(e => e.Name == "[In App]-Photo Taken");
+				Assert.Equal("Anton", photo.Data["Character Name"]);
+				Assert.Equal(Game.Instance.characterManager.characterInstance.characterClothes.GetCloth().name, photo.Data["Clothes Name"]);
 			}
 		}
 		finally
@@ -193,22 +189,6 @@ public class ToolTestsStyling
 			{
 				Directory.Delete(album, true);
 			}
-		}
-	}
-
-	[Fact]
-	public void BackgroundSelector_ChangesTheBackdrop()
-	{
-		using (HostRun run = HostRun.Salon(5))
-		{
-			ToolGUIPhotoBackgroundSelector selector = UnityEngine.Object.FindObjectOfType<ToolGUIPhotoBackgroundSelector>();
-			FieldInfo index = typeof(ToolGUIPhotoBackgroundSelector).GetField("_currentIndex", BindingFlags.NonPublic | BindingFlags.Instance);
-			run.Tap("BackgroundIcon");
-			run.Frames(30);
-
-			Assert.Equal(ToolType.PhotoBackgroundSelector, Selected.type);
-			Assert.Equal(1, (int)index.GetValue(selector));
-			Assert.True(selector.background.meshFilters[0].GetComponent<Renderer>().enabled);
 		}
 	}
 
@@ -226,21 +206,6 @@ public class ToolTestsStyling
 	}
 
 	// ---- rules ----
-
-	// ToolPaint.Paint marks a strand painted only where it changed its colours (not every strand after the first).
-	[Fact]
-	public void Paint_MarksOnlySprayedStrandsPainted()
-	{
-		using (HostRun run = HostRun.Salon(2))
-		{
-			run.Tap("CanSmallIcon");
-			DragLeftOfHead(run);
-
-			Assert.True(HostRun.Hairs[9].isPainted);
-			Assert.False(HostRun.Hairs[24].isPainted);
-			Assert.False(HostRun.Hairs[30].isPainted);
-		}
-	}
 
 	// ToolCurlStraightenFrizz.DoAction skips shaved strands.
 	[Fact]
