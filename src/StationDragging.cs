@@ -25,6 +25,7 @@ public class StationDragging : SubComponent {
 	private bool _dragging;
 	private bool _gliding;
 	private float _touchStartX;
+	private float _touchStartY;
 	private float _startDragPixels;
 	private float _grabX;
 
@@ -61,6 +62,7 @@ public class StationDragging : SubComponent {
 		_touch = touch;
 		_dragging = false;
 		_touchStartX = touch.Position.x;
+		_touchStartY = touch.Position.y;
 		_startDragPixels = decreaseSensitivityToStartDrag ? decreasedSensitivityStartDragPixels : startDragPixels;
 		slideCanStartDragging = true;
 	}
@@ -69,8 +71,11 @@ public class StationDragging : SubComponent {
 		if (touch != _touch)
 			return;
 		if (!_dragging) {
-			if (!slideCanStartDragging || Mathf.Abs(touch.Position.x - _touchStartX) < _startDragPixels)
+			// only a mainly sideways movement slides; a mainly upward one carries the tool out to the character
+			float sideways = Mathf.Abs(touch.Position.x - _touchStartX);
+			if (!slideCanStartDragging || sideways < _startDragPixels || sideways <= touch.Position.y - _touchStartY) {
 				return;
+			}
 			_dragging = true;
 			_grabX = touch.ScreenPositionAtZ(_stripZ).x;
 		}

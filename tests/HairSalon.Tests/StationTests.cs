@@ -94,6 +94,22 @@ public class StationTests
 		}
 	}
 
+	// A drag from an icon (the ScissorsIcon at 226 63) that rises more than it moves sideways does not slide: it carries
+	// the tool out to the hair.
+	[Fact]
+	public void DiagonalDragFromAnIcon_ReachesTheHair()
+	{
+		using (HostRun run = HostRun.Salon())
+		{
+			float length = HostRun.Hairs[13].length;
+			run.Run("touch 0 226 63", "frames 2", "move 0 250 120", "frames 2", "move 0 280 200", "frames 2", "move 0 512 420", "frames 3",
+				"move 0 440 490", "frames 3", "move 0 590 490", "frames 3", "release 0", "frames 5");
+
+			Assert.Equal(0f, CameraX, 3);
+			Assert.True(HostRun.Hairs[13].length < length);
+		}
+	}
+
 	// BeardStation: the default character has a beard, so the flap opens on entry and, once it idles open,
 	// the scissors are selected.
 	[Fact]
