@@ -401,10 +401,17 @@ public static class SalonStations
 		return station;
 	}
 
-	// An accessory box: its item grows from inside the box to just above it.
+	// An accessory box: its item grows from inside the box to just above it. The box, at unit scale, has a sphere
+	// collider that it stretches up to the grown item (adaptativeCollider), so the item is grabbed where it shows.
 	static ToolGUIAccessoryPlacer Box(Transform station, string name, float x)
 	{
 		ToolGUIAccessoryPlacer box = Icon<ToolGUIAccessoryPlacer>(station, name, ToolType.AccessoriesPlacer, x, 0.4f);
+		Object.DestroyImmediate(box.collider);
+		box.transform.localScale = Vector3.one;
+		SphereCollider sphere = box.gameObject.AddComponent<SphereCollider>();
+		sphere.radius = 0.25f;
+		box.collider = sphere;
+		box.adaptativeCollider = true;
 		box.appearStartTransform = Art.Child(station, name + "ItemStart", new Vector3(x, 0f, IconZ * 2f)).transform;
 		box.appearStartTransform.localScale = Vector3.one * 0.04f;
 		box.appearEndTransform = Art.Child(station, name + "ItemEnd", new Vector3(x, 0.3f, IconZ * 2f)).transform;

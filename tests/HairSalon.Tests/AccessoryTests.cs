@@ -30,7 +30,7 @@ public class AccessoryTests
 		return null;
 	}
 
-	// Presses the box, lifts the finger straight up, moves it to (x, y) and lets go.
+	// Presses the box (or its grown item), lifts the finger straight up, moves it to (x, y) and lets go.
 	static void DragOut(HostRun run, string box, float x, float y)
 	{
 		Vector2 p = run.Point(box);
@@ -50,7 +50,7 @@ public class AccessoryTests
 		{
 			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
 			Accessory clip = InBox(box);
-			DragOut(run, "PropsBoxIcon", 512, 330);
+			DragOut(run, "HairClip(Clone)", 512, 330);
 
 			Assert.Equal(new List<Accessory> { clip }, Anton().characterAccessories.accessories);
 			Assert.NotNull(clip.hairObjectToFollow);
