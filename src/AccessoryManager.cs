@@ -151,8 +151,10 @@ public class AccessoryManager : MonoBehaviour
 
 	private void OnTouch(List<STTouch> touches)
 	{
-		if (_dragging == null)
+		if (_dragging == null || _touch == null)
+		{
 			return;
+		}
 
 		Accessory accessory = _dragging.draggedAccessory;
 		if (_touch.State != STTouchState.Press && _touch.State != STTouchState.Hold)
@@ -207,17 +209,25 @@ public class AccessoryManager : MonoBehaviour
 	}
 
 	// dropRay null: released by the game, not dropped by the finger.
+	// A cloth put on stays the dragged accessory, without a finger, until it has flown onto the body and is freed.
 	private void EndDrag(Ray? dropRay)
 	{
 		Accessory accessory = _dragging.draggedAccessory;
-		_dragging.draggedAccessory = null;
-		_dragging = null;
 		_touch = null;
 		_scaleTouch = null;
 		accessory.validDrag = false;
 
-		if (dropRay == null || !TryAttach(accessory, dropRay.Value))
+		bool attached = dropRay != null && TryAttach(accessory, dropRay.Value);
+		if (attached && accessory is ClothAccessory)
+		{
+			return;
+		}
+		_dragging.draggedAccessory = null;
+		_dragging = null;
+		if (!attached)
+		{
 			Fall(accessory);
+		}
 	}
 
 	private bool TryAttach(Accessory accessory, Ray dropRay)

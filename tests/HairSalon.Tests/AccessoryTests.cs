@@ -60,12 +60,14 @@ public class AccessoryTests
 		}
 	}
 
+	// Once the cloth is worn the box offers another: after a second cloth is put on, not that one again.
 	[Fact]
 	public void ClothDroppedOnTheBodyChangesTheWornCloth()
 	{
 		using (HostRun run = HostRun.Salon(4))
 		{
-			ClothAccessory cloth = (ClothAccessory)InBox(Box("ClothesBoxIcon")).accessoryPrefab;
+			ToolGUIAccessoryPlacer box = Box("ClothesBoxIcon");
+			ClothAccessory cloth = (ClothAccessory)InBox(box).accessoryPrefab;
 			Vector2 body = run.Point("Body");
 			DragOut(run, "ClothesBoxIcon", body.x, body.y);
 			run.Frames(40);
@@ -75,6 +77,12 @@ public class AccessoryTests
 			{
 				Assert.Equal(data.clothType == cloth.clothType, data.meshRenderer.gameObject.activeSelf);
 			}
+
+			ClothAccessory next = (ClothAccessory)InBox(box).accessoryPrefab;
+			DragOut(run, "ClothesBoxIcon", body.x, body.y);
+			run.Frames(40);
+			Assert.Same(next, Anton().characterClothes.GetCloth());
+			Assert.NotSame(next, InBox(box).accessoryPrefab);
 		}
 	}
 
