@@ -30,7 +30,7 @@ public class AccessoryTests
 		return null;
 	}
 
-	// Presses the box, lifts the finger straight up, moves it to (x, y) and lets go.
+	// Presses the box (or its grown item), lifts the finger straight up, moves it to (x, y) and lets go.
 	static void DragOut(HostRun run, string box, float x, float y)
 	{
 		Vector2 p = run.Point(box);
@@ -50,7 +50,7 @@ public class AccessoryTests
 		{
 			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
 			Accessory clip = InBox(box);
-			DragOut(run, "PropsBoxIcon", 512, 330);
+			DragOut(run, "HairClip(Clone)", 512, 330);
 
 			Assert.Equal(new List<Accessory> { clip }, Anton().characterAccessories.accessories);
 			Assert.NotNull(clip.hairObjectToFollow);
@@ -60,12 +60,14 @@ public class AccessoryTests
 		}
 	}
 
+	// Once the cloth is worn the box offers another: after a second cloth is put on, not that one again.
 	[Fact]
 	public void ClothDroppedOnTheBodyChangesTheWornCloth()
 	{
 		using (HostRun run = HostRun.Salon(4))
 		{
-			ClothAccessory cloth = (ClothAccessory)InBox(Box("ClothesBoxIcon")).accessoryPrefab;
+			ToolGUIAccessoryPlacer box = Box("ClothesBoxIcon");
+			ClothAccessory cloth = (ClothAccessory)InBox(box).accessoryPrefab;
 			Vector2 body = run.Point("Body");
 			DragOut(run, "ClothesBoxIcon", body.x, body.y);
 			run.Frames(40);
@@ -75,6 +77,12 @@ public class AccessoryTests
 			{
 				Assert.Equal(data.clothType == cloth.clothType, data.meshRenderer.gameObject.activeSelf);
 			}
+
+			ClothAccessory next = (ClothAccessory)InBox(box).accessoryPrefab;
+			DragOut(run, "ClothesBoxIcon", body.x, body.y);
+			run.Frames(40);
+			Assert.Same(next, Anton().characterClothes.GetCloth());
+			Assert.NotSame(next, InBox(box).accessoryPrefab);
 		}
 	}
 
