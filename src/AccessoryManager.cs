@@ -44,15 +44,21 @@ public class AccessoryManager : MonoBehaviour
 	private void Start()
 	{
 		if (SimplyTouch.Instance != null)
+		{
 			SimplyTouch.Instance.AddTouchDelegate(OnTouch, STTouchPriority.accessory);
+		}
 	}
 
 	private void OnDestroy()
 	{
 		if (Instance == this)
+		{
 			Instance = null;
+		}
 		if (SimplyTouch.Instance != null)
+		{
 			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
+		}
 	}
 
 	public Accessory InstantiateAccessory(Accessory prefab)
@@ -70,7 +76,9 @@ public class AccessoryManager : MonoBehaviour
 	public AccessoryDragging StartPlacing(Accessory accessory, STTouch touch)
 	{
 		if (_dragging != null)
+		{
 			ReleaseDraggedAccessory(_dragging.draggedAccessory);
+		}
 
 		_dragging = new AccessoryDragging(accessory);
 		_touch = touch;
@@ -87,7 +95,9 @@ public class AccessoryManager : MonoBehaviour
 	public void ReleaseDraggedAccessory(Accessory accessory)
 	{
 		if (_dragging != null && _dragging.draggedAccessory == accessory)
+		{
 			EndDrag(null);
+		}
 	}
 
 	public void FreeAccessory(Accessory accessory)
@@ -165,7 +175,9 @@ public class AccessoryManager : MonoBehaviour
 
 		_touch.Used = true;
 		if (accessory.SupportsMultiTouchScaleRotation())
+		{
 			UpdateScaleRotation(accessory, touches);
+		}
 
 		Transform accessoryTransform = accessory.transform;
 		accessoryTransform.position = _touch.ScreenPositionAtZ(DragZ());
@@ -177,7 +189,9 @@ public class AccessoryManager : MonoBehaviour
 	private void UpdateScaleRotation(Accessory accessory, List<STTouch> touches)
 	{
 		if (_scaleTouch != null && _scaleTouch.State != STTouchState.Press && _scaleTouch.State != STTouchState.Hold)
+		{
 			_scaleTouch = null;
+		}
 
 		for (int i = 0; _scaleTouch == null && i < touches.Count; i++)
 		{
@@ -193,12 +207,16 @@ public class AccessoryManager : MonoBehaviour
 			}
 		}
 		if (_scaleTouch == null)
+		{
 			return;
+		}
 
 		_scaleTouch.Used = true;
 		Vector2 delta = _scaleTouch.Position - _touch.Position;
 		if (_pinchStartDistance > 0f)
+		{
 			_dragScale = Mathf.Clamp(_pinchStartScale * delta.magnitude / _pinchStartDistance, 0.5f, 2f);
+		}
 		accessory.angle = _pinchStartAccessoryAngle + Mathf.Atan2(delta.y, delta.x) * 180f / Mathf.PI - _pinchStartAngle;
 	}
 
@@ -234,13 +252,17 @@ public class AccessoryManager : MonoBehaviour
 	{
 		Character character = Game.Instance != null ? Game.Instance.characterManager.characterInstance : null;
 		if (character == null)
+		{
 			return false;
+		}
 
 		ClothAccessory cloth = accessory as ClothAccessory;
 		if (cloth != null)
 		{
 			if (!character.characterClothes.ClothOverDroppableArea(cloth))
+			{
 				return false;
+			}
 			cloth.OnAccessoryAttached();
 			return true;
 		}
@@ -279,7 +301,9 @@ public class AccessoryManager : MonoBehaviour
 		{
 			CustomLineRenderer line = hairs[h].customLineRenderer;
 			if (line.isInvisible)
+			{
 				continue;
+			}
 			for (int i = 0; i < line.points.Length; i++)
 			{
 				Vector3 point = line.transform.TransformPoint(line.points[i].position);

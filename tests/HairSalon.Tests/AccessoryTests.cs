@@ -43,6 +43,7 @@ public class AccessoryTests
 		return Game.Instance.characterManager.characterInstance;
 	}
 
+	// The item, grabbed where it shows, attaches to a strand; the box offers it again until its copies are used.
 	[Fact]
 	public void ItemDroppedOnHairAttachesToAStrandAndTheBoxSpawnsTheNext()
 	{
@@ -57,6 +58,14 @@ public class AccessoryTests
 			Accessory next = InBox(box);
 			Assert.NotSame(clip, next);
 			Assert.Same(clip.accessoryPrefab, next.accessoryPrefab);
+
+			int copies = box.accessoriesList[0].itemsToSpawnWhilePlacing;
+			for (int i = 1; i < copies; i++)
+			{
+				DragOut(run, "PropsBoxIcon", 512, 330);
+			}
+			Assert.Equal(copies, Anton().characterAccessories.accessoriesCount);
+			Assert.Same(box.accessoriesList[1], InBox(box).accessoryPrefab);
 		}
 	}
 
@@ -115,24 +124,6 @@ public class AccessoryTests
 			Assert.Equal(new List<Accessory> { clip }, Anton().characterAccessories.accessories);
 			Assert.Null(clip.hairObjectToFollow);
 			Assert.Same(Anton().characterAccessories.bodyCollider.transform, clip.transform.parent);
-		}
-	}
-
-	[Fact]
-	public void PlacedItemIsOfferedAgainUntilItsCopiesAreUsed()
-	{
-		using (HostRun run = HostRun.Salon(4))
-		{
-			ToolGUIAccessoryPlacer box = Box("PropsBoxIcon");
-			int copies = box.accessoriesList[0].itemsToSpawnWhilePlacing;
-			for (int i = 0; i < copies; i++)
-			{
-				Assert.Same(box.accessoriesList[0], InBox(box).accessoryPrefab);
-				DragOut(run, "PropsBoxIcon", 512, 330);
-			}
-
-			Assert.Equal(copies, Anton().characterAccessories.accessoriesCount);
-			Assert.Same(box.accessoriesList[1], InBox(box).accessoryPrefab);
 		}
 	}
 

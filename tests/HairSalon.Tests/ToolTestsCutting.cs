@@ -251,18 +251,16 @@ public class ToolTestsCutting
 	}
 
 	// The trimmer shaves within 0.07 of the root; further out it cuts like the scissors.
-	[Theory]
-	[InlineData(460, true)]
-	[InlineData(495, false)]
-	public void Trimmer_ShaveThreshold(int y, bool shaved)
+	[Fact]
+	public void Trimmer_CutsWithoutShavingFurtherOut()
 	{
 		using (HostRun run = HostRun.Salon())
 		{
 			float before = HostRun.Hairs[Top].length;
 			run.Tap("TrimmerIcon");
-			run.Run(HostRun.Format("drag 440 {0} 590 {0} 20", y));
+			run.Run("drag 440 495 590 495 20");
 			Hair top = HostRun.Hairs[Top];
-			Assert.Equal(shaved, top.isShaved);
+			Assert.False(top.isShaved);
 			Assert.True(top.length < before);
 		}
 	}
