@@ -85,7 +85,7 @@ public static class SalonScene
 		game.lightManager.lightTrans = Art.Child(null, "Light", new Vector3(0f, 4f, -3f)).transform;
 		game.salonEnterManager = new SalonEnterManager();
 		game.deviceLockFilterManager = new DeviceLockFilterManager();
-		game.deviceLockFilterManager.hairSway = Devices(LowEndModel);
+		game.deviceLockFilterManager.hairSway = new DeviceLockFilter();
 
 		Radio();
 		new GameObject("SimplyAudio").AddComponent<SimplyAudio>();
