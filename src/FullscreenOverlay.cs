@@ -61,4 +61,10 @@ public class FullscreenOverlay : MonoBehaviour {
 		GUI.depth = GUIDepth;
 		GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), _texture);
 	}
+
+	void OnDestroy() {
+		if (_texture != null) {
+			Destroy(_texture);
+		}
+	}
 }

@@ -85,39 +85,42 @@ public class LogViewer : MonoBehaviour {
 
 	private void Update () {
 		bool atleastOneError = false;
-		while (entries < logList.Count)
+		lock (_lockObject)
 		{
-			GameObject item = GameObject.Instantiate(LogEntryPrefab);
-			LogEntry entry = item.GetComponent<LogEntry>();
-			bool isError = false;
-			Sprite sprite = null;
-			switch (typeList[entries])
+			while (entries < logList.Count)
 			{
-				case LogType.Log:
-					sprite = Log;
-					break;
-				case LogType.Warning:
-					sprite = Warning;
-					break;
-				default:
-					sprite = Error;
-					atleastOneError = true;
-					isError = true;
-					break;
-			}
-			entry.Setup(logList[entries], sprite, isError, StackTraceText, stackList[entries]);
-			item.transform.SetParent(Content, false);
-			entries++;
-			if (entries == logList.Count)
-			{
-				entry.SetStackTraceText();
-				sizeFitter.SetLayoutVertical();
-				Content.anchoredPosition = new Vector2(Content.anchoredPosition.x, Content.sizeDelta.y + 100);
-
-				if (atleastOneError)
+				GameObject item = GameObject.Instantiate(LogEntryPrefab);
+				LogEntry entry = item.GetComponent<LogEntry>();
+				bool isError = false;
+				Sprite sprite = null;
+				switch (typeList[entries])
 				{
-					toggleOpen.isOn = true;
-					contentGroup.SetActive(true);
+					case LogType.Log:
+						sprite = Log;
+						break;
+					case LogType.Warning:
+						sprite = Warning;
+						break;
+					default:
+						sprite = Error;
+						atleastOneError = true;
+						isError = true;
+						break;
+				}
+				entry.Setup(logList[entries], sprite, isError, StackTraceText, stackList[entries]);
+				item.transform.SetParent(Content, false);
+				entries++;
+				if (entries == logList.Count)
+				{
+					entry.SetStackTraceText();
+					sizeFitter.SetLayoutVertical();
+					Content.anchoredPosition = new Vector2(Content.anchoredPosition.x, Content.sizeDelta.y + 100);
+
+					if (atleastOneError)
+					{
+						toggleOpen.isOn = true;
+						contentGroup.SetActive(true);
+					}
 				}
 			}
 		}

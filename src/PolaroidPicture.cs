@@ -134,6 +134,10 @@ public class PolaroidPicture : MonoBehaviour
 		if(Application.isPlaying)
 			if (tintOverlayRenderer != null)
 				Destroy(tintOverlayRenderer.material);
+		if (Application.isPlaying && _backgroundMesh != null)
+		{
+			Destroy(_backgroundMesh);
+		}
 	}
 }
 

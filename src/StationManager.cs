@@ -39,7 +39,7 @@ public class StationManager : SubComponent
             if (a.transform.position.x > b.transform.position.x)
                 return -1;
 
-            return 1;
+            return a.transform.position.x < b.transform.position.x ? 1 : 0;
         });        
         
         for (int i = 0; i < stations.Length; i++)

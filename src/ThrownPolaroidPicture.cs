@@ -48,7 +48,7 @@ public class ThrownPolaroidPicture : MonoBehaviour
 
 		_timeOfStartThrowingInCards = Time.time + startTimeWait;
 		_throwInCardTotalTime = cardThrowTime;
-		_timeThrowingInCardsEnds = _timeOfStartThrowingInCards + startTimeWait + cardThrowTime;
+		_timeThrowingInCardsEnds = _timeOfStartThrowingInCards + cardThrowTime;
 		_targetIndex = targetIndex;
 
 		Render(false);

@@ -133,8 +133,12 @@ public class TimeOfDayManager : MonoBehaviour {
             _skyMaterial.color = _skyMaterialOriginalColor;
             _skyMaterial = null;
         }
-        Destroy(_timeOfDayInstance);
-        Destroy(_weatherInstance);
+        if (_timeOfDayInstance != null) {
+            Destroy(_timeOfDayInstance.gameObject);
+        }
+        if (_weatherInstance != null) {
+            Destroy(_weatherInstance.gameObject);
+        }
         _weatherInstance = null;
         _timeOfDayInstance = null;
     }
@@ -189,7 +193,7 @@ public class ProbabilityTemporalModifier {
 
         int monthIndex = dateMonth - 1;
         if ((int)startDate.month <= monthIndex && (int)endDate.month >= monthIndex) {
-            if (startDate.day <= dateDay && endDate.day >= dateDay) return true;
+            if (((int)startDate.month < monthIndex || startDate.day <= dateDay) && ((int)endDate.month > monthIndex || endDate.day >= dateDay)) return true;
         }
         return false;
     }

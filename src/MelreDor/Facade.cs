@@ -79,12 +79,12 @@ namespace MelreDor
         public static event Action OnWebViewWillAppear {
             add {
                 if (Controller.Instance) {
-                    lock (Lock) Controller.Instance.OnWebViewDidAppear += value;
+                    lock (Lock) Controller.Instance.OnWebViewWillAppear += value;
                 }
             }
             remove {
                 if (Controller.Instance) {
-                    lock (Lock) Controller.Instance.OnWebViewDidAppear -= value;
+                    lock (Lock) Controller.Instance.OnWebViewWillAppear -= value;
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace MelreDor
 		public event Action OnPromoWebViewDidDisappear;
 		public event Action OnParentsWebViewWillAppear;
 		public event Action OnParentsWebViewDidDisappear;
-		public event Action OnWebViewDidAppear;
+		public event Action OnWebViewWillAppear;
 		public event Action OnWebViewDidDisappear;
 		public event WebNavigationCallback OnWebNavigation;
 		public event DeferOpenWebCallback DeferOpenWebView;

@@ -165,6 +165,13 @@ public class StationTests
 			Assert.Equal("Snowy(Clone)", weather.name);
 			Assert.False(TimeOfDayManager.darkDayTime);
 			Assert.Equal(weather.tintColor, Game.backgroundManager.tintMaterial.color);
+
+			// Unsetup takes the time of day and weather objects out of the salon
+			GameObject timeOfDay = UnityEngine.Object.FindObjectOfType<TimeOfDayDescriptor>().gameObject;
+			Game.timeOfDayManager.Unsetup();
+			run.Frames(1);
+			Assert.True(timeOfDay == null);
+			Assert.True(weather.gameObject == null);
 		}
 	}
 
@@ -256,6 +263,24 @@ public class StationTests
 			Assert.Equal(timeOfDay, UnityEngine.Object.FindObjectOfType<TimeOfDayDescriptor>().name);
 			Assert.NotEqual("Snowy(Clone)", UnityEngine.Object.FindObjectOfType<WeatherDescriptor>().name);
 		}
+	}
+
+	// A weather's date modifier covers every day from its start date to its end date, across months.
+	[Theory]
+	[InlineData(11, 20, true)]
+	[InlineData(12, 5, true)]
+	[InlineData(11, 10, false)]
+	[InlineData(12, 20, false)]
+	public void WeatherModifier_SpansMonths(int month, int day, bool contained)
+	{
+		ProbabilityTemporalModifier modifier = new ProbabilityTemporalModifier();
+		modifier.startDate = new ProbabilityTemporalModifier.CustomDate();
+		modifier.startDate.month = ProbabilityTemporalModifier.CustomDate.MonthEnum.November;
+		modifier.startDate.day = 15;
+		modifier.endDate = new ProbabilityTemporalModifier.CustomDate();
+		modifier.endDate.month = ProbabilityTemporalModifier.CustomDate.MonthEnum.December;
+		modifier.endDate.day = 10;
+		Assert.Equal(contained, modifier.ContainsDate(month, day));
 	}
 
 	// GUIButton: a press on the back button that slides off before the release leaves the player in the salon.
