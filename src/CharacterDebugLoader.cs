@@ -113,8 +113,14 @@ public class CharacterDebugLoader : MonoBehaviour
             _loadSalon = load;
 
             CharacterVariation variation = new CharacterVariation();
-            variation.animationVariation = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.animationVariations[_characterAnimationIndex];
-            variation.hairVariation = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.hairVariations[_characterVariationIndex];
+            if (_mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.HasAnimationVariations())
+            {
+                variation.animationVariation = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.animationVariations[_characterAnimationIndex];
+            }
+            if (_mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.HasHairVariations())
+            {
+                variation.hairVariation = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.hairVariations[_characterVariationIndex];
+            }
             variation.voiceVariation = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.voiceVariations.voiceSets[_voiceEmotionTypeIndex].voices[_voiceVariationIndex];
 
 
@@ -147,9 +153,12 @@ public class CharacterDebugLoader : MonoBehaviour
         }
 
               
-        CharacterEmotionType emotionType =
-            _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
-            characterVariations.animationVariations[_characterAnimationIndex].characterEmotionType;
+        CharacterEmotionType emotionType = CharacterEmotionType.Neutral;
+        if (_mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterVariations.HasAnimationVariations())
+        {
+            emotionType = _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
+                characterVariations.animationVariations[_characterAnimationIndex].characterEmotionType;
+        }
 
         _voiceEmotionTypeIndex =
             _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].

@@ -64,7 +64,7 @@ public  class CharacterVariations{
 				cv.animationVariation = animationVariations[ri];
 				_currentAnimationShuffleIndex = (_currentAnimationShuffleIndex+1)%animationVariations.Length;
 			}
-		cv.voiceVariation = voiceVariations.GetNextRandomVoice(cv.animationVariation.characterEmotionType);
+		cv.voiceVariation = voiceVariations.GetNextRandomVoice(cv.animationVariation != null ? cv.animationVariation.characterEmotionType : CharacterEmotionType.Neutral);
 		return cv;
 	}
 

@@ -24,10 +24,10 @@ public class HairTweaking : MonoBehaviour
                 _tweaker.PaintHeader("Character Info:");
                 
 
-                _tweaker.PaintHeader(_character.hairVariation.name);
+                _tweaker.PaintHeader(_character.hairVariation != null ? _character.hairVariation.name : "None");
                 _tweaker.PaintHeader(_character.voiceVariation.name);
-                _tweaker.PaintHeader(_character.animationVariation.name);
-                _tweaker.PaintHeader(_character.characterClothes.GetCloth().name);
+                _tweaker.PaintHeader(_character.animationVariation != null ? _character.animationVariation.name : "None");
+                _tweaker.PaintHeader(_character.characterClothes.GetCloth() != null ? _character.characterClothes.GetCloth().name : "None");
                 _tweaker.PaintHeader("===========================");
             }
         }

@@ -81,6 +81,23 @@ public class MenuTests
 		}
 	}
 
+	// From the intro, a menu whose Bella has hair and voices but no animation variations: her card gets a neutral voice.
+	[Fact]
+	public void CardWithoutAnimationVariationsGetsANeutralVoice()
+	{
+		using (var run = new HostRun("intro"))
+		{
+			EngineLoop.RegisterScene(1, "MainMenu", () => {
+				MenuScene.Build();
+				UnityEngine.Object.FindObjectOfType<MainMenuManager>().characterLoader.characterVariationsToLoad[1].characterVariations.animationVariations = null;
+			});
+			run.Frames(130);
+			Character bella = MainMenuManager.Instance.characterLoader.characterVariationsToLoad[1].characterVariations.instantiatedCharacter;
+			Assert.Null(bella.animationVariation);
+			Assert.Contains(bella.voiceVariation.name, new[] { "BellaVoice", "BellaVoiceCalm" });
+		}
+	}
+
 	[Fact]
 	public void EscapeGoesToStartScreenThenQuits()
 	{

@@ -109,6 +109,30 @@ public class SdkTests
 		}
 	}
 
+	// Bella without hair (or without animation) variations: the panel steps to her and loads her with none of that kind.
+	[Theory]
+	[InlineData(true, false)]
+	[InlineData(false, true)]
+	public void DebugPanelLoadsACharacterWithoutVariations(bool noHair, bool noAnimation)
+	{
+		using (var run = new HostRun("menu"))
+		{
+			run.Frames(5);
+			CharacterVariations bella = MainMenuManager.Instance.characterLoader.characterVariationsToLoad[1].characterVariations;
+			bella.hairVariations = noHair ? null : bella.hairVariations;
+			bella.animationVariations = noAnimation ? null : bella.animationVariations;
+			run.Tap("DebugMenuEnableButton");
+			run.Tap("gui Tweak");
+			run.Tap("gui >");
+			run.Tap("gui Load");
+			run.Frames(120);
+			Character character = Game.Instance.characterManager.characterInstance;
+			Assert.Equal("Bella(Clone)", character.name);
+			Assert.Equal(noHair, character.hairVariation == null);
+			Assert.Equal(noAnimation, character.animationVariation == null);
+		}
+	}
+
 	// A message lists an entry; an error also colours it and opens the panel.
 	[Theory]
 	[InlineData(false)]
