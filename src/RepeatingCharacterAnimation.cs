@@ -14,7 +14,7 @@ public class RepeatingCharacterAnimation {
   private Character _characterInstance;
 
   public RepeatingCharacterAnimation(GameObject target, List<string> animationNames, List<string> objectNames, int layer, float weight, bool crossFadeToIdle, float interval, float breakTime) {
-    _animationNames = animationNames;
+    _animationNames = new List<string>(animationNames);
     _shouldCrossFadeToIdle = crossFadeToIdle;
     _normalizedBreakTime = breakTime;
     _interval = interval;
@@ -24,7 +24,8 @@ public class RepeatingCharacterAnimation {
       for (var j = 0; j < animationNames.Count; j++) {
         string animationName = animationNames[j];
         if (_animation[animationName] == null) {
-          return;
+          _animationNames.Remove(animationName);
+          continue;
         }
         for (var i = 0; i < objectNames.Count; i++) {
           Transform trans = Utils.FindChildRecursively(target.transform, objectNames[i]);

@@ -131,6 +131,26 @@ public class CharacterTests
 		}
 	}
 
+	// A repeating animation listing a clip the customer lacks skips it and plays the listed clip it has, every frame without fault.
+	[Fact]
+	public void RepeatingAnimationSkipsAMissingClip()
+	{
+		using (HostRun run = new HostRun("salon"))
+		{
+			run.Frames(130);
+			RepeatingCharacterAnimation repeating = new RepeatingCharacterAnimation(Customer().characterGameObject,
+				new List<string>(new[] { "no_such_clip", "reaction_small_start" }), new List<string>(), 1, 1f, false, 1f, 0.9f);
+			bool played = false;
+			for (int frame = 0; frame < 90; frame++)
+			{
+				repeating.CheckAnimationDidFinish(1f / 30f);
+				run.Frames(1);
+				played |= Anim(Customer()).IsPlaying("reaction_small_start");
+			}
+			Assert.True(played);
+		}
+	}
+
 	[Fact]
 	public void HiddenCharacterIsParkedOffScreenRightInTheChairSpace()
 	{
