@@ -86,7 +86,7 @@ public class CharacterHairs {
       Vector3 bPos = b.transform.position;
       aPos.x += a.isInnerHair ? -300 : a.isBeard ? 300 : 0;
       bPos.x += b.isInnerHair ? -300 : b.isBeard ? 300 : 0;
-      return (int)Mathf.Sign(aPos.x - bPos.x);
+      return aPos.x.CompareTo(bPos.x);
     });
 
     int indexOff = 0;
@@ -188,11 +188,11 @@ public class CharacterHairs {
       Hair h = hairs[i];
       h.EffectsUpdate();
     }
-    if (UnityEngine.Random.value > 0.8f) {
+    if (hairCount > 0 && UnityEngine.Random.value > 0.8f) {
       var shineHairIndex = (int)(UnityEngine.Random.value * (hairCount - 1));
       hairs[shineHairIndex].UpdateWetParticle();
     }
-    if (UnityEngine.Random.value > 0.9f) {
+    if (hairCount > 0 && UnityEngine.Random.value > 0.9f) {
       var shampooHairIndex = (int)(UnityEngine.Random.value * (hairCount - 1));
       hairs[shampooHairIndex].PlayShampooParticle();
     }
