@@ -18,6 +18,12 @@ public class DebugMenuEnableButton : MasterBehaviour
 
         bool firstLoad = SharedGameState.previousLoadedLevel == -1 || SharedGameState.previousLoadedLevel <= Application.loadedLevel;
 
+        if (firstLoad)
+        {
+            active = false;
+            ParameterTweaker.enabled = false;
+        }
+
         // FPS Counter:
 
         _fpsCounter = FindObjectOfType<FPSCounter>();

@@ -88,6 +88,7 @@ public class ParentalLock : MonoBehaviour
 
 	void OnDestroy()
 	{
+		visible = false;
 		OnComplete(result);
 	}
 

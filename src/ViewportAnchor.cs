@@ -17,7 +17,10 @@ public class ViewportAnchor : MonoBehaviour
 	void Awake () 
 	{
 		Locked = false;
-		CorrectPosition();
+		if(ViewportCamera != null)
+		{
+			CorrectPosition();
+		}
 	}
 	
 	public void CorrectPosition()
