@@ -222,7 +222,7 @@ public class HairRenderer : MasterBehaviour
         
 		mesh.RecalculateBounds();
 		mesh.RecalculateNormals();
-		mesh.Optimize();
+		mesh.OptimizeIndexBuffers();
 
         _meshA = new DoubleBufferedMesh(mesh);
 
@@ -374,12 +374,13 @@ public class HairRenderer : MasterBehaviour
     {
         Hair[] hairs = _character.characterHairs.hairs;
         int len = hairs.Length;
-        deltaTime = Mathf.Clamp01(deltaTime);
+        float frameDeltaTime = Mathf.Clamp01(deltaTime);
         for (int i = 0; i < len; i++)
         {
             Hair hair = hairs[i];
             if (hair.forceRasterisation || (hair.hairIsDirty && !hair.customLineRenderer.isInvisible))
             {
+                deltaTime = frameDeltaTime;
                 if (hair.isShaved || hair.forceRasterisation)
                 {
                     deltaTime = 1f;
@@ -496,7 +497,6 @@ public class HairRenderer : MasterBehaviour
                     {
                         float blend = (1f + Mathf.Sin(Game.time * 12 + hair.length * (lineRenderer.randomWidthGrow01 + 1f) - j)) * 0.5f;
                         independentHairWidth *= 0.8f + blend * lineRenderer.animateSinusoidalGrowFactor;
-                        lineRenderer.animateSinusoidalGrowFactor = Mathf.MoveTowards(lineRenderer.animateSinusoidalGrowFactor, 0, Game.deltaTime);
                     }
                     gradient2D.x *= independentHairWidth;
                     gradient2D.y *= independentHairWidth;
@@ -514,6 +514,7 @@ public class HairRenderer : MasterBehaviour
                     b.x = normal.x;
                     b.y = normal.y;
                 }
+                lineRenderer.animateSinusoidalGrowFactor = Mathf.MoveTowards(lineRenderer.animateSinusoidalGrowFactor, 0, Game.deltaTime);
                 int lastIndex = pointCount - 2;
 
                 normal.x = line.y;

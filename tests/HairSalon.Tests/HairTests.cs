@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The customer's hair strands in the salon: the hair variation they start with, and falling back after a comb.</summary>
+/// <summary>The customer's hair strands in the salon: the hair variation they start with, falling back after a comb, and a frame's rasterisation.</summary>
 public class HairTests
 {
 	[Fact]
@@ -25,6 +25,28 @@ public class HairTests
 				Assert.Equal(savedColors[savedColors.Length - 1], colors[line.indexOffset + line.vertexCount * 2 - 1]);
 				Assert.Equal(savedColors[4], colors[line.indexOffset + 4]);
 			}
+		}
+	}
+
+	// A frame's rasterisation eases a moved strand part of the way (a shaved strand before it snaps on its own)
+	// and takes one frame off its width animation.
+	[Fact]
+	public void RasterisationStepsEachStrandByOneFrame()
+	{
+		using (HostRun run = HostRun.Salon())
+		{
+			Hair[] hairs = HostRun.Hairs;
+			hairs[0].isShaved = true;
+			hairs[0].UpdatePositions();
+			Hair top = hairs[13];
+			top.p[3].x += 0.1f;
+			top.UpdatePositions();
+			top.UpdateAnimatedWidth(1f);
+			run.Frames(1);
+
+			Assert.NotEqual(top.p[3], top.lerpedP[3]);
+			Assert.True(top.hairIsDirty);
+			Assert.Equal(1f - Game.deltaTime, top.customLineRenderer.animateSinusoidalGrowFactor, 3);
 		}
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Mesh (UnityEngine): vertex data kept as arrays (copied in and out, like Unity),
 // triangles per sub-mesh checked against the vertex count, bounds and normals recalculated for real.
-// Optimize keeps the vertex order (the hair code relies on vertex indices); MarkDynamic does nothing.
+// Optimize and OptimizeIndexBuffers keep the vertex order (nothing is drawn); MarkDynamic does nothing.
 using System;
 using System.Collections.Generic;
 
@@ -125,6 +125,8 @@ namespace UnityEngine
 		public void MarkDynamic() { }
 
 		public void Optimize() { }
+
+		public void OptimizeIndexBuffers() { }
 
 		internal Mesh Duplicate()
 		{
