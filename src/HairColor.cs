@@ -36,6 +36,7 @@ public class HairColor
         {
             if (meshColors != null && meshColors.Length > 0)
             {
+                hairColor.meshColors = meshColors;
                 meshColors[0] = meshColors[2];
                 meshColors[1] = meshColors[3];
                 for (int i = 0; i < meshColors.Length; i++)

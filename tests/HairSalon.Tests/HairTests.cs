@@ -25,6 +25,8 @@ public class HairTests
 				Assert.Equal(savedColors[savedColors.Length - 1], colors[line.indexOffset + line.vertexCount * 2 - 1]);
 				Assert.Equal(savedColors[4], colors[line.indexOffset + 4]);
 			}
+			// the colour a strand was given can be copied onto it again
+			Assert.Same(saved[0].hairColor.meshColors, hairs[0].hairColor.Clone(hairs[0]).Clone(hairs[0]).meshColors);
 		}
 	}
 
