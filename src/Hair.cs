@@ -180,6 +180,7 @@ public class Hair : MonoBehaviour
         {
             _prevHairType = value;
             _hairType = value;
+            _hairTypeData = _hairTypeManager.GetHairType(value);
         }
     }
 
@@ -190,7 +191,7 @@ public class Hair : MonoBehaviour
         {
             if (value != _targetHairType || _targetHairTypeData == null)
             {
-                if (braidHair && _targetHairType != HairTypeEnum.Braid)
+                if (braidHair && value != HairTypeEnum.Braid)
                 {
                     braidHair = false;
                 }
@@ -316,8 +317,10 @@ public class Hair : MonoBehaviour
                 }
             }
         }
-
-        ResetHair();
+        else
+        {
+            ResetHair();
+        }
     }
 
     public void UpdateAnimatedWidth(float sinusoidalFactor = 0f)

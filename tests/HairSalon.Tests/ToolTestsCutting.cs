@@ -211,6 +211,24 @@ public class ToolTestsCutting
 		}
 	}
 
+	// A strand let go while still being braided and then curled leaves the braid: it curls and is braided no further.
+	[Fact]
+	public void Braider_CurlingAStrandStillBeingBraidedLeavesTheBraid()
+	{
+		using (HostRun run = HostRun.Salon())
+		{
+			run.Tap("BraidSmallIcon");
+			run.Run("touch 0 503 500", "frames 3", "move 0 520 540", "frames 3", "release 0", "frames 1");
+			Assert.True(HostRun.Hairs[Top].braidHair);
+			run.Tap("CurlIcon");
+			run.Run(AcrossTop, "frames 10");
+			Hair top = HostRun.Hairs[Top];
+			Assert.Equal(HairTypeEnum.Curly, top.hairType);
+			Assert.Equal(HairTypeEnum.Curly, top.targetHairType);
+			Assert.False(top.braidHair);
+		}
+	}
+
 	// The band hooks the strands under the finger and pulls them; pulled past their length it lets go.
 	[Fact]
 	public void Band_HooksAndReleasesStrand()
