@@ -79,7 +79,6 @@ public class HairCutOffInfo
 
         int indexOffsetLeft = lineRenderer.indexOffset;
         int numTipVerts = shaftVertCount - cutLineVertStart;
-        _numVertsInArray = numTipVerts;
 
         if (numTipVerts <= 2)
         {
@@ -89,6 +88,7 @@ public class HairCutOffInfo
         {
             numTipVerts = shaftVertCount - 1;
         }
+        _numVertsInArray = numTipVerts;
 
         this.cutLength = hair.length * ((float)numTipVerts / (float)shaftVertCount);
 
