@@ -53,8 +53,8 @@ public class TextureBlitter
 		
 		if(pixelsXBegin >= sourceWidth ||
 			pixelsYBegin >= sourceHeight ||
-			pixelsXEnd > destination.width ||
-			pixelsYEnd > destination.height ||
+			destinationX + pixelsXEnd - pixelsXBegin > destination.width ||
+			destinationY + pixelsYEnd - pixelsYBegin > destination.height ||
 			pixelsXEnd < 0 || pixelsYEnd < 0) return destination;
 		
 		int xCount = pixelsXEnd - pixelsXBegin;

@@ -160,9 +160,12 @@ public class ToolTestsStyling
 		}
 	}
 
-	// The photo is saved as a PNG and reported to analytics with the character and the cloth it wears.
-	[Fact]
-	public void Photo_SavesAPng()
+	// The photo is saved as a PNG with the watermark in its bottom right corner (cut at the left edge when wider than the
+	// photo) and reported to analytics with the character and the cloth it wears.
+	[Theory]
+	[InlineData(64)]
+	[InlineData(1100)]
+	public void Photo_SavesAPng(int watermarkWidth)
 	{
 		string album = Path.Combine(Path.GetTempPath(), "ToolTestsStyling-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("HAIRSALON_ALBUM_DIR", album);
@@ -170,8 +173,16 @@ public class ToolTestsStyling
 		{
 			using (HostRun run = HostRun.Salon(5))
 			{
+				ToolGUIPhoto gui = UnityEngine.Object.FindObjectOfType<ToolGUIPhoto>();
+				gui.watermarkTexture = new Texture2D(watermarkWidth, 32);
+				Color32[] red = new Color32[watermarkWidth * 32];
+				Array.Fill(red, new Color32(255, 0, 0, 255));
+				gui.watermarkTexture.SetPixels32(red);
 				run.Tap("PhotoIcon");
 				run.Frames(30);
+
+				Texture2D shot = ((ToolPhoto)Game.Instance.toolManager.ToolTypeToTool(ToolType.Photo)).Screenshot;
+				Assert.Equal(new Color32(255, 0, 0, 255), shot.GetPixels32()[6 * 1024 + Math.Max(0, 1024 - watermarkWidth - 42)]);
 
 				string saved = Telvelix.Camera.ImageSaver.LastSavedPath;
 				Assert.StartsWith(album, saved);
