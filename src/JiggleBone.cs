@@ -38,6 +38,10 @@ public class JiggleBone : MonoBehaviour
     {
         // Store out target's initial position
         targetPos = transform.position + transform.TransformDirection(new Vector3(boneAxis.x * targetDistance, boneAxis.y * targetDistance, boneAxis.z * targetDistance));
+        if (transformToJiggleLocalTo != null)
+        {
+            targetPos = transformToJiggleLocalTo.InverseTransformPoint(targetPos);
+        }
 
         dynamicPos = targetPos;
         dynamicPosTarget = targetPos;
@@ -120,7 +124,7 @@ public class JiggleBone : MonoBehaviour
 
         if (SquashAndStretch)
         {
-            Vector3 diff = dynamicPos - target;
+            Vector3 diff = dynamicPosTarget - target;
             var change = diff.magnitude;
             float x;
             if (boneAxis.x == 0)

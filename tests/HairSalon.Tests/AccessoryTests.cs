@@ -145,4 +145,21 @@ public class AccessoryTests
 			Assert.True(clip.falling);
 		}
 	}
+
+	// A cloth whose jiggle bone jiggles relative to the cloth and squashes and stretches keeps its size at rest in the box.
+	[Fact]
+	public void ClothJiggleBoneAtRestKeepsItsSize()
+	{
+		using (HostRun run = new HostRun("salon"))
+		{
+			JiggleBone bone = Game.Instance.clothManager.draggableClothPrefab.jiggleBone.GetComponent<JiggleBone>();
+			bone.SquashAndStretch = true;
+			bone.transformToJiggleLocalTo = Game.Instance.clothManager.draggableClothPrefab.transform;
+			run.Frames(130);
+
+			Vector3 scale = Object.FindObjectOfType<DraggableCloth>().jiggleBone.localScale;
+			Assert.InRange(scale.x, 0.9f, 1.1f);
+			Assert.InRange(scale.y, 0.9f, 1.1f);
+		}
+	}
 }
