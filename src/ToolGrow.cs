@@ -185,7 +185,6 @@ public class ToolGrow : Tool
 						hair.isShaved = false;
 						hair.length -= 0.03f;
 					}
-					hair.isShaved = false;
 					hair.growFrame = 10;
 					hair.UpdateColors();
 					hair.EnsureMinimumLength();

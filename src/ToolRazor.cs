@@ -127,6 +127,7 @@ public class ToolRazor : Tool
 			hair.CutOffHairFromIndex(Vector3.zero, 0);
 			hair.TryRemoveAccessoriesAboveIndex(0);
 			hair.isShaved = true;
+			hair.shaveFactor = 0f;
 			hair.length = 0.08f;
 			hair.wetFactor = 0f;
 			hair.ResetHair();

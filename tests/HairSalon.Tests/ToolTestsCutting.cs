@@ -33,6 +33,14 @@ public class ToolTestsCutting
 		}
 	}
 
+	static void FoamAndShave(HostRun run)
+	{
+		run.Tap("ShavingFoamIcon");
+		run.Run(AcrossBeard);
+		run.Tap("BeardRazorIcon");
+		run.Run(AcrossBeard);
+	}
+
 	// ---- one test per tool ----
 
 	[Theory]
@@ -174,6 +182,45 @@ public class ToolTestsCutting
 			Assert.Equal(before[21], hairs[21].length);   // crossed, at its maximum
 			Assert.Equal(before[Left], hairs[Left].length);
 			AssertBeardUnchanged(before);
+		}
+	}
+
+	// A shaved strand regrows a step each frame the lotion touches it, and is stubble until its shave factor is full.
+	[Fact]
+	public void GrowLotion_RegrowsShavedStrandGradually()
+	{
+		using (HostRun run = HostRun.Salon())
+		{
+			run.Tap("TrimmerIcon");
+			run.Run("drag 440 460 590 460 20");
+			run.Tap("GrowIcon");
+			run.Run("touch 0 503 470", "frames 2", "release 0", "frames 2");
+			Hair top = HostRun.Hairs[Top];
+			Assert.True(top.isShaved);
+			Assert.Equal(0.08f, top.shaveFactor, 3);
+			run.Run("drag 440 470 590 470 30");
+			Assert.False(top.isShaved);
+			Assert.True(top.length > 0.2f);
+		}
+	}
+
+	// Shaved again after it grew back, a beard strand starts its regrowth over.
+	[Fact]
+	public void BeardLotion_RegrowsReshavedStrandGradually()
+	{
+		using (HostRun run = HostRun.Salon(3))
+		{
+			FoamAndShave(run);
+			run.Tap("BeardLotionIcon");
+			run.Run("drag 470 340 560 340 80");
+			Hair beard = HostRun.Hairs[Beard];
+			Assert.False(beard.isShaved);
+			FoamAndShave(run);
+			Assert.True(beard.isShaved);
+			run.Tap("BeardLotionIcon");
+			run.Run("touch 0 515 335", "frames 2", "release 0", "frames 2");
+			Assert.True(beard.isShaved);
+			Assert.Equal(0.08f, beard.shaveFactor, 3);
 		}
 	}
 
