@@ -234,6 +234,10 @@ public class ToolBrush : Tool
                         h.pulling = j > 0;
                         h.neighbourHairUpdate = true;
                     }
+                    else
+                    {
+                        break;
+                    }
                 }
             }
         }

@@ -128,19 +128,23 @@ public class ToolComb : Tool
             {
                 hair.distances[i] = threshold;
             }
+            if (isOpenToReceivingComb)
+            {
+                continue;
+            }
             Vector2 hairDirGoalTowardsTouchPoint = touchLocalPos - hair.p[i];
             float towardsTouchDot = Vector2.Dot(touchDirLocal, hairDirGoalTowardsTouchPoint + touchDirLocal * 0.05f);
             if (hair.wasGrabbedLastFrame && towardsTouchDot > 0f)
             {
                 threshold = 0.8f;
                 isOpenToReceivingComb = true;
-                break;
+                continue;
             }
             if (hair.wasGrabbedLastFrame && towardsTouchDot < 0f && dist < combStickingDistance)
             {
                 threshold = 1f;
                 isOpenToReceivingComb = true;
-                break;
+                continue;
             }
             float angleToTouch = Vector2.Angle(touchDirLocal, hairDirGoalTowardsTouchPoint);
 
@@ -148,7 +152,7 @@ public class ToolComb : Tool
             if (dist < combStickingDistance * 1.2f && towardsTouchDot > 0f && angleToTouch < 120f)
             {
                 isOpenToReceivingComb = true;
-                break;
+                continue;
             }
         }
         if (isOpenToReceivingComb)
@@ -248,6 +252,10 @@ public class ToolComb : Tool
                         h.pushDirec = (_touchWorldPos - _prevTouchWorldPos).normalized * hairMotion;
                         h.pulling = j > 0;
                         h.neighbourHairUpdate = true;
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
