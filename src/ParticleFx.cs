@@ -27,11 +27,11 @@ public class ParticleFx
 	
     public void Play(Vector3 position) {
 
-		_timesCalledThisFrame++;
 		//If we have already called this effect this frame, march to the next pool member
 		if (_index < _timesCalledThisFrame) {
 			_index = (_index + 1) % _pool.Length;
 		}
+		_timesCalledThisFrame++;
 
 		ParticleSystem particleFx = _pool[_index];
 		particleFx.transform.position = position;

@@ -42,7 +42,7 @@ public class SAEditorTestEffect : MultiBehaviour<SAEditorTestEffect>
 
     public void CheckKillMe()
     {
-        if (!src.loop)
+        if (src != null && !src.loop)
         {
             if ((DateTime.Now - startTime).TotalMilliseconds > duration)
             {

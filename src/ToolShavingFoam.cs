@@ -64,18 +64,19 @@ public class ToolShavingFoam : Tool
 
         if (_movementSinceLastPlacedParticle > minMovementToFoam || _timeSinceLastPlacedParticle > minTimeToFoam)
         {
-            for (int i = 0; i < character.characterHairs.hairCount && foamLeft >= 0; i++)
+            for (int i = 0; i < character.characterHairs.hairCount && foamLeft > 0; i++)
             {
                 Hair hair = character.characterHairs.hairs[i];
 
-                if (Foam(hair, actionWorldPos))
+                bool didPlaceFoamOnHair = Foam(hair, actionWorldPos);
+                if (didPlaceFoamOnHair)
                 {
                     didPlaceFoam = true;
                     foamLeft--;
                 }
 
                 //if we didn't place a particle attempt to remove one, Otherwise the quad might be perfectly unclickable but have a lot of old particles
-                if (!didPlaceFoam)
+                if (!didPlaceFoamOnHair)
                     hair.RemoveAttachedParticleAt(actionWorldPos, ~((int)particleDescriptor.particleType));
             }
         }
