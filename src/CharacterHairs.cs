@@ -166,7 +166,7 @@ public class CharacterHairs {
   [Il2CppSetOption(Option.NullChecks, false)]
   [Il2CppSetOption(Option.DivideByZeroChecks, false)]
   public void HairUpdate() {
-    bool touch = RootBehaviour<Game>.Instance.toolManager.HasTouch();
+    bool touch = Game.Instance.toolManager.HasTouch();
     for (int i = 0; i < hairCount; i++) {
       Hair h = hairs[i];
       if (!touch && (hairUpdates > 0 || h.goDownFramesLeft > 0)) {

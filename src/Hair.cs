@@ -568,7 +568,7 @@ public class Hair : MonoBehaviour
             float widthMax = Mathf.Lerp(10f, hairTypeWidthModifier.widthMax, hairTypeFactor * 4);
             float widthMultiplier = Mathf.Lerp(1f, hairTypeWidthModifier.widthMultiplier, hairTypeFactor * 4);
             width = customLineRenderer.GetWidthMultiplierWithMinMaxWidthOf(widthMultiplier, widthMin, widthMax);
-            var widthInTime = RootBehaviour<Game>.Instance == null ? (hairTypeFactor * 2) : RootBehaviour<Game>.Instance.curveManager.hairWidthChangeCurve.Evaluate(hairTypeFactor);
+            var widthInTime = Game.Instance == null ? (hairTypeFactor * 2) : Game.Instance.curveManager.hairWidthChangeCurve.Evaluate(hairTypeFactor);
 
             float widthInDuration = 0;
             float time = Game.time - _popAnimationStartTime;
@@ -629,7 +629,7 @@ public class Hair : MonoBehaviour
     {
         if (_hairCuttOffInfo == null)
         {
-            _hairCuttOffInfo = RootBehaviour<Game>.Instance.hairTypeManager.GetHairCutoffInfo(this, cutDirection, hairIndex);
+            _hairCuttOffInfo = Game.Instance.hairTypeManager.GetHairCutoffInfo(this, cutDirection, hairIndex);
         }
     }
 
@@ -670,7 +670,7 @@ public class Hair : MonoBehaviour
 
             if (typeAttachedParticlesCount < 4)
             {
-                particleInfo = RootBehaviour<Game>.Instance.hairAttachedParticlesManager.GetParticleInfo(this, index, uvStartEnd, descriptor);
+                particleInfo = Game.Instance.hairAttachedParticlesManager.GetParticleInfo(this, index, uvStartEnd, descriptor);
             }
         }
     }
@@ -738,7 +738,7 @@ public class Hair : MonoBehaviour
 
     public void StartPopTransition(bool usePopInCurve = true)
     {
-        var animationCurveManager = RootBehaviour<Game>.Instance == null ? null : RootBehaviour<Game>.Instance.curveManager;
+        var animationCurveManager = Game.Instance == null ? null : Game.Instance.curveManager;
 
         if (animationCurveManager != null)
         {
@@ -821,7 +821,7 @@ public class Hair : MonoBehaviour
             var shampooParticle = attachedParticles[i];
             if (shampooParticle.type == HairAttachedParticleType.Shampoo)
             {
-                RootBehaviour<Game>.Instance.particleEffectsManager.Emit(EffectType.ShampooBubble, shampooParticle.position, 1);
+                Game.Instance.particleEffectsManager.Emit(EffectType.ShampooBubble, shampooParticle.position, 1);
                 break;
             }
         }
@@ -842,7 +842,7 @@ public class Hair : MonoBehaviour
             }
 
             var particlePosition = customLineRenderer.transform.TransformPoint(customLineRenderer.points[particleIndex].position);
-            RootBehaviour<Game>.Instance.particleEffectsManager.Emit(EffectType.HairDripping, particlePosition, 1);
+            Game.Instance.particleEffectsManager.Emit(EffectType.HairDripping, particlePosition, 1);
         }
     }
 
@@ -937,7 +937,7 @@ public class Hair : MonoBehaviour
                 if (Time.frameCount >= lastSoundPopFrame)
                 {
                     lastSoundPopFrame = UnityEngine.Time.frameCount + UnityEngine.Random.Range(2, 5);
-                    var sfx = isPopIn ? RootBehaviour<Game>.Instance.audioManager.audioHub.popHair : RootBehaviour<Game>.Instance.audioManager.audioHub.unPopHair;
+                    var sfx = isPopIn ? Game.Instance.audioManager.audioHub.popHair : Game.Instance.audioManager.audioHub.unPopHair;
                     popCrescendoPitch = (popCrescendoPitch + UnityEngine.Random.Range(0.05f, 0.1f)) % 0.5f;
                     AudioManager.PlayEffect(sfx, 0, -1, 0.9f + (isPopIn ? popCrescendoPitch: 0.5f - popCrescendoPitch));
                 }
