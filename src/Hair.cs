@@ -1002,7 +1002,7 @@ public class Hair : MonoBehaviour
 
     void GoDownAfro()
     {
-        float goDownFactor = 1f - (float) goDownFramesLeft / (float) _goDownTotalFrames;
+        float goDownFactor = 1f - (float) goDownFramesLeft / _goDownTotalFrames;
         float delta = _hairTypeData.hairFallOffCurve.Evaluate(goDownFactor);
         Vector2 gravity = (Vector2) trans.InverseTransformDirection(Vector3.down * .012f);
         var percentLengthOffset = maxLength * .1f;
@@ -1033,7 +1033,7 @@ public class Hair : MonoBehaviour
 
         gravity *= Mathf.Lerp(0f, 0.9f, deltaFactor);
 
-        float delta = _hairTypeData.hairFallOffCurve.Evaluate(1f - (float) goDownFramesLeft / (float) _goDownTotalFrames);
+        float delta = _hairTypeData.hairFallOffCurve.Evaluate(1f - (float) goDownFramesLeft / _goDownTotalFrames);
 
         float force = 1f;
 

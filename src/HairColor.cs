@@ -53,7 +53,7 @@ public class HairColor
                 int length = endIndex - indexOffset;
                 for (int i = 0; i < length; i++)
                 {
-                    hair.customLineRenderer.hairRenderer.colors[indexOffset + i] = rootToTipGradient.Evaluate((float)i / (float)(length));
+                    hair.customLineRenderer.hairRenderer.colors[indexOffset + i] = rootToTipGradient.Evaluate((float)i / length);
                 }
             }
         }

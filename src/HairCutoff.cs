@@ -90,7 +90,7 @@ public class HairCutOffInfo
         }
         _numVertsInArray = numTipVerts;
 
-        this.cutLength = hair.length * ((float)numTipVerts / (float)shaftVertCount);
+        this.cutLength = hair.length * ((float)numTipVerts / shaftVertCount);
 
         if (_verts == null)
         {

@@ -191,7 +191,7 @@ public class HairRenderer : MasterBehaviour
 						tris[index + 5] = vertId + 1;
 					}
 
-					uvs[vertId] = uvs[vertId + 1] = new Vector2(hairVertId / (float)((pointsPerHair) - 1), 0f);
+					uvs[vertId] = uvs[vertId + 1] = new Vector2(hairVertId / (float)(pointsPerHair - 1), 0f);
 					uvs2[vertId] = uvs2[vertId + 1] = new Vector2(0f, hairVertId / (float)pointsPerHair);
 					uvs[vertId + 1].y = 1f;
 					boneWeights[vertId] = boneWeights[vertId + 1] = boneWeight;

@@ -30,7 +30,7 @@ public class HairRoots : MasterBehaviour {
 		// Create the hairRoots.
 		for (int i = 0; i < hairRoots.Length; i++) {
 			// Instantiate root GameObject.
-			GameObject go = Instantiate(hairBasePrefab.gameObject) as GameObject;
+			GameObject go = Instantiate(hairBasePrefab.gameObject);
 			hairRoots[i] = go.GetComponent<HairInfo>();
 			go.transform.parent = transform;
 			go.name = "HairRootPlacer_" + i;
