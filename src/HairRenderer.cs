@@ -127,7 +127,7 @@ public class HairRenderer : MasterBehaviour
 		Matrix4x4[] bindposes = new Matrix4x4[numHairs * bonesPerHair];
 		BoneWeight[] boneWeights = new BoneWeight[hairMeshVertexCount];
 		BoneWeight boneWeight = new BoneWeight();
-		int randomVertID = 0;
+		int meshPointId = 0;
 
 		for (int h = 0; h < numHairs; h++)
 		{
@@ -175,7 +175,7 @@ public class HairRenderer : MasterBehaviour
 			int hairVertId = 0;
 			for (int i = 0; i < pointsPerHair; i++)
 			{
-				int vertId = randomVertID * 2;
+				int vertId = meshPointId * 2;
 				if (i < pointsPerShaft - 1)
 				{
 					if (i > 0)
@@ -198,7 +198,7 @@ public class HairRenderer : MasterBehaviour
 					colors[vertId] = colors[vertId + 1] = character.characterHairs.hairs[h].customLineRenderer.points[hairVertId].color;
 					hairVertId++;
 				}
-				randomVertID++;
+				meshPointId++;
 			}
             if (!unitySkinning)
             {
@@ -398,9 +398,9 @@ public class HairRenderer : MasterBehaviour
                 Vector2 hairDir = hair.lerpedP[1].normalized;
                 if (!hair.isBackHair)
                 {
-                    float r = (-hairDir.y + 1) * 0.5f;
+                    float baldnessFactor = (-hairDir.y + 1) * 0.5f;
                     
-                    hair.UpdateRootColor(r);
+                    hair.UpdateRootColor(baldnessFactor);
                 }
                 else
                 {
@@ -441,12 +441,12 @@ public class HairRenderer : MasterBehaviour
                     pCur.z = j * growthFactor * hair.length;
                     if (braid)
                     {
-                        float length = 0f;
+                        float braidDepthFactor = 0f;
                         if (j > hair.lengthOfLineRenderer * 0.2f)
                         {
-                            length = (j - hair.lengthOfLineRenderer * 0.2f) / (hair.lengthOfLineRenderer*0.8f);
+                            braidDepthFactor = (j - hair.lengthOfLineRenderer * 0.2f) / (hair.lengthOfLineRenderer*0.8f);
                         }
-                        pCur.z *= Mathf.Lerp(1f, 1.5f, length);
+                        pCur.z *= Mathf.Lerp(1f, 1.5f, braidDepthFactor);
                     }
                     if (j == 0) { v0.x = pCur.x; v0.y = pCur.y; }
                     else if (j == 1 && !hair.isShaved)
@@ -471,7 +471,7 @@ public class HairRenderer : MasterBehaviour
                 CustomLineVertex[] _points = lineRenderer.points;
 
                 #region Render
-                Vector3 b = Vector3.zero;
+                Vector3 prevNormal = Vector3.zero;
                 Vector3 line = Vector3.zero;
                 Vector3 normal = Vector3.zero;
                 int pointCount = lineRenderer.vertexCount;
@@ -487,8 +487,8 @@ public class HairRenderer : MasterBehaviour
                     normal.x = line.y;
                     normal.y = -line.x;
 
-                    gradient2D.x = b.x + normal.x;
-                    gradient2D.y = b.y + normal.y;
+                    gradient2D.x = prevNormal.x + normal.x;
+                    gradient2D.y = prevNormal.y + normal.y;
 
                     float distBetweenVert = Mathf.Sqrt(gradient2D.x * gradient2D.x + gradient2D.y * gradient2D.y);
                     float independentHairWidth = widthBake / distBetweenVert;
@@ -511,8 +511,8 @@ public class HairRenderer : MasterBehaviour
                     rendHairVerts[index + 1].y = _points[j].position.y + gradient2D.y;
                     rendHairVerts[index + 1].z = _points[j].position.z;
 
-                    b.x = normal.x;
-                    b.y = normal.y;
+                    prevNormal.x = normal.x;
+                    prevNormal.y = normal.y;
                 }
                 lineRenderer.animateSinusoidalGrowFactor = Mathf.MoveTowards(lineRenderer.animateSinusoidalGrowFactor, 0, Game.deltaTime);
                 int lastIndex = pointCount - 2;
