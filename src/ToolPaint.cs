@@ -90,7 +90,7 @@ public class ToolPaint : Tool
 
 	private void Paint(Vector3 touchWorldPos, Hair hair, float dt)
 	{
-		Vector3 vector = hair.trans.InverseTransformPoint(touchWorldPos);
+		Vector3 localTouchPos = hair.trans.InverseTransformPoint(touchWorldPos);
 		Color32 color = SharedGameState.Instance.activeColorGradient.Evaluate(0.5f);
 		for (int i = 0; i < hair.attachedParticles.Count; i++)
 		{
@@ -109,61 +109,61 @@ public class ToolPaint : Tool
 			_colorLerpVals = new float[Mathf.CeilToInt(hair.customLineRenderer.hairRenderer.colors.Length / 2)];
 			_paintCurrentSize = _paintStartSize;
 		}
-		int num = 2147483647;
-		float num2 = _paintMaxSize;
-		int num3 = -1;
-		int num4 = -1;
+		int firstPaintedIndex = int.MaxValue;
+		float closestDist = _paintMaxSize;
+		int closestPointIndex = -1;
+		int lastPaintedIndex = -1;
 		int indexOffset = hair.customLineRenderer.indexOffset;
-		int num5 = indexOffset + hair.customLineRenderer.vertexCount * 2;
+		int endIndex = indexOffset + hair.customLineRenderer.vertexCount * 2;
 		for (int j = 0; j < hair.hairPointsCount; j++)
 		{
-			float num6 = Vector2.Distance(hair.p[j], vector);
-			if (num6 < num2)
+			float pointDist = Vector2.Distance(hair.p[j], localTouchPos);
+			if (pointDist < closestDist)
 			{
-				num2 = num6;
-				num3 = j;
-				for (int k = indexOffset; k < num5; k += 2)
+				closestDist = pointDist;
+				closestPointIndex = j;
+				for (int k = indexOffset; k < endIndex; k += 2)
 				{
-					float num7 = Vector2.Distance(character.characterHairs.hairRenderer.vertices[k], vector);
-					if (!(num7 < _paintCurrentSize))
+					float vertexDist = Vector2.Distance(character.characterHairs.hairRenderer.vertices[k], localTouchPos);
+					if (vertexDist >= _paintCurrentSize)
 					{
 						continue;
 					}
-					int num8 = Mathf.Max(k / 2 - 2, 0);
-					if (_colorLerpVals[num8] < 1f)
+					int lerpIndex = Mathf.Max(k / 2 - 2, 0);
+					if (_colorLerpVals[lerpIndex] < 1f)
 					{
-						Color color2 = SharedGameState.Instance.activeColorGradient.Evaluate((float)(k - indexOffset) / (float)(num5 - indexOffset - 2));
-						color2 /= 1f + (float)(hair.hairId % 4) * 0.02f;
-						float num9 = RootBehaviour<Game>.Instance.curveManager.sprayColorAffectanceCurve.Evaluate(num7 / _currentPaintSize.spraySize);
-						_colorLerpVals[num8] = Mathf.Min((_colorLerpVals[num8] + 0.5f * dt) * num9, 1f);
-						Color32 color32 = Color32.Lerp(character.characterHairs.hairRenderer.colors[k], color2, _colorLerpVals[num8] / _currentPaintSize.spraySize);
-						character.characterHairs.hairRenderer.colors[k] = color32;
-						character.characterHairs.hairRenderer.colors[k + 1] = color32;
-						if (num > k)
+						Color gradientColor = SharedGameState.Instance.activeColorGradient.Evaluate((float)(k - indexOffset) / (endIndex - indexOffset - 2));
+						gradientColor /= 1f + (hair.hairId % 4) * 0.02f;
+						float affectance = Game.Instance.curveManager.sprayColorAffectanceCurve.Evaluate(vertexDist / _currentPaintSize.spraySize);
+						_colorLerpVals[lerpIndex] = Mathf.Min((_colorLerpVals[lerpIndex] + 0.5f * dt) * affectance, 1f);
+						Color32 paintedColor = Color32.Lerp(character.characterHairs.hairRenderer.colors[k], gradientColor, _colorLerpVals[lerpIndex] / _currentPaintSize.spraySize);
+						character.characterHairs.hairRenderer.colors[k] = paintedColor;
+						character.characterHairs.hairRenderer.colors[k + 1] = paintedColor;
+						if (firstPaintedIndex > k)
 						{
-							num = k;
+							firstPaintedIndex = k;
 						}
-						num4 = k;
+						lastPaintedIndex = k;
 						_didAffectHair = true;
 					}
 				}
 			}
 		}
 		_paintCurrentSize = Mathf.Min(_paintCurrentSize + 0.003f * dt, _paintMaxSize);
-		if (num4 >= 0)
+		if (lastPaintedIndex >= 0)
 		{
 			hair.isPainted = true;
-			float percentageOnHair = Mathf.Clamp01((float)(num - hair.customLineRenderer.indexOffset) / (float)(2 * SharedGameState.numberOfPointsPerHair));
+			float percentageOnHair = Mathf.Clamp01((float)(firstPaintedIndex - hair.customLineRenderer.indexOffset) / (2 * SharedGameState.numberOfPointsPerHair));
 			hair.minLengthToRootPainted = Mathf.Min(hair.minLengthToRootPainted, percentageOnHair * hair.length);
 		}
-		if (num3 < 0 || num4 < 0)
+		if (closestPointIndex < 0 || lastPaintedIndex < 0)
 		{
 			return;
 		}
 		if (!hair.isBackHair)
 		{
-			Vector2 vector2 = hair.p[1].normalized;
-			float positiveLerpVal = (0f - vector2.y + 1f) * 0.5f;
+			Vector2 rootDirection = hair.p[1].normalized;
+			float positiveLerpVal = (-rootDirection.y + 1f) * 0.5f;
 			hair.UpdateRootColor(positiveLerpVal);
 		}
 		hair.UpdateColors();
