@@ -55,8 +55,8 @@ public class ToolCut : Tool
 		for (int i = 0; i < character.characterHairs.hairCount; i++)
 		{
 			Hair hair = character.characterHairs.hairs[i];
-			bool flag = (hair.locationType & affectedHairLocationTypes) != 0;
-			if (flag && Cut(touchWorldPos, prevTouchWorldPos, action.deltaTime, hair, !_didIgnoreIntersection))
+			bool isAffected = (hair.locationType & affectedHairLocationTypes) != 0;
+			if (isAffected && Cut(touchWorldPos, prevTouchWorldPos, action.deltaTime, hair, !_didIgnoreIntersection))
 			{
 				didAffectHair = true;
 			}
@@ -69,9 +69,9 @@ public class ToolCut : Tool
 			_cutoffCountTillReaction += cutoffs;
 			if (character.characterAnimation.CanPlayExpression(action.time) && _cutoffCountTillReaction > _cutoffsNeededForReaction)
 			{
-				float expressionInDuration = 1f;
-				float expressionOutDuration = 0.1f * (float)_cutoffCountTillReaction;
-				TriggerCharacterReactionExpression(expressionInDuration, expressionOutDuration);
+				float reactionProbability = 1f;
+				float expressionMeter = 0.1f * _cutoffCountTillReaction;
+				TriggerCharacterReactionExpression(reactionProbability, expressionMeter);
 				_cutoffCountTillReaction = 0;
 			}
 		}
@@ -80,87 +80,87 @@ public class ToolCut : Tool
 
 	public static bool Cut(Vector3 touchWorldPos, Vector3 prevTouchWorldPos, float deltaTime, Hair hair, bool ignoreIntersection)
 	{
-		float num = ((!hair.isBeard && !hair.isMustache) ? 0.1f : 0.03f);
-		if (hair.isShaved || hair.length <= num)
+		float minLength = !hair.isBeard && !hair.isMustache ? 0.1f : 0.03f;
+		if (hair.isShaved || hair.length <= minLength)
 		{
 			return false;
 		}
-		Vector3 vector = hair.trans.InverseTransformPoint(touchWorldPos);
-		Vector3 vector2 = hair.trans.InverseTransformPoint(prevTouchWorldPos);
-		bool flag = false;
+		Vector3 localTouchPos = hair.trans.InverseTransformPoint(touchWorldPos);
+		Vector3 localPrevTouchPos = hair.trans.InverseTransformPoint(prevTouchWorldPos);
+		bool intersects = false;
 		int i;
 		for (i = 0; i < hair.hairPointsCount - 1; i++)
 		{
 			Vector2 p = hair.p[i];
 			Vector2 p2 = hair.p[i + 1];
-			if (SegmentsIntersect(p, p2, vector2, vector))
+			if (SegmentsIntersect(p, p2, localPrevTouchPos, localTouchPos))
 			{
-				flag = true;
+				intersects = true;
 				break;
 			}
 		}
-		if (flag || ignoreIntersection)
+		if (intersects || ignoreIntersection)
 		{
-			float num2 = 5.1f;
+			float closestDist = 5.1f;
 			if (ignoreIntersection)
 			{
-				num2 = 0.1f;
+				closestDist = 0.1f;
 			}
-			float num3 = 0f;
-			float num4 = hair.length / hair.lengthOfLineRenderer;
-			float num5 = 0f;
-			int num6 = -1;
-			int num7 = 0;
+			float cutLength = 0f;
+			float lengthPerPoint = hair.length / hair.lengthOfLineRenderer;
+			float lengthAtPoint = 0f;
+			int cutIndex = -1;
+			int pointIndex = 0;
 			CustomLineVertex[] points = hair.customLineRenderer.points;
-			int num8 = hair.customLineRenderer.points.Length;
-			for (int j = 0; j < num8; j++)
+			int pointCount = hair.customLineRenderer.points.Length;
+			for (int j = 0; j < pointCount; j++)
 			{
-				num5 += num4;
-				float num9 = Vector2.Distance(points[j].position, vector);
-				if (num9 < num2)
+				lengthAtPoint += lengthPerPoint;
+				float dist = Vector2.Distance(points[j].position, localTouchPos);
+				if (dist < closestDist)
 				{
-					num2 = num9;
-					num3 = num5;
-					num6 = num7;
+					closestDist = dist;
+					cutLength = lengthAtPoint;
+					cutIndex = pointIndex;
 				}
-				num7++;
+				pointIndex++;
 			}
-			if (num6 < 0 || num6 >= num8 - 1)
+			if (cutIndex < 0 || cutIndex >= pointCount - 1)
 			{
 				return false;
 			}
-			if (hair.hairType == HairTypeEnum.Curly && hair.hairTypeFactor >= num3)
+			if (hair.hairType == HairTypeEnum.Curly && hair.hairTypeFactor >= cutLength)
 			{
-				hair.hairTypeFactor = num3;
+				hair.hairTypeFactor = cutLength;
 			}
-			hair.length = num3;
-			if (hair.length < num)
+			hair.length = cutLength;
+			if (hair.length < minLength)
 			{
-				hair.length = num;
+				hair.length = minLength;
 				hair.TryRemoveAccessoriesAboveIndex(0);
 			}
 			else
 			{
-				hair.TryRemoveAccessoriesAboveIndex(num6);
+				hair.TryRemoveAccessoriesAboveIndex(cutIndex);
 			}
 			if (cutoffs < _maxCutoffs)
 			{
 				try
 				{
-					hair.CutOffHairFromIndex((touchWorldPos - prevTouchWorldPos) / deltaTime, num6);
+					hair.CutOffHairFromIndex((touchWorldPos - prevTouchWorldPos) / deltaTime, cutIndex);
 				}
 				catch (Exception)
 				{
 				}
 				cutoffs++;
 			}
-			if (num6 < 2)
+			if (cutIndex < 2)
 			{
-				num6 = 2;
+				cutIndex = 2;
 			}
 			if (hair.wetFactor < 0.01f)
 			{
-				hair.UpdateColorDueToCutAtPercentage((float)num6 / (float)(hair.customLineRenderer.points.Length - 1));
+				hair.UpdateColorDueToCutAtPercentage((float)cutIndex / (hair.customLineRenderer.points.Length - 1));
 			}
 			hair.UpdateHairTypeBasedOnCut();
 			hair.UpdateColors();
@@ -176,17 +176,17 @@ public class ToolCut : Tool
 
 	private static float Direction(Vector2 pi, Vector2 pj, Vector2 pk)
 	{
-		Vector2 vector = pk - pi;
-		Vector2 vector2 = pj - pi;
-		return vector.x * vector2.y - vector2.x * vector.y;
+		Vector2 toK = pk - pi;
+		Vector2 toJ = pj - pi;
+		return toK.x * toJ.y - toJ.x * toK.y;
 	}
 
 	public static bool SegmentsIntersect(Vector2 p1, Vector2 p2, Vector2 p3, Vector2 p4)
 	{
-		float num = Direction(p3, p4, p1);
-		float num2 = Direction(p3, p4, p2);
-		float num3 = Direction(p1, p2, p3);
-		float num4 = Direction(p1, p2, p4);
-		return ((num > 0f && num2 < 0f) || (num < 0f && num2 > 0f)) && ((num3 > 0f && num4 < 0f) || (num3 < 0f && num4 > 0f));
+		float d1 = Direction(p3, p4, p1);
+		float d2 = Direction(p3, p4, p2);
+		float d3 = Direction(p1, p2, p3);
+		float d4 = Direction(p1, p2, p4);
+		return ((d1 > 0f && d2 < 0f) || (d1 < 0f && d2 > 0f)) && ((d3 > 0f && d4 < 0f) || (d3 < 0f && d4 > 0f));
 	}
 }
