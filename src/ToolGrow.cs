@@ -26,9 +26,9 @@ public class ToolGrow : Tool
 
 	public override void Init()
 	{
-		_growAnimateWidthCurve = RootBehaviour<Game>.Instance.curveManager.growAnimateWidthCurve;
-		_growAnimateLengthCurve = RootBehaviour<Game>.Instance.curveManager.growAnimateLengthCurve;
-		_growAnimateComplexWidthCurve = RootBehaviour<Game>.Instance.curveManager.growAnimateComplexWidthCurve;
+		_growAnimateWidthCurve = Game.Instance.curveManager.growAnimateWidthCurve;
+		_growAnimateLengthCurve = Game.Instance.curveManager.growAnimateLengthCurve;
+		_growAnimateComplexWidthCurve = Game.Instance.curveManager.growAnimateComplexWidthCurve;
 		_growAnimateWidthDuration = _growAnimateWidthCurve.keys[_growAnimateWidthCurve.length - 1].time;
 		_growAnimateLengthDuration = _growAnimateLengthCurve.keys[_growAnimateLengthCurve.length - 1].time;
 		_growAnimateComplexWidthDuration = _growAnimateComplexWidthCurve.keys[_growAnimateComplexWidthCurve.length - 1].time;
@@ -50,26 +50,26 @@ public class ToolGrow : Tool
 		Vector3 touchWorldPos = action.touchWorldPos;
 		float deltaTime = action.deltaTime;
 		_time = action.time;
-		bool num = false;
-		bool flag = false;
+		bool didGrowHair = false;
+		bool didBounceHair = false;
 		for (int i = 0; i < character.characterHairs.hairCount; i++)
 		{
 			Hair hair = character.characterHairs.hairs[i];
-			bool flag2 = (hair.locationType & affectedHairLocationTypes) != HairLocationType.None;
-			if (flag2)
+			bool isAffected = (hair.locationType & affectedHairLocationTypes) != HairLocationType.None;
+			if (isAffected)
 			{
-				int num2 = Grow(touchWorldPos, hair, deltaTime);
-				if (num2 == 1)
+				int growResult = Grow(touchWorldPos, hair, deltaTime);
+				if (growResult == 1)
 				{
-					num = true;
+					didGrowHair = true;
 				}
-				else if (num2 == 2)
+				else if (growResult == 2)
 				{
-					flag = true;
+					didBounceHair = true;
 				}
 			}
 		}
-		if (num)
+		if (didGrowHair)
 		{
 			_soundFramesLeft = 20;
 		}
@@ -81,7 +81,7 @@ public class ToolGrow : Tool
 		{
 			_triggerActionSound = false;
 		}
-		_didGrow = (num || flag);
+		_didGrow = didGrowHair || didBounceHair;
 		if (_soundFramesLeft > 0)
 		{
 			_soundFramesLeft--;
@@ -133,35 +133,35 @@ public class ToolGrow : Tool
 
 	private int Grow(Vector3 touchWorldPos, Hair hair, float deltaTime)
 	{
-		Vector2 vector = hair.trans.InverseTransformPoint(touchWorldPos);
-		float num = 0.12f;
+		Vector2 localTouchPos = hair.trans.InverseTransformPoint(touchWorldPos);
+		float closestDist = 0.12f;
 		if (hair.isMustache)
 		{
-			num = 0.03f;
+			closestDist = 0.03f;
 		}
 		if (hair.wasGrabbedLastFrame)
 		{
-			num *= 4f;
+			closestDist *= 4f;
 		}
-		int num2 = -1;
+		int closestPointIndex = -1;
 		for (int i = 0; i < hair.hairPointsCount; i++)
 		{
-			float num3 = Vector2.Distance(hair.p[i], vector);
-			num3 -= 0.02f * (float)i;
-			if (num3 < num)
+			float dist = Vector2.Distance(hair.p[i], localTouchPos);
+			dist -= 0.02f * i;
+			if (dist < closestDist)
 			{
-				num = num3;
-				num2 = i;
+				closestDist = dist;
+				closestPointIndex = i;
 			}
 		}
-		if (num2 >= 0)
+		if (closestPointIndex >= 0)
 		{
 			hair.wasGrabbedLastFrame = true;
 		}
-		bool flag = (hair.locationType & affectedHairLocationTypes) != HairLocationType.None;
-		if (!flag)
+		bool isAffected = (hair.locationType & affectedHairLocationTypes) != HairLocationType.None;
+		if (!isAffected)
 		{
-			if (num2 > -1 && !hair.isShaved)
+			if (closestPointIndex > -1 && !hair.isShaved)
 			{
 				hair.BounceHair();
 				return 2;
@@ -169,7 +169,7 @@ public class ToolGrow : Tool
 		}
 		else
 		{
-			if (num2 > -1)
+			if (closestPointIndex > -1)
 			{
 				if (hair.customLineRenderer.isInvisible)
 				{
@@ -200,9 +200,9 @@ public class ToolGrow : Tool
 					{
 						hair.hairGrowStartAnimationTime = _time;
 					}
-					float num4 = _time - hair.hairGrowStartAnimationTime;
-					float num5 = (!(num4 > _growAnimateLengthDuration)) ? _growAnimateLengthCurve.Evaluate(num4) : 1f;
-					hair.length += (num5 + hair.uniqueRandom01) * 0.85f * deltaTime;
+					float animationTime = _time - hair.hairGrowStartAnimationTime;
+					float growSpeed = animationTime <= _growAnimateLengthDuration ? _growAnimateLengthCurve.Evaluate(animationTime) : 1f;
+					hair.length += (growSpeed + hair.uniqueRandom01) * 0.85f * deltaTime;
 					hair.UpdateColorDuetoGrow();
 					hair.UpdateHairWidthBasedOnLength();
 					hair.UpdateShadowDueToLengthChange();
