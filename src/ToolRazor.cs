@@ -27,18 +27,18 @@ public class ToolRazor : Tool
 	{
 		Vector3 touchWorldPos = action.touchWorldPos;
 		float deltaTime = action.deltaTime;
-		bool extraCuttingDueToFoamParticle = RootBehaviour<Game>.Instance.hairAttachedParticlesManager.PositionWillRemoveParticle(touchWorldPos);
+		bool extraCuttingDueToFoamParticle = Game.Instance.hairAttachedParticlesManager.PositionWillRemoveParticle(touchWorldPos);
 		for (int i = 0; i < character.characterHairs.hairCount; i++)
 		{
 			Hair hair = character.characterHairs.hairs[i];
 			hair.RemoveAttachedParticleAt(touchWorldPos);
-			bool flag = (hair.locationType & affectedHairLocationTypes) != HairLocationType.None;
-			bool flag2 = false;
-			if (flag && Razor(touchWorldPos, action.prevTouchWorldPos, hair, deltaTime, extraCuttingDueToFoamParticle))
+			bool isAffected = (hair.locationType & affectedHairLocationTypes) != HairLocationType.None;
+			bool didRazorHair = false;
+			if (isAffected && Razor(touchWorldPos, action.prevTouchWorldPos, hair, deltaTime, extraCuttingDueToFoamParticle))
 			{
-				flag2 = true;
+				didRazorHair = true;
 			}
-			if (flag2)
+			if (didRazorHair)
 			{
 				_didAffectHair = true;
 			}
@@ -49,8 +49,8 @@ public class ToolRazor : Tool
 		}
 		if (!_triggerActionSound)
 		{
-			float num = Vector2.Distance(touchWorldPos, action.prevTouchWorldPos) / deltaTime;
-			if (_didAffectHair && num > 0.1f)
+			float touchSpeed = Vector2.Distance(touchWorldPos, action.prevTouchWorldPos) / deltaTime;
+			if (_didAffectHair && touchSpeed > 0.1f)
 			{
 				if (extraCuttingDueToFoamParticle)
 				{
@@ -81,27 +81,27 @@ public class ToolRazor : Tool
 		{
 			return false;
 		}
-		Vector2 vector = hair.trans.InverseTransformPoint(touchWorldPos);
-		float num = (!extraCuttingDueToFoamParticle) ? 0.05f : 0.2f;
-		int num2 = -1;
+		Vector2 localTouchPos = hair.trans.InverseTransformPoint(touchWorldPos);
+		float closestDist = !extraCuttingDueToFoamParticle ? 0.05f : 0.2f;
+		int closestPointIndex = -1;
 		for (int i = 0; i < hair.hairPointsCount; i++)
 		{
-			float num3 = Vector2.Distance(hair.p[i], vector);
-			if (num3 < num)
+			float dist = Vector2.Distance(hair.p[i], localTouchPos);
+			if (dist < closestDist)
 			{
-				num = num3;
-				num2 = i;
+				closestDist = dist;
+				closestPointIndex = i;
 				break;
 			}
 		}
-		if (num2 < 0)
+		if (closestPointIndex < 0)
 		{
 			return false;
 		}
-		float num4 = 1f;
+		float particleRoll = 1f;
 		if (hair.length >= 0.08f && !hair.isShaved && !extraCuttingDueToFoamParticle)
 		{
-			num4 = _perFrameRandom01;
+			particleRoll = _perFrameRandom01;
 			if (!hair.wasGrabbedLastFrame)
 			{
 				hair.length -= 0.049f;
@@ -121,7 +121,7 @@ public class ToolRazor : Tool
 			hair.LimitLength(1f);
 			hair.UpdatePositions();
 		}
-		else if (!extraCuttingDueToFoamParticle || num2 < 2)
+		else if (!extraCuttingDueToFoamParticle || closestPointIndex < 2)
 		{
 			hair.UpdateHairTypeBasedOnCut();
 			hair.CutOffHairFromIndex(Vector3.zero, 0);
@@ -141,9 +141,9 @@ public class ToolRazor : Tool
 		{
 			ToolCut.Cut(touchWorldPos, prevTouchWorldPos, deltaTime, hair, false);
 		}
-		if (num4 > 0.95f)
+		if (particleRoll > 0.95f)
 		{
-			Vector3 position = new Vector3(vector.x + _perFrameRandom01 * 0.2f - 0.1f, vector.y + _perFrameRandom01 * 0.2f - 0.1f);
+			Vector3 position = new Vector3(localTouchPos.x + _perFrameRandom01 * 0.2f - 0.1f, localTouchPos.y + _perFrameRandom01 * 0.2f - 0.1f);
 			hair.PlayParticleSystemAtPosition(hair.trans.TransformPoint(position));
 		}
 		return true;
