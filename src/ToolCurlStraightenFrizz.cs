@@ -36,19 +36,19 @@ public class ToolCurlStraightenFrizz : Tool
 			}
 		}
 		_triggerActionSound = true;
-		float num = 0.7f;
-		float num2 = 4f;
+		float targetPitch = 0.7f;
+		float pitchLerpSpeed = 4f;
 		if (_didAffectHair)
 		{
-			num2 = 8f;
-			num = 1.15f;
+			pitchLerpSpeed = 8f;
+			targetPitch = 1.15f;
 		}
 		else if (_bouncedHair)
 		{
-			num2 = 6f;
-			num = 0.95f;
+			pitchLerpSpeed = 6f;
+			targetPitch = 0.95f;
 		}
-		_soundPitch = Mathf.Lerp(_soundPitch, num, num2 * Game.deltaTime);
+		_soundPitch = Mathf.Lerp(_soundPitch, targetPitch, pitchLerpSpeed * Game.deltaTime);
 	}
 
 	protected bool DoAction(Vector3 touchWorldPos, Hair hair, float deltaTime)
@@ -57,23 +57,23 @@ public class ToolCurlStraightenFrizz : Tool
 		{
 			return false;
 		}
-		Vector2 vector = hair.trans.InverseTransformPoint(touchWorldPos);
-		float num = 0.2f;
+		Vector2 localTouchPos = hair.trans.InverseTransformPoint(touchWorldPos);
+		float grabDist = 0.2f;
 		if (hair.wasGrabbedLastFrame)
 		{
-			num = 0.4f;
+			grabDist = 0.4f;
 		}
-		int num2 = -1;
+		int grabbedPointIndex = -1;
 		for (int i = 0; i < hair.hairPointsCount; i++)
 		{
-			float num3 = Vector2.Distance(hair.p[i], vector);
-			if (num3 < num)
+			float dist = Vector2.Distance(hair.p[i], localTouchPos);
+			if (dist < grabDist)
 			{
-				num2 = i;
+				grabbedPointIndex = i;
 				break;
 			}
 		}
-		if (num2 < 0)
+		if (grabbedPointIndex < 0)
 		{
 			return false;
 		}
@@ -84,8 +84,8 @@ public class ToolCurlStraightenFrizz : Tool
 	protected bool UpdateHairFactor(Hair hair, float deltaTime)
 	{
 		bool result = false;
-		bool flag = HairTypeManager.HairTypeHasPopTransition(hairTypeTarget);
-		if (hair.hairType == HairTypeEnum.Straight && flag)
+		bool targetHasPopTransition = HairTypeManager.HairTypeHasPopTransition(hairTypeTarget);
+		if (hair.hairType == HairTypeEnum.Straight && targetHasPopTransition)
 		{
 			hair.hairType = HairTypeEnum.Wavy;
 			hair.hairTypeFactor = 0.01f;
@@ -94,7 +94,7 @@ public class ToolCurlStraightenFrizz : Tool
 		{
 			hair.hairTypeFactor = Mathf.MoveTowards(hair.hairTypeFactor, hairFactorTarget, 0.8f * deltaTime * transitionSpeed);
 			hair.targetHairType = hairTypeTarget;
-			if (flag)
+			if (targetHasPopTransition)
 			{
 				if (Mathf.Abs(hair.hairTypeFactor - hairFactorTarget) <= 0f)
 				{
@@ -113,8 +113,7 @@ public class ToolCurlStraightenFrizz : Tool
 		else
 		{
 			hair.hairType = hairTypeTarget;
-			bool flag2 = hairTypeTarget != HairTypeEnum.Straight;
-			if (flag2)
+			if (hairTypeTarget != HairTypeEnum.Straight)
 			{
 				hair.hairTypeFactor += 0.6f * deltaTime;
 				if (hair.hairTypeFactor > 1f)
