@@ -35,14 +35,14 @@ public class ToolPhoto : Tool
 
 	public static bool PhotoSavingEnabled()
 	{
-		bool flag = PlayerPrefs.HasKey("save_snapshots_enabled") && PlayerPrefs.GetInt("save_snapshots_enabled") == 0;
-		return !flag;
+		bool savingDisabled = PlayerPrefs.HasKey("save_snapshots_enabled") && PlayerPrefs.GetInt("save_snapshots_enabled") == 0;
+		return !savingDisabled;
 	}
 
 	public override void Init()
 	{
 		base.Init();
-		_screenshot = new Texture2D(1024, 1024, TextureFormat.RGB24, false);
+		_screenshot = new Texture2D(ScreenshotWidth, ScreenshotHeight, TextureFormat.RGB24, false);
 	}
 
 	public override void Select()
@@ -53,11 +53,11 @@ public class ToolPhoto : Tool
 	public void CapturePhoto(UnityEngine.Camera captureCamera, Texture2D watermarkTexture)
 	{
 		MixpanelEventTracking.LogPhotoTaken();
-		RenderTexture temporary = RenderTexture.GetTemporary(1024, 1024, 32);
-		captureCamera.targetTexture = temporary;
+		RenderTexture captureTexture = RenderTexture.GetTemporary(ScreenshotWidth, ScreenshotHeight, 32);
+		captureCamera.targetTexture = captureTexture;
 		captureCamera.Render();
-		RenderTexture.active = temporary;
-		_screenshot.ReadPixels(new Rect(0f, 0f, temporary.width, temporary.height), 0, 0);
+		RenderTexture.active = captureTexture;
+		_screenshot.ReadPixels(new Rect(0f, 0f, captureTexture.width, captureTexture.height), 0, 0);
 		_screenshot.Apply();
 		if (watermarkTexture != null)
 		{
@@ -68,6 +68,6 @@ public class ToolPhoto : Tool
 			byte[] bytes = _screenshot.EncodeToPNG();
 			ImageSaver.SavePngToAlbum(bytes, "Telvelix Hair Salon 3");
 		}
-		RenderTexture.ReleaseTemporary(temporary);
+		RenderTexture.ReleaseTemporary(captureTexture);
 	}
 }
