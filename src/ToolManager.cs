@@ -14,7 +14,7 @@ public class ToolManager : SubComponent
 	List<Tool> _toolWithPendingUpdates;
 	
 	public override void Setup() {
-		Character character = RootBehaviour<Game>.Instance.characterManager.characterInstance;
+		Character character = Game.Instance.characterManager.characterInstance;
 		for (int i = 0; i < tools.Length; i++)
 		{
 			tools[i].Setup(character);
@@ -26,12 +26,12 @@ public class ToolManager : SubComponent
 			selectedTool = ToolTypeToTool(ToolType.None);
 		}
 
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, STTouchPriority.tool);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, STTouchPriority.tool);
 	}
 
 	public void Unsetup() {
-		int num = tools.Length;
-		for (int i = 0; i < num; i++)
+		int toolCount = tools.Length;
+		for (int i = 0; i < toolCount; i++)
 		{
 			tools[i].Unsetup();
 		}
