@@ -154,20 +154,20 @@ public class ToolShavingFoam : Tool
 
                 //from here on we want a new particle, no need to search for more
                 int spritesInAxis = (int)Mathf.Sqrt(particleDescriptor.totalSpritesInTexture);
-                float tileSize = 1f / (float)spritesInAxis;
+                float tileSize = 1f / spritesInAxis;
 
                 int spriteIndex = particleDescriptor.spriteStart + ((hair.hairId + (int)(_perFrameRandom01 * particleDescriptor.spriteCount)) % particleDescriptor.spriteCount);
 
                 //sprites in textures go from top right to to bottom left
                 int p = particleDescriptor.totalSpritesInTexture - 1 - spriteIndex;
-                int i2 = p / spritesInAxis;
-                int j = spritesInAxis - 1 - (p - i2 * spritesInAxis);
+                int row = p / spritesInAxis;
+                int column = spritesInAxis - 1 - (p - row * spritesInAxis);
 
                 Vector4 uvCoords = new Vector4(
-                    tileSize * j,
-                    tileSize * i2,
-                    (tileSize * j) + tileSize,
-                    (tileSize * i2) + tileSize);
+                    tileSize * column,
+                    tileSize * row,
+                    (tileSize * column) + tileSize,
+                    (tileSize * row) + tileSize);
 
                 hair.AddParticleAtIndex(hairPointIndex, uvCoords, particleDescriptor);
 
