@@ -18,10 +18,10 @@ public class LightManager : SubComponent
 	{
 		_lightPosID = UnityEngine.Shader.PropertyToID("hs3_lightPosition");
 		_shadowOffsetID = UnityEngine.Shader.PropertyToID("hs3_shadowOffset");
-		_lightOffsetCurve = RootBehaviour<Game>.Instance.curveManager.lightOffset;
-		_highlightOffsetCurve = RootBehaviour<Game>.Instance.curveManager.hairHighlightOffset;
+		_lightOffsetCurve = Game.Instance.curveManager.lightOffset;
+		_highlightOffsetCurve = Game.Instance.curveManager.hairHighlightOffset;
 
-		_character = RootBehaviour<Game>.Instance.characterManager.characterInstance;
+		_character = Game.Instance.characterManager.characterInstance;
 
 		// Apply the fix if time is passed 2 seconds
 		_applyShadowOffsetFix = true;
@@ -29,7 +29,7 @@ public class LightManager : SubComponent
 	
 	public override void Tick()
 	{
-		float t = RootBehaviour<Game>.Instance.stationManager.stationDragging.GetRelativePosition();
+		float t = Game.Instance.stationManager.stationDragging.GetRelativePosition();
 		float xpositionDif = _character.transform.position.x - _character.characterRootPos.x;
 
 		// Remove the fix if it is 0

@@ -30,7 +30,7 @@ public class TimeOfDayManager : MonoBehaviour {
     }
 
     public void Setup (Transform trans) {
-        BackgroundManager bg = RootBehaviour<Game>.Instance.backgroundManager;
+        BackgroundManager bg = Game.Instance.backgroundManager;
         _backgroundMaterial = bg.tintMaterial;
         _backgroundMaterialOriginalColor = _backgroundMaterial.color;
         _skyMaterial = bg.skyTintMaterial;
