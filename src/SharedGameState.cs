@@ -70,7 +70,7 @@ public class SharedGameState {
 
 	private void setDefaultValues() {
 		fpsMultiplier = 1;
-		Application.targetFrameRate = (int)(((float)(60f)) * fpsMultiplier);
+		Application.targetFrameRate = (int)(60f * fpsMultiplier);
 		setQualitySettings();
 	}
 

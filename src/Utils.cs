@@ -6,14 +6,14 @@ public static class Utils
 	// An instance of the prefab under parent (may be null), keeping the prefab's local position, rotation and scale.
 	public static GameObject InstantiateAndParent(GameObject prefab, Transform parent)
 	{
-		GameObject instance = (GameObject)Object.Instantiate(prefab);
+		GameObject instance = Object.Instantiate(prefab);
 		instance.transform.SetParent(parent, false);
 		return instance;
 	}
 
 	public static T InstantiateAndParent<T>(T prefab, Transform parent) where T : Component
 	{
-		T instance = (T)Object.Instantiate(prefab);
+		T instance = Object.Instantiate(prefab);
 		instance.transform.SetParent(parent, false);
 		return instance;
 	}
