@@ -13,9 +13,9 @@ public class EnumMaskAttribute : PropertyAttribute {
 	public static int GetEnumIndex(string enumAsString, Type enumType)
 	{
 		int index = 0;
-		foreach (string ss in Enum.GetNames(enumType))
+		foreach (string name in Enum.GetNames(enumType))
 		{
-			if (ss.CompareTo(enumAsString) == 0)
+			if (name.CompareTo(enumAsString) == 0)
 				return index;
 			index++;
 		}

@@ -39,16 +39,16 @@ public class LightManager : SubComponent
 		if(!_applyShadowOffsetFix)
 			xpositionDif = 0;
 
-		float duck = _lightOffsetCurve.Evaluate(t);
+		float lightOffset = _lightOffsetCurve.Evaluate(t);
 		
-		shadowOffset.x = Mathf.LerpUnclamped(0.06f,-0.06f, duck*0.5f + 0.5f);
-		shadowOffset.y = Mathf.LerpUnclamped(-0.09f,0f, Mathf.Abs(duck));
+		shadowOffset.x = Mathf.LerpUnclamped(0.06f,-0.06f, lightOffset*0.5f + 0.5f);
+		shadowOffset.y = Mathf.LerpUnclamped(-0.09f,0f, Mathf.Abs(lightOffset));
 		shadowOffset.z = Mathf.Lerp(1,0, xpositionDif*10);
 		UnityEngine.Shader.SetGlobalVector(_shadowOffsetID, shadowOffset);
 
-		float f = _highlightOffsetCurve.Evaluate(t);
+		float highlightOffset = _highlightOffsetCurve.Evaluate(t);
 		Vector3 offpos = lightTrans.position;
-		offpos.x += Mathf.LerpUnclamped(-5f,5, f*0.5f + 0.5f);
+		offpos.x += Mathf.LerpUnclamped(-5f,5, highlightOffset*0.5f + 0.5f);
 		UnityEngine.Shader.SetGlobalVector(_lightPosID, offpos);		
 	}
 }

@@ -33,9 +33,9 @@ public class SalonDots : MonoBehaviour {
 	void LateUpdate() {
 		StationManager stationManager = Game.Instance.stationManager;
 		int index = stationManager.station.arrayIndex;
-		float f = Mathf.Clamp(index - stationManager.stationDragging.GetRelativePosition(), 0f, dots.Length - 1);
-		int i = Mathf.Min((int)f, dots.Length - 2);
-		Vector3 follow = Vector3.Lerp(dots[i].position, dots[i + 1].position, f - i);
+		float dotPosition = Mathf.Clamp(index - stationManager.stationDragging.GetRelativePosition(), 0f, dots.Length - 1);
+		int i = Mathf.Min((int)dotPosition, dots.Length - 2);
+		Vector3 follow = Vector3.Lerp(dots[i].position, dots[i + 1].position, dotPosition - i);
 		movingDot.position = Vector3.Lerp(follow, dots[index].position, _cameraWeight);
 	}
 }

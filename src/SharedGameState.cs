@@ -57,10 +57,10 @@ public class SharedGameState {
 	public ActiveTool activeTool {
 		get { return _activeTool; }
 		set {
-			ActiveTool t = _activeTool;
+			ActiveTool previousTool = _activeTool;
 			_activeTool = value;
 			if (changedActiveTool != null) {
-				changedActiveTool.Invoke(t);
+				changedActiveTool.Invoke(previousTool);
 			}
 		}
 	}

@@ -32,10 +32,10 @@ public class Station : MasterBehaviour {
 			Collider hitCollider = hitInfo.collider;
 
 			for (int i = 0; i < _toolGUIs.Length; i++) {
-				ToolGUI v = _toolGUIs[i];
-				if (v.HasCollider(hitCollider)) {
-					SelectToolGUI(v, touch);
-					decreaseSensitivityToStartDrag = v.decreaseSensitivityToStartDrag;
+				ToolGUI toolGUI = _toolGUIs[i];
+				if (toolGUI.HasCollider(hitCollider)) {
+					SelectToolGUI(toolGUI, touch);
+					decreaseSensitivityToStartDrag = toolGUI.decreaseSensitivityToStartDrag;
 					return true;
 				}
 			}
@@ -51,9 +51,9 @@ public class Station : MasterBehaviour {
 			Collider hitCollider = hitInfo.collider;
 
 			for (int i = 0; i < _toolGUIs.Length; i++) {
-				ToolGUI v = _toolGUIs[i];
-				if (v.HasCollider(hitCollider)) {
-					ReleaseToolGUI(v, touch);
+				ToolGUI toolGUI = _toolGUIs[i];
+				if (toolGUI.HasCollider(hitCollider)) {
+					ReleaseToolGUI(toolGUI, touch);
 					break;
 				}
 			}

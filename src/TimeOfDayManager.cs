@@ -78,23 +78,23 @@ public class TimeOfDayManager : MonoBehaviour {
             float totalProbabilities = 0f;
             for (int i = 0; i < weathers.Length; i++)
             {
-                WeatherContent fact = weathers[i];
-                float probability = fact.GetProbability(_month, _day, _hour);
+                WeatherContent weatherContent = weathers[i];
+                float probability = weatherContent.GetProbability(_month, _day, _hour);
                 if (probability > 0f) {
                     totalProbabilities += probability;
                 }
                 else {
-                    fact.startProbability = -1f;
+                    weatherContent.startProbability = -1f;
                 }
-                fact.startProbability = totalProbabilities;
+                weatherContent.startProbability = totalProbabilities;
             }
 
             float wDecisionValue = UnityEngine.Random.Range(0f, totalProbabilities);                            
             for (int i = 0; i < weathers.Length; i++)
             {
-                WeatherContent fact = weathers[i];
-                if (fact.startProbability > 0f && wDecisionValue <= fact.startProbability) {
-                    weather = fact;
+                WeatherContent weatherContent = weathers[i];
+                if (weatherContent.startProbability > 0f && wDecisionValue <= weatherContent.startProbability) {
+                    weather = weatherContent;
                     break;
                 }
             }           
