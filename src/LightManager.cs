@@ -18,10 +18,10 @@ public class LightManager : SubComponent
 	{
 		_lightPosID = UnityEngine.Shader.PropertyToID("hs3_lightPosition");
 		_shadowOffsetID = UnityEngine.Shader.PropertyToID("hs3_shadowOffset");
-		_lightOffsetCurve = RootBehaviour<Game>.Instance.curveManager.lightOffset;
-		_highlightOffsetCurve = RootBehaviour<Game>.Instance.curveManager.hairHighlightOffset;
+		_lightOffsetCurve = Game.Instance.curveManager.lightOffset;
+		_highlightOffsetCurve = Game.Instance.curveManager.hairHighlightOffset;
 
-		_character = RootBehaviour<Game>.Instance.characterManager.characterInstance;
+		_character = Game.Instance.characterManager.characterInstance;
 
 		// Apply the fix if time is passed 2 seconds
 		_applyShadowOffsetFix = true;
@@ -29,7 +29,7 @@ public class LightManager : SubComponent
 	
 	public override void Tick()
 	{
-		float t = RootBehaviour<Game>.Instance.stationManager.stationDragging.GetRelativePosition();
+		float t = Game.Instance.stationManager.stationDragging.GetRelativePosition();
 		float xpositionDif = _character.transform.position.x - _character.characterRootPos.x;
 
 		// Remove the fix if it is 0
@@ -39,16 +39,16 @@ public class LightManager : SubComponent
 		if(!_applyShadowOffsetFix)
 			xpositionDif = 0;
 
-		float duck = _lightOffsetCurve.Evaluate(t);
+		float lightOffset = _lightOffsetCurve.Evaluate(t);
 		
-		shadowOffset.x = Mathf.LerpUnclamped(0.06f,-0.06f, duck*0.5f + 0.5f);
-		shadowOffset.y = Mathf.LerpUnclamped(-0.09f,0f, Mathf.Abs(duck));
+		shadowOffset.x = Mathf.LerpUnclamped(0.06f,-0.06f, lightOffset*0.5f + 0.5f);
+		shadowOffset.y = Mathf.LerpUnclamped(-0.09f,0f, Mathf.Abs(lightOffset));
 		shadowOffset.z = Mathf.Lerp(1,0, xpositionDif*10);
 		UnityEngine.Shader.SetGlobalVector(_shadowOffsetID, shadowOffset);
 
-		float f = _highlightOffsetCurve.Evaluate(t);
+		float highlightOffset = _highlightOffsetCurve.Evaluate(t);
 		Vector3 offpos = lightTrans.position;
-		offpos.x += Mathf.LerpUnclamped(-5f,5, f*0.5f + 0.5f);
+		offpos.x += Mathf.LerpUnclamped(-5f,5, highlightOffset*0.5f + 0.5f);
 		UnityEngine.Shader.SetGlobalVector(_lightPosID, offpos);		
 	}
 }

@@ -57,10 +57,10 @@ public class SharedGameState {
 	public ActiveTool activeTool {
 		get { return _activeTool; }
 		set {
-			ActiveTool t = _activeTool;
+			ActiveTool previousTool = _activeTool;
 			_activeTool = value;
 			if (changedActiveTool != null) {
-				changedActiveTool.Invoke(t);
+				changedActiveTool.Invoke(previousTool);
 			}
 		}
 	}
@@ -70,7 +70,7 @@ public class SharedGameState {
 
 	private void setDefaultValues() {
 		fpsMultiplier = 1;
-		Application.targetFrameRate = (int)(((float)(60f)) * fpsMultiplier);
+		Application.targetFrameRate = (int)(60f * fpsMultiplier);
 		setQualitySettings();
 	}
 
