@@ -216,7 +216,7 @@ public class MainMenuCharacterLoader : SubComponent
             Transform characterTarget = polaroidTableTargets[_shuffledPositionIndexes[i]].parentTransform;
 
             GameObject instantiatedGO = characterVariationsToLoad[i].characterVariations.instantiatedCharacterGO;
-            bool isFirstInstantiation = true;
+            bool wasAlreadyInstantiated = true;
             if (instantiatedGO == null)
             {
                 instantiatedGO = UnityEngine.Object.Instantiate(prefabGO, characterTarget.position, characterTarget.rotation) as GameObject;
@@ -229,7 +229,7 @@ public class MainMenuCharacterLoader : SubComponent
 
                 instantiatedGO.transform.localScale = Vector3.Scale(instantiatedGO.transform.localScale, _characterScale);
 
-                isFirstInstantiation = false;
+                wasAlreadyInstantiated = false;
 
             }
 
@@ -257,7 +257,7 @@ public class MainMenuCharacterLoader : SubComponent
                 polaroidTableTargets[_shuffledPositionIndexes[i]].GenerateBackgroundMesh(instantiatedCharacter.hairVariation.polaroidColorTop, instantiatedCharacter.hairVariation.polaroidColorBottom);
             }
 
-            if (isFirstInstantiation)
+            if (wasAlreadyInstantiated)
             {
                 instantiatedCharacter.characterHairs.LoadHairVariation();
                 instantiatedCharacter.characterAnimation.RefreshReactions();	
