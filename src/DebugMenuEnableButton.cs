@@ -52,7 +52,7 @@ public class DebugMenuEnableButton : MasterBehaviour
             STTouch t = SimplyTouch.FilterTouch(STTouchState.Press);
             if (t != null)
             {
-                Ray ray = t.ToRay(RootBehaviour<MainMenuManager>.Instance.guiManager.guiCamera);
+                Ray ray = t.ToRay(MainMenuManager.Instance.guiManager.guiCamera);
                 RaycastHit hit;
                 if (_touchCollider.Raycast(ray, out hit, 100f))
                 {

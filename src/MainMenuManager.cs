@@ -188,7 +188,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	public void GotoStartScreen(bool hideBackButton = true) {
 		// Clear current variables
 		characterLoader.ReleaseSelectedCharacter();
-		SingleBehaviour<SimplyTouch>.Instance.ReleaseAll();
+		SimplyTouch.Instance.ReleaseAll();
 
 		cameraMovement.GotoStartScreen();
 
@@ -218,7 +218,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 		_transitionType = MainMenuManager.TransitionType.Salon;
 		_timeStartingTransitionToSalon = Time.time;
 
-		SingleBehaviour<SimplyTouch>.Instance.Deactivate();
+		SimplyTouch.Instance.Deactivate();
 		// hide character select gui immediately
 		guiManager.RemoveCharacterSelectGUI();
 
@@ -243,7 +243,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 
 	#region Transition Events
 	private void LoadSalon() {
-		if(SingleBehaviour<HS3LockFilterManager>.Instance.loadLevelSynchronously)
+		if(HS3LockFilterManager.Instance.loadLevelSynchronously)
 			Application.LoadLevel(Application.loadedLevel + 1);
 		else
 			Application.LoadLevelAsync(Application.loadedLevel + 1);

@@ -57,35 +57,35 @@ public class MixpanelEventTracking : SingleBehaviour<MixpanelEventTracking>
 
     public static void LogMedianFPS()
     {
-        LogEvent("Performance-FPS-Median", "Session Median FPS", SingleBehaviour<MixpanelEventTracking>.Instance._GetMedianFPS());
+        LogEvent("Performance-FPS-Median", "Session Median FPS", MixpanelEventTracking.Instance._GetMedianFPS());
     }
 
     public static void LogLowestFPS()
     {
         if (Game.Instance != null)
         {
-            LogEvent("Performance-FPS-Lowest", "Session Lowest FPS", SingleBehaviour<MixpanelEventTracking>.Instance._lowestFPS + " " + Game.Instance.toolManager.selectedTool.type.ToString() );
+            LogEvent("Performance-FPS-Lowest", "Session Lowest FPS", MixpanelEventTracking.Instance._lowestFPS + " " + Game.Instance.toolManager.selectedTool.type.ToString() );
         }
     }
 
     public static void StartFPSLog()
     {
-        SingleBehaviour<MixpanelEventTracking>.Instance._StartFPSLog();
+        MixpanelEventTracking.Instance._StartFPSLog();
     }
 
     public static void StopFPSLog()
     {
-        SingleBehaviour<MixpanelEventTracking>.Instance._StopFPSLog();
+        MixpanelEventTracking.Instance._StopFPSLog();
     }
 
     public static int GetLowestFPS()
     {
-        return SingleBehaviour<MixpanelEventTracking>.Instance._lowestFPS;
+        return MixpanelEventTracking.Instance._lowestFPS;
     }
 
     public static int GetMedianFPS()
     {
-        return SingleBehaviour<MixpanelEventTracking>.Instance._GetMedianFPS();
+        return MixpanelEventTracking.Instance._GetMedianFPS();
     }
 
 

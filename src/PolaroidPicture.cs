@@ -34,7 +34,7 @@ public class PolaroidPicture : MonoBehaviour
 	{
 		aspectMoveTransform.position = aspectPositions.GetPosition(SharedGameState.deviceAspectNormalized);
 		aspectMoveTransform.localScale *= SharedGameState.deviceAspectMultiplier;
-		_characterLoader = RootBehaviour<MainMenuManager>.Instance.characterLoader;
+		_characterLoader = MainMenuManager.Instance.characterLoader;
 	}
 
 	void Update()

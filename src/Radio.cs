@@ -33,13 +33,13 @@ public class Radio : MonoBehaviour {
 	private float _tapDownTime;
 
 	private void Start() {
-		_game = RootBehaviour<Game>.Instance;
+		_game = Game.Instance;
 		if (_game != null) {
 			_musicManager = _game.musicManager;
 			_musicManager.PlayCurrentTrack();
-			SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, STTouchPriority.lowestPriority);
+			SimplyTouch.Instance.AddTouchDelegate(OnTouch, STTouchPriority.lowestPriority);
 		} else {
-			_mainMenuManager = RootBehaviour<MainMenuManager>.Instance;
+			_mainMenuManager = MainMenuManager.Instance;
 		}
 
 		_trackAnimationDuration = trackIndicatorCurve.keys[trackIndicatorCurve.length - 1].time;
@@ -133,8 +133,8 @@ public class Radio : MonoBehaviour {
 	}
 
 	private void OnDestroy() {
-		if (SingleBehaviour<SimplyTouch>.Instance != null) {
-			SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+		if (SimplyTouch.Instance != null) {
+			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
 		}
 		Destroy(_trackIndicatorMaterial);
 		_trackIndicatorMaterial = null;

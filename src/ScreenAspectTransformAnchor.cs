@@ -8,7 +8,7 @@ public class ScreenAspectTransformAnchor : MasterBehaviour
     {
         if (Application.isPlaying)
         {
-            float normViewWidthCoverage = RootBehaviour<MainMenuManager>.Instance.aspectManager.GetTotalViewportWidthNormalized();
+            float normViewWidthCoverage = MainMenuManager.Instance.aspectManager.GetTotalViewportWidthNormalized();
 
             maxAspectTransform.parent = transform.parent;
 

@@ -30,7 +30,7 @@ public class ThrownPolaroidPicture : MonoBehaviour
 	{
 		parentTransform.localScale *= SharedGameState.deviceAspectMultiplier;
 
-		_characterLoader = RootBehaviour<MainMenuManager>.Instance.characterLoader;
+		_characterLoader = MainMenuManager.Instance.characterLoader;
 
 		_shadowTransform = shadowRenderer.transform;
 		_initShadowScale = _shadowTransform.localScale;

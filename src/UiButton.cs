@@ -200,7 +200,7 @@ public class UiButton : MasterBehaviour
 	{
 		if ((!ignoreIfHasOne || this.touch == null) && ccCollider != null)
 		{
-			Ray ray = touch.ToRay (camera != null ? camera : (RootBehaviour<Game>.Instance != null ? RootBehaviour<Game>.Instance.cameraManager.guiCamera : RootBehaviour<MainMenuManager>.Instance.guiManager.guiCamera));
+			Ray ray = touch.ToRay (camera != null ? camera : (Game.Instance != null ? Game.Instance.cameraManager.guiCamera : MainMenuManager.Instance.guiManager.guiCamera));
 			RaycastHit hitInfo;
 
 			// Check if ray hits collider.
