@@ -542,7 +542,7 @@ public class MainMenuCharacterLoader : SubComponent
 
             int polaroidPoolIndex = (_thrownInStartIndex + i);
             float time = _throwInCardsTotalTime - (_throwInCardsTotalTime - _throwInCardsMovementTime) - UnityEngine.Random.Range(0f, _throwInCardsRandomSubtractionRange);
-            float delay = (1 - ((float)i / (float)polaroidTableTargets.Length)) * 0.3f + UnityEngine.Random.Range(0f, 0.05f);
+            float delay = (1 - ((float)i / polaroidTableTargets.Length)) * 0.3f + UnityEngine.Random.Range(0f, 0.05f);
             if (delay > longestDelay)
             {
                 longestDelay = delay;

@@ -69,10 +69,10 @@ public class Radio : MonoBehaviour {
 		if (_game != null && !_game.changingScene) {
 			float camPosX = _game.cameraManager.mainCamera.transform.position.x;
 			float radioPosX = transform.position.x;
-			float dist = (float)(camPosX - radioPosX) * (camPosX - radioPosX);
+			float dist = (camPosX - radioPosX) * (camPosX - radioPosX);
 			float falloff = dist / FallOffDistanceSq;
 			float volume = Mathf.Clamp01(1.0f - falloff) * 0.35f;
-			float pan = ((float) (camPosX < radioPosX ? -falloff : falloff)) * 0.5f;
+			float pan = (camPosX < radioPosX ? -falloff : falloff) * 0.5f;
 			_musicManager.CurrentSourceVolume = volume;
 			_musicManager.CurrentSourcePan = pan;
 
@@ -102,7 +102,7 @@ public class Radio : MonoBehaviour {
 			_trackAnimationTime = 0.0f;
 			_trackAnimationStartPosition = _trackIndicatorRenderer.transform.localPosition;
 			_trackAnimationEndPosition = _trackAnimationStartPosition;
-			_trackAnimationEndPosition.z = -_trackRailBounds.size.x * ((float) _trackTargetIt / (float) trackCount);
+			_trackAnimationEndPosition.z = -_trackRailBounds.size.x * ((float) _trackTargetIt / trackCount);
 		}
 
 		if (_trackAnimationTime < _trackAnimationDuration) {

@@ -11,8 +11,8 @@ public class TextureBlitter
 	{
 		Color32[] destPixels = destination.GetPixels32();
 		
-		float convX = (float)sourceWidth / (float)destination.width;
-		float convY = (float)sourceHeight / (float)destination.height;
+		float convX = (float)sourceWidth / destination.width;
+		float convY = (float)sourceHeight / destination.height;
 		
 		for(int y = 0; y < destination.height; y ++)
 		{
