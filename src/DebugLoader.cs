@@ -72,8 +72,8 @@ public class DebugLoader : MonoBehaviour
 
     GameObject InstantiateAndParent(GameObject prefab)
     {
-        GameObject _obj = GameObject.Instantiate(prefab) as GameObject;
-        _obj.transform.parent = transform;
-        return _obj;
+        GameObject prefabInstance = GameObject.Instantiate(prefab) as GameObject;
+        prefabInstance.transform.parent = transform;
+        return prefabInstance;
     }
 }

@@ -17,7 +17,7 @@ public class LogEntry : MonoBehaviour {
 
 	public static LogEntry selectedLogEntry;
 
-	private static string stuff = '•' + " ";
+	private static string bulletPrefix = '•' + " ";
 
 	void Awake()
 	{
@@ -33,7 +33,7 @@ public class LogEntry : MonoBehaviour {
 	
 		this.stackTraceText = stackTraceText;
 		newStackTraceString = newStackTraceString.TrimEnd(new char[] { '\r', '\n' });
-		stackTraceString = stuff + newStackTraceString.Replace("\n", "\n" + stuff);
+		stackTraceString = bulletPrefix + newStackTraceString.Replace("\n", "\n" + bulletPrefix);
 	}
 
 	public void SetStackTraceText()
@@ -89,8 +89,8 @@ public class LogViewer : MonoBehaviour {
 		{
 			while (entries < logList.Count)
 			{
-				GameObject item = GameObject.Instantiate(LogEntryPrefab);
-				LogEntry entry = item.GetComponent<LogEntry>();
+				GameObject entryObject = GameObject.Instantiate(LogEntryPrefab);
+				LogEntry entry = entryObject.GetComponent<LogEntry>();
 				bool isError = false;
 				Sprite sprite = null;
 				switch (typeList[entries])
@@ -108,7 +108,7 @@ public class LogViewer : MonoBehaviour {
 						break;
 				}
 				entry.Setup(logList[entries], sprite, isError, StackTraceText, stackList[entries]);
-				item.transform.SetParent(Content, false);
+				entryObject.transform.SetParent(Content, false);
 				entries++;
 				if (entries == logList.Count)
 				{

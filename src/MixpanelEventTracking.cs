@@ -21,9 +21,9 @@ public class MixpanelEventTracking : SingleBehaviour<MixpanelEventTracking>
         MelreDor.Facade.TrackEvent(eventName, data, true);
     }
 
-    public static void LogEvent(string eventName, string dataName, object obj)
+    public static void LogEvent(string eventName, string dataName, object dataValue)
     {
-        MelreDor.Facade.TrackEvent(eventName, new Dictionary<string, object>{ { dataName, obj } }, true);
+        MelreDor.Facade.TrackEvent(eventName, new Dictionary<string, object>{ { dataName, dataValue } }, true);
     }
 
     public static void LogCharacterSelected()

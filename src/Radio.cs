@@ -69,8 +69,8 @@ public class Radio : MonoBehaviour {
 		if (_game != null && !_game.changingScene) {
 			float camPosX = _game.cameraManager.mainCamera.transform.position.x;
 			float radioPosX = transform.position.x;
-			float dist = (camPosX - radioPosX) * (camPosX - radioPosX);
-			float falloff = dist / FallOffDistanceSq;
+			float distanceSq = (camPosX - radioPosX) * (camPosX - radioPosX);
+			float falloff = distanceSq / FallOffDistanceSq;
 			float volume = Mathf.Clamp01(1.0f - falloff) * 0.35f;
 			float pan = (camPosX < radioPosX ? -falloff : falloff) * 0.5f;
 			_musicManager.CurrentSourceVolume = volume;

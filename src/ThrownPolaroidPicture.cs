@@ -82,17 +82,17 @@ public class ThrownPolaroidPicture : MonoBehaviour
 		float timeDiff = Time.time - _timeOfStartThrowingInCards;
 		_moveTime = Mathf.Clamp01(timeDiff / _throwInCardTotalTime);
 		float moveAmount = _characterLoader.cardsThrowInMoveCurve.Evaluate(_moveTime);
-		float mvp = _characterLoader.cardsThrowInRotationCurve.Evaluate(_moveTime);
+		float rotationAmount = _characterLoader.cardsThrowInRotationCurve.Evaluate(_moveTime);
 
 		parentTransform.position = Vector3.Lerp(_originPosition, _targetPosition, moveAmount);
-		float a = Mathf.Lerp(_startAngle, _endAngle, mvp);
-		parentTransform.rotation = Quaternion.AngleAxis( a, Vector3.forward );
+		float angle = Mathf.Lerp(_startAngle, _endAngle, rotationAmount);
+		parentTransform.rotation = Quaternion.AngleAxis( angle, Vector3.forward );
 
-		Vector2 tmpPosStart = new Vector2(0.05f, -0.3f);
-		Vector2 shadowBias = Vector2.Lerp(tmpPosStart, Vector2.zero, moveAmount);
+		Vector2 shadowBiasStart = new Vector2(0.05f, -0.3f);
+		Vector2 shadowBias = Vector2.Lerp(shadowBiasStart, Vector2.zero, moveAmount);
 
-		Vector2 tmp = Vector2.Lerp((Vector2)_originPosition + shadowBias, _targetPosition, moveAmount);
-		_shadowTransform.position = new Vector3(tmp.x, tmp.y, 0.3f * (1 - moveAmount));
+		Vector2 shadowPosition = Vector2.Lerp((Vector2)_originPosition + shadowBias, _targetPosition, moveAmount);
+		_shadowTransform.position = new Vector3(shadowPosition.x, shadowPosition.y, 0.3f * (1 - moveAmount));
 
 		if (Mathf.Approximately(_moveTime, 1) || Time.time >= _timeThrowingInCardsEnds) {
 			StopThrow();
