@@ -48,7 +48,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	private LocationType _locationType = LocationType.CharacterSelect;
 
 	enum TransitionType { None, StartScreen, CharacterSelect, Salon };
-	private MainMenuManager.TransitionType _transitionType;
+	private TransitionType _transitionType;
 
 	#endregion
 
@@ -175,7 +175,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	}
 
 	public void SetAsCharacterSelect() {
-		_locationType = MainMenuManager.LocationType.CharacterSelect;
+		_locationType = LocationType.CharacterSelect;
 		cameraMovement.SetToCharacterSelect();
 		guiManager.AppearCharacterSelectGUI();
 		audioManager.characterSelectSnapshot.TransitionTo(0.0f);
@@ -197,7 +197,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 		}
 		guiManager.randomButton.Remove();
 
-		_transitionType = MainMenuManager.TransitionType.StartScreen;
+		_transitionType = TransitionType.StartScreen;
 		_timeCalledForTransition = Time.time;
 		_transitionDone = false;
 		_pendingToChangeSnapshot = true;
@@ -206,7 +206,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	public void GotoCharacterSelect() {
 		cameraMovement.GotoCharacterSelect();
 		
-		_transitionType = MainMenuManager.TransitionType.CharacterSelect;
+		_transitionType = TransitionType.CharacterSelect;
 		_timeCalledForTransition = Time.time;
 		_transitionDone = false;
 		_pendingToChangeSnapshot = true;
@@ -215,7 +215,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	}
 
 	public void TransitionToSalon(Character characterToLoad, CharacterVariation characterVariationToLoad) {
-		_transitionType = MainMenuManager.TransitionType.Salon;
+		_transitionType = TransitionType.Salon;
 		_timeStartingTransitionToSalon = Time.time;
 
 		SimplyTouch.Instance.Deactivate();
