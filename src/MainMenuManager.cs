@@ -48,7 +48,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	private LocationType _locationType = LocationType.CharacterSelect;
 
 	enum TransitionType { None, StartScreen, CharacterSelect, Salon };
-	private MainMenuManager.TransitionType _transitionType;
+	private TransitionType _transitionType;
 
 	#endregion
 
@@ -175,7 +175,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	}
 
 	public void SetAsCharacterSelect() {
-		_locationType = MainMenuManager.LocationType.CharacterSelect;
+		_locationType = LocationType.CharacterSelect;
 		cameraMovement.SetToCharacterSelect();
 		guiManager.AppearCharacterSelectGUI();
 		audioManager.characterSelectSnapshot.TransitionTo(0.0f);
@@ -188,7 +188,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	public void GotoStartScreen(bool hideBackButton = true) {
 		// Clear current variables
 		characterLoader.ReleaseSelectedCharacter();
-		SingleBehaviour<SimplyTouch>.Instance.ReleaseAll();
+		SimplyTouch.Instance.ReleaseAll();
 
 		cameraMovement.GotoStartScreen();
 
@@ -197,7 +197,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 		}
 		guiManager.randomButton.Remove();
 
-		_transitionType = MainMenuManager.TransitionType.StartScreen;
+		_transitionType = TransitionType.StartScreen;
 		_timeCalledForTransition = Time.time;
 		_transitionDone = false;
 		_pendingToChangeSnapshot = true;
@@ -206,7 +206,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	public void GotoCharacterSelect() {
 		cameraMovement.GotoCharacterSelect();
 		
-		_transitionType = MainMenuManager.TransitionType.CharacterSelect;
+		_transitionType = TransitionType.CharacterSelect;
 		_timeCalledForTransition = Time.time;
 		_transitionDone = false;
 		_pendingToChangeSnapshot = true;
@@ -215,10 +215,10 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 	}
 
 	public void TransitionToSalon(Character characterToLoad, CharacterVariation characterVariationToLoad) {
-		_transitionType = MainMenuManager.TransitionType.Salon;
+		_transitionType = TransitionType.Salon;
 		_timeStartingTransitionToSalon = Time.time;
 
-		SingleBehaviour<SimplyTouch>.Instance.Deactivate();
+		SimplyTouch.Instance.Deactivate();
 		// hide character select gui immediately
 		guiManager.RemoveCharacterSelectGUI();
 
@@ -243,7 +243,7 @@ public class MainMenuManager : RootBehaviour<MainMenuManager>
 
 	#region Transition Events
 	private void LoadSalon() {
-		if(SingleBehaviour<HS3LockFilterManager>.Instance.loadLevelSynchronously)
+		if(HS3LockFilterManager.Instance.loadLevelSynchronously)
 			Application.LoadLevel(Application.loadedLevel + 1);
 		else
 			Application.LoadLevelAsync(Application.loadedLevel + 1);

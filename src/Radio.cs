@@ -33,13 +33,13 @@ public class Radio : MonoBehaviour {
 	private float _tapDownTime;
 
 	private void Start() {
-		_game = RootBehaviour<Game>.Instance;
+		_game = Game.Instance;
 		if (_game != null) {
 			_musicManager = _game.musicManager;
 			_musicManager.PlayCurrentTrack();
-			SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, STTouchPriority.lowestPriority);
+			SimplyTouch.Instance.AddTouchDelegate(OnTouch, STTouchPriority.lowestPriority);
 		} else {
-			_mainMenuManager = RootBehaviour<MainMenuManager>.Instance;
+			_mainMenuManager = MainMenuManager.Instance;
 		}
 
 		_trackAnimationDuration = trackIndicatorCurve.keys[trackIndicatorCurve.length - 1].time;
@@ -69,10 +69,10 @@ public class Radio : MonoBehaviour {
 		if (_game != null && !_game.changingScene) {
 			float camPosX = _game.cameraManager.mainCamera.transform.position.x;
 			float radioPosX = transform.position.x;
-			float dist = (float)(camPosX - radioPosX) * (camPosX - radioPosX);
-			float falloff = dist / FallOffDistanceSq;
+			float distanceSq = (camPosX - radioPosX) * (camPosX - radioPosX);
+			float falloff = distanceSq / FallOffDistanceSq;
 			float volume = Mathf.Clamp01(1.0f - falloff) * 0.35f;
-			float pan = ((float) (camPosX < radioPosX ? -falloff : falloff)) * 0.5f;
+			float pan = (camPosX < radioPosX ? -falloff : falloff) * 0.5f;
 			_musicManager.CurrentSourceVolume = volume;
 			_musicManager.CurrentSourcePan = pan;
 
@@ -102,7 +102,7 @@ public class Radio : MonoBehaviour {
 			_trackAnimationTime = 0.0f;
 			_trackAnimationStartPosition = _trackIndicatorRenderer.transform.localPosition;
 			_trackAnimationEndPosition = _trackAnimationStartPosition;
-			_trackAnimationEndPosition.z = -_trackRailBounds.size.x * ((float) _trackTargetIt / (float) trackCount);
+			_trackAnimationEndPosition.z = -_trackRailBounds.size.x * ((float) _trackTargetIt / trackCount);
 		}
 
 		if (_trackAnimationTime < _trackAnimationDuration) {
@@ -133,8 +133,8 @@ public class Radio : MonoBehaviour {
 	}
 
 	private void OnDestroy() {
-		if (SingleBehaviour<SimplyTouch>.Instance != null) {
-			SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+		if (SimplyTouch.Instance != null) {
+			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
 		}
 		Destroy(_trackIndicatorMaterial);
 		_trackIndicatorMaterial = null;
