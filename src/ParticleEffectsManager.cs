@@ -20,7 +20,7 @@ public class ParticleEffectsManager : MonoBehaviour {
 
 		_transform = transform;
 		particlesPlane = new Plane(Vector3.forward, -Vector3.forward * 0.4f);
-		_mainCam = RootBehaviour<Game>.Instance.cameraManager.mainCamera;
+		_mainCam = Game.Instance.cameraManager.mainCamera;
 
 		for (int i = 0; i < particleFx.Length; i++)
 		{

@@ -27,9 +27,9 @@ public class ToolBlowdryier : Tool
         _playedStartSound = false;
         _lastStartSoundTime = Time.time;
         _mainParticles =
-            RootBehaviour<Game>.Instance.particleEffectsManager.Instantiate(blowDryierBigParticlesPrefab);
+            Game.Instance.particleEffectsManager.Instantiate(blowDryierBigParticlesPrefab);
         _secondaryParticles =
-            RootBehaviour<Game>.Instance.particleEffectsManager.Instantiate(blowDryierSmallParticlesPrefab);
+            Game.Instance.particleEffectsManager.Instantiate(blowDryierSmallParticlesPrefab);
     }
 
     public override void Deselect()

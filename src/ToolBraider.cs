@@ -46,8 +46,8 @@ public class ToolBraider : ToolCurlStraightenFrizz
         _braidBigLoopSource = null;
         if (Application.isPlaying)
         {
-            _distanceMoveCurve = RootBehaviour<Game>.Instance.curveManager.braidDistanceMoveCurve;
-            _toolManager = RootBehaviour<Game>.Instance.toolManager;
+            _distanceMoveCurve = Game.Instance.curveManager.braidDistanceMoveCurve;
+            _toolManager = Game.Instance.toolManager;
         }
     }
 
@@ -115,7 +115,7 @@ public class ToolBraider : ToolCurlStraightenFrizz
     {
         var distanceInThisFrame = (Vector2) (touchLocalPos - prevTouchLocalPos);
         float hairInterpolatedCurve = hair.touchDownFrames / 30.0f;
-        float snapIntoPlaceForce = RootBehaviour<Game>.Instance.curveManager.braidSnapStartCurve.Evaluate(hairInterpolatedCurve);
+        float snapIntoPlaceForce = Game.Instance.curveManager.braidSnapStartCurve.Evaluate(hairInterpolatedCurve);
 
         float hairForwardOrBackDirection = Mathf.Sign((character.characterHairs.hairCenterTrans.position - hair.trans.TransformPoint(hair.p[1])).x);
 

@@ -165,7 +165,7 @@ public class ToolBrush : Tool
         hair.touchDownFrames = _touchDownFrames;
 
         AnimationCurveManager.CombHairCurve currentCombHairCurve =
-            RootBehaviour<Game>.Instance.curveManager.currentCombHairCurve;
+            Game.Instance.curveManager.currentCombHairCurve;
 
         hair.hairMovementTime += (movementInLocalHairSpace.sqrMagnitude * deltaTime * 40.0f) / currentCombHairCurve.length;
         if (hair.hairMovementTime > 1f)

@@ -163,7 +163,7 @@ public class ToolComb : Tool
             Vector2 movementInHairSpace = touchLocalPos - point;
             hair.deltaLocalTouch = movementInHairSpace * (threshold - hair.distances[1]) * 0.1f;
             AnimationCurveManager.CombHairCurve currentCombHairCurve =
-                RootBehaviour<Game>.Instance.curveManager.currentCombHairCurve;
+                Game.Instance.curveManager.currentCombHairCurve;
 
             hair.hairMovementTime +=
                 (movementInHairSpace.sqrMagnitude * deltaTime * 40.0f) / currentCombHairCurve.length;

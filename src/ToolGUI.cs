@@ -39,7 +39,7 @@ public class ToolGUI : MasterBehaviour
 			layer = LayerMask.NameToLayer("ToolGUI");
 		}
 		collider.gameObject.layer = layer;
-		_toolManager = RootBehaviour<Game>.Instance.toolManager;
+		_toolManager = Game.Instance.toolManager;
 	}
 
 	public override void LateSetup()

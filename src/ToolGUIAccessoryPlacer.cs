@@ -70,10 +70,10 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 		{
 			accessoriesList = accessoriesListSelector.content<AccessoriesListContent>().accessories;
 		}
-		_toolAccessory = RootBehaviour<Game>.Instance.toolManager.ToolTypeToTool(ToolType.AccessoriesPlacer) as ToolAccessoryPlacer;
-		_accessoryManager = RootBehaviour<Game>.Instance.accessoryManager;
-		_stationManager = RootBehaviour<Game>.Instance.stationManager;
-		_accessoryAppearCurve = RootBehaviour<Game>.Instance.curveManager.accessoryAppearCurve;
+		_toolAccessory = Game.Instance.toolManager.ToolTypeToTool(ToolType.AccessoriesPlacer) as ToolAccessoryPlacer;
+		_accessoryManager = Game.Instance.accessoryManager;
+		_stationManager = Game.Instance.stationManager;
+		_accessoryAppearCurve = Game.Instance.curveManager.accessoryAppearCurve;
 		_accessoryAppearDuration = _accessoryAppearCurve.keys[_accessoryAppearCurve.length - 1].time;
 		if (boxAnimation != null)
 		{
@@ -118,7 +118,7 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 	public override void OnStationUpdate()
 	{
 		base.OnStationUpdate();
-		if (!RootBehaviour<Game>.Instance.changingScene || accessoriesList[0].accessoryType == AccessoryType.Clothing || !_boxOpened)
+		if (!Game.Instance.changingScene || accessoriesList[0].accessoryType == AccessoryType.Clothing || !_boxOpened)
 		{
 			return;
 		}
@@ -239,7 +239,7 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 				Accessory obj = accessoriesList[_currentIndex];
 				if (obj.accessoryType == AccessoryType.Clothing)
 				{
-					ClothAccessory cloth = RootBehaviour<Game>.Instance.characterManager.characterInstance.characterClothes.GetCloth();
+					ClothAccessory cloth = Game.Instance.characterManager.characterInstance.characterClothes.GetCloth();
 					if (cloth == obj)
 					{
 						flag2 = false;
@@ -268,7 +268,7 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 			{
 				_lastSpawnTime = Time.time;
 			}
-			RootBehaviour<Game>.Instance.particleEffectsManager.Emit(EffectType.PoofSmoke, appearEndTransform.position, numberToEmit);
+			Game.Instance.particleEffectsManager.Emit(EffectType.PoofSmoke, appearEndTransform.position, numberToEmit);
 			if (_shadow != null)
 			{
 				_shadow.Appear();

@@ -7,7 +7,7 @@ public class ToolGUIBraid : ToolGUI
 	public override void Setup()
 	{
 		base.Setup();
-		_toolBraid = RootBehaviour<Game>.Instance.toolManager.ToolTypeToTool(ToolType.Braider) as ToolBraider;
+		_toolBraid = Game.Instance.toolManager.ToolTypeToTool(ToolType.Braider) as ToolBraider;
 	}
 
 	public override void Press(STTouch touch)

@@ -47,7 +47,7 @@ public class ToolGUIShower : ToolGUI
 	public override void Setup()
 	{
 		base.Setup();
-		_showerTool = (RootBehaviour<Game>.Instance.toolManager.ToolTypeToTool(tool) as ToolShower);
+		_showerTool = (Game.Instance.toolManager.ToolTypeToTool(tool) as ToolShower);
 		_springFixedPosition = Vector3.up * 5f;
 		_springFixedPosition.x = base.transform.position.x;
 		_showerZ = base.transform.position.z;
@@ -92,7 +92,7 @@ public class ToolGUIShower : ToolGUI
 			if (_touch.State == STTouchState.Release)
 			{
 				_touch = null;
-				RootBehaviour<Game>.Instance.toolManager.SelectTool(ToolType.None);
+				Game.Instance.toolManager.SelectTool(ToolType.None);
 			}
 			else
 			{
