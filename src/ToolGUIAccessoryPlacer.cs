@@ -176,21 +176,20 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 		{
 			_accessoryAnimationTime = Mathf.MoveTowards(_accessoryAnimationTime, 0f, Game.deltaTime * (1.2f + _uniqueRandom));
 		}
-		float num = _accessoryAnimationTime;
 		if (_accessory != null)
 		{
-			float t = _accessoryAppearCurve.Evaluate(num);
-			if (num >= _accessoryAppearDuration && adaptativeCollider && !_adjustedCollider)
+			float t = _accessoryAppearCurve.Evaluate(_accessoryAnimationTime);
+			if (_accessoryAnimationTime >= _accessoryAppearDuration && adaptativeCollider && !_adjustedCollider)
 			{
 				_adjustedCollider = true;
 				if (collider is SphereCollider sphereCollider)
 				{
 					BoxCollider boxCollider = _accessory.collider as BoxCollider;
-					Vector3 vector = _accessory.transform.TransformPoint(boxCollider.center);
-					float value = (vector.y = vector.y + _accessory.transform.TransformVector(boxCollider.size * 0.5f).y);
-					Debug.DrawRay(vector, Vector3.forward, Color.red);
+					Vector3 colliderTop = _accessory.transform.TransformPoint(boxCollider.center);
+					float colliderTopY = colliderTop.y += _accessory.transform.TransformVector(boxCollider.size * 0.5f).y;
+					Debug.DrawRay(colliderTop, Vector3.forward, Color.red);
 					Vector3 center = sphereCollider.center;
-					center.y = value - (base.transform.position.y + sphereCollider.radius);
+					center.y = colliderTopY - (transform.position.y + sphereCollider.radius);
 					sphereCollider.center = center;
 				}
 			}
@@ -203,7 +202,7 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 		}
 		if (_shadow != null)
 		{
-			Accessory accessory = ((_accessory != null) ? _accessory : _draggedAccessory);
+			Accessory accessory = _accessory != null ? _accessory : _draggedAccessory;
 			if (accessory != null)
 			{
 				_shadow.Update(accessory);
@@ -224,25 +223,24 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 
 	private void SpawnNextItem(bool lastItemWasDropped = true)
 	{
-		bool flag = lastItemWasDropped || accessoriesList[_currentIndex].itemsToSpawnLeft == 0f;
-		if (flag)
+		if (lastItemWasDropped || accessoriesList[_currentIndex].itemsToSpawnLeft == 0f)
 		{
-			bool flag2 = false;
-			while (!flag2)
+			bool foundNextAccessory = false;
+			while (!foundNextAccessory)
 			{
 				_currentIndex++;
 				if (_currentIndex >= accessoriesList.Length)
 				{
 					_currentIndex = 0;
 				}
-				flag2 = true;
-				Accessory obj = accessoriesList[_currentIndex];
-				if (obj.accessoryType == AccessoryType.Clothing)
+				foundNextAccessory = true;
+				Accessory accessory = accessoriesList[_currentIndex];
+				if (accessory.accessoryType == AccessoryType.Clothing)
 				{
 					ClothAccessory cloth = Game.Instance.characterManager.characterInstance.characterClothes.GetCloth();
-					if (cloth == obj)
+					if (cloth == accessory)
 					{
-						flag2 = false;
+						foundNextAccessory = false;
 					}
 				}
 			}
@@ -258,9 +256,9 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 		_adjustedCollider = false;
 		if (_accessory.accessoryType == AccessoryType.Clothing)
 		{
-			float num = Time.time - _lastSpawnTime;
+			float timeSinceLastSpawn = Time.time - _lastSpawnTime;
 			int numberToEmit = 3;
-			if (num < 0.5f)
+			if (timeSinceLastSpawn < 0.5f)
 			{
 				numberToEmit = Random.Range(0, 3);
 			}
@@ -276,9 +274,9 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 		}
 		if (randomizeAppearRotation)
 		{
-			float num2 = Random.Range(-10f, 10f);
-			appearStartTransform.localRotation = _originalStartRotation * Quaternion.Euler(0f, 0f, num2 + (float)Random.Range(-5, 5));
-			appearEndTransform.localRotation = _originalEndRotation * Quaternion.Euler(0f, 0f, num2);
+			float appearAngle = Random.Range(-10f, 10f);
+			appearStartTransform.localRotation = _originalStartRotation * Quaternion.Euler(0f, 0f, appearAngle + Random.Range(-5, 5));
+			appearEndTransform.localRotation = _originalEndRotation * Quaternion.Euler(0f, 0f, appearAngle);
 		}
 	}
 }
