@@ -49,11 +49,11 @@ public class ToolGUIShower : ToolGUI
 		base.Setup();
 		_showerTool = (Game.Instance.toolManager.ToolTypeToTool(tool) as ToolShower);
 		_springFixedPosition = Vector3.up * 5f;
-		_springFixedPosition.x = base.transform.position.x;
-		_showerZ = base.transform.position.z;
+		_springFixedPosition.x = transform.position.x;
+		_showerZ = transform.position.z;
 		_originalShowerLocalPosition = showerHandleHead.parent.localPosition;
-		_initialShowerHeadPosition = base.transform.position;
-		_linePoints[2] = (_linePoints[1] = (_linePoints[0] = _springFixedPosition));
+		_initialShowerHeadPosition = transform.position;
+		_linePoints[2] = _linePoints[1] = _linePoints[0] = _springFixedPosition;
 		_linePoints[2].y = _springFixedPosition.y;
 		_linePoints[1].y += 1.5f;
 		_velocity = Vector3.zero;
@@ -141,22 +141,21 @@ public class ToolGUIShower : ToolGUI
 					particleSystem.Play();
 				}
 			}
-			Vector3 position = base.transform.position;
-			STTouch uSedTouch = _showerTool.GetUsedTouch();
-			if (uSedTouch == null)
+			Vector3 position = transform.position;
+			STTouch usedTouch = _showerTool.GetUsedTouch();
+			if (usedTouch == null)
 			{
-				uSedTouch = _touch;
+				usedTouch = _touch;
 			}
-			if (uSedTouch != _lastInteractedTouch)
+			if (usedTouch != _lastInteractedTouch)
 			{
 				_accelerationTime = 0f;
-				_lastInteractedTouch = uSedTouch;
+				_lastInteractedTouch = usedTouch;
 			}
-			Vector3 vector = uSedTouch.ScreenPositionAtZ(_showerZ);
-			Vector3 to = vector;
+			Vector3 touchPosition = usedTouch.ScreenPositionAtZ(_showerZ);
 			_accelerationTime += Game.deltaTime;
-			position = Vector3.MoveTowards(position, to, Game.deltaTime * _showerTool.showerHandleAccelerationCurve.Evaluate(_accelerationTime));
-			base.transform.position = position;
+			position = Vector3.MoveTowards(position, touchPosition, Game.deltaTime * _showerTool.showerHandleAccelerationCurve.Evaluate(_accelerationTime));
+			transform.position = position;
 			_linePoints[0].x = position.x;
 			_linePoints[0].y = position.y + 0.16f;
 			float x = position.x;
@@ -179,7 +178,7 @@ public class ToolGUIShower : ToolGUI
 		_lastInteractedTouch = null;
 		if (!_isResting)
 		{
-			_showerTool.PlayReleaseSound(Vector3.Distance(base.transform.position, _initialShowerHeadPosition) * 0.5f);
+			_showerTool.PlayReleaseSound(Vector3.Distance(transform.position, _initialShowerHeadPosition) * 0.5f);
 		}
 	}
 
@@ -189,15 +188,15 @@ public class ToolGUIShower : ToolGUI
 		_linePoints[2].y = _springFixedPosition.y;
 		_linePoints[2].x = _linePoints[2].x * 0.9f + _springFixedPosition.x * 0.1f;
 		_linePoints[1].x = _linePoints[1].x * 0.96f + _springFixedPosition.x * 0.04f;
-		float num = Vector2.Distance(_springFixedPosition, position);
-		float num2 = num - R;
-		float num3 = (num == 0f) ? 0f : ((position.x - _springFixedPosition.x) / num);
-		float num4 = (num == 0f) ? 0f : ((position.y - _springFixedPosition.y) / num);
-		Vector3 zero = Vector3.zero;
-		zero.x = (0f - k / mass) * num2 * num3 - b / mass * _velocity.x;
-		zero.y = -9.82f - k / mass * num2 * num4 - b / mass * _velocity.y;
-		_velocity += zero;
-		if (zero.magnitude < 0.1f)
+		float springLength = Vector2.Distance(_springFixedPosition, position);
+		float stretch = springLength - R;
+		float dirX = springLength == 0f ? 0f : (position.x - _springFixedPosition.x) / springLength;
+		float dirY = springLength == 0f ? 0f : (position.y - _springFixedPosition.y) / springLength;
+		Vector3 acceleration = Vector3.zero;
+		acceleration.x = -k / mass * stretch * dirX - b / mass * _velocity.x;
+		acceleration.y = -9.82f - k / mass * stretch * dirY - b / mass * _velocity.y;
+		_velocity += acceleration;
+		if (acceleration.magnitude < 0.1f)
 		{
 			_isResting = true;
 		}
@@ -205,7 +204,7 @@ public class ToolGUIShower : ToolGUI
 		{
 			_isResting = false;
 		}
-		base.transform.position = position + _velocity * 0.016666668f;
+		transform.position = position + _velocity * 0.016666668f;
 		_linePoints[0].x = position.x;
 		_linePoints[0].y = position.y + 0.16f;
 		_linePoints[1].x = _linePoints[1].x * 0.95f + _springFixedPosition.x * 0.05f + _velocity.x * 0.008333334f;
@@ -216,37 +215,37 @@ public class ToolGUIShower : ToolGUI
 	private void UpdateAngle()
 	{
 		float angle = Mathf.Atan2(_linePoints[1].y - _linePoints[0].y, _linePoints[1].x - _linePoints[0].x) * 57.2958f - 90f;
-		base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, Quaternion.AngleAxis(angle, Vector3.forward), 40.1f);
+		transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.AngleAxis(angle, Vector3.forward), 40.1f);
 		showerHandleHead.parent.localPosition = _originalShowerLocalPosition + new Vector3(angle * 0.01f, 0f, angle * 0.025f);
 	}
 
 	private Vector2 LagrangeStep(float t)
 	{
-		float[] array = new float[4]
+		float[] knots = new float[4]
 		{
 			0f,
 			0.5f,
 			1f,
 			1f
 		};
-		float[] array2 = new float[4];
+		float[] weights = new float[4];
 		for (int i = 0; i < 3; i++)
 		{
-			float num = 1f;
+			float weight = 1f;
 			for (int j = 0; j < 3; j++)
 			{
 				if (i != j)
 				{
-					num = num * (t - array[j]) / (array[i] - array[j]);
+					weight = weight * (t - knots[j]) / (knots[i] - knots[j]);
 				}
 			}
-			array2[i] = num;
+			weights[i] = weight;
 		}
-		Vector2 zero = Vector2.zero;
+		Vector2 point = Vector2.zero;
 		for (int k = 0; k < 3; k++)
 		{
-			zero += _linePoints[k] * array2[k];
+			point += _linePoints[k] * weights[k];
 		}
-		return zero;
+		return point;
 	}
 }
