@@ -60,7 +60,7 @@ public class ToolBrush : Tool
                     if (!neighborHair.wasGrabbedLastFrame && !neighborHair.isShaved && neighborHair.hairType == HairTypeEnum.Afro &&
                         neighborHair.length > neighborHair.maxLength * 0.1f)
                     {
-                        var pushVector = neighborHair.pushDirec * (neighborHair.pulling ? 0.7f : 0.4f) + (Vector2) Utils.XY(neighborHair.trans.InverseTransformPoint(touchPos) - neighborHair.trans.InverseTransformPoint(prevTouchPos)) * 0.2f;
+                        var pushVector = neighborHair.pushDirec * (neighborHair.pulling ? 0.7f : 0.4f) + Utils.XY(neighborHair.trans.InverseTransformPoint(touchPos) - neighborHair.trans.InverseTransformPoint(prevTouchPos)) * 0.2f;
                         pushVector.x *= 0.5f;
                         pushVector.y *= 0.8f;
                         var modifier = 0.1f;
@@ -159,8 +159,8 @@ public class ToolBrush : Tool
             hair.grabbedTime = Game.time;
         }
         hair.wasGrabbedLastFrame = true;
-        Vector3 point = hair.trans.InverseTransformPoint(prevTouchWorldPos);
-        var movementInLocalHairSpace = (Vector2) Utils.XY(touchLocalPos - point);
+        Vector3 prevTouchLocalPos = hair.trans.InverseTransformPoint(prevTouchWorldPos);
+        var movementInLocalHairSpace = Utils.XY(touchLocalPos - prevTouchLocalPos);
         hair.deltaLocalTouch = movementInLocalHairSpace;
         hair.touchDownFrames = _touchDownFrames;
 

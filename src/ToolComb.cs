@@ -24,7 +24,7 @@ public class ToolComb : Tool
 
     public override void Action(ToolAction action)
     {
-        var shouldPrevFrameActionSound = false;
+        var didAffectHair = false;
         _touchWorldPos = action.touchWorldPos;
         _prevTouchWorldPos = action.prevTouchWorldPos;
         Vector2 prevTouchDir =
@@ -48,16 +48,16 @@ public class ToolComb : Tool
             bool affectedHair = (hair.locationType & affectedHairLocationTypes) != 0;
             if (affectedHair && CombHack(_touchWorldPos, _prevTouchWorldPos, touchDir, hair, deltaTime))
             {
-                shouldPrevFrameActionSound = true;
+                didAffectHair = true;
             }
             hair.RemoveAttachedParticleAt(_touchWorldPos, -1);
         }
-        if (shouldPrevFrameActionSound)
+        if (didAffectHair)
         {
             _pendingToApplySmartHair = false;
             _didAffectHair = true;
         }
-        if (_neighborHairsToProcess > 0 && shouldPrevFrameActionSound)
+        if (_neighborHairsToProcess > 0 && didAffectHair)
         {
             for (var j = 0; j < character.characterHairs.hairCount && _neighborHairsToProcess > 0; j++)
             {
@@ -70,7 +70,7 @@ public class ToolComb : Tool
                         neighborHair.length > neighborHair.maxLength * 0.1f)
                     {
                         var localPushVector = neighborHair.pushDirec * (neighborHair.pulling ? 0.7f : 0.4f) +
-                                              (Vector2) Utils.XY(
+                                              Utils.XY(
                                                   neighborHair.trans.InverseTransformPoint(_touchWorldPos) -
                                                   neighborHair.trans.InverseTransformPoint(_prevTouchWorldPos)) * 0.2f;
                         localPushVector.x *= 0.5f;
@@ -159,8 +159,8 @@ public class ToolComb : Tool
         {
             var isAfro = hair.hairType == HairTypeEnum.Afro;
             hair.wasGrabbedLastFrame = true;
-            var point = (Vector2) hair.trans.InverseTransformPoint(prevTouchWorldPos);
-            Vector2 movementInHairSpace = touchLocalPos - point;
+            var prevTouchLocalPos = (Vector2) hair.trans.InverseTransformPoint(prevTouchWorldPos);
+            Vector2 movementInHairSpace = touchLocalPos - prevTouchLocalPos;
             hair.deltaLocalTouch = movementInHairSpace * (threshold - hair.distances[1]) * 0.1f;
             AnimationCurveManager.CombHairCurve currentCombHairCurve =
                 Game.Instance.curveManager.currentCombHairCurve;
