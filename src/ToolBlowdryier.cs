@@ -112,12 +112,12 @@ public class ToolBlowdryier : Tool
         var touchLocalPos = (Vector2) hair.trans.InverseTransformPoint(touchWorldPos);
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            float z = Vector2.Distance(hair.p[i], touchLocalPos);
-            var normalized = new Vector2(touchLocalPos.x - hair.p[i].x, touchLocalPos.y - hair.p[i].y);
-            normalized.Normalize();
+            float distance = Vector2.Distance(hair.p[i], touchLocalPos);
+            var towardsTouch = new Vector2(touchLocalPos.x - hair.p[i].x, touchLocalPos.y - hair.p[i].y);
+            towardsTouch.Normalize();
             float modifierVap = 6 * dt;
-            normalized = modifierVap * normalized / z;
-            hair.p[i] -= normalized;
+            towardsTouch = modifierVap * towardsTouch / distance;
+            hair.p[i] -= towardsTouch;
         }
         if (hair.wetFactor > 0f)
         {

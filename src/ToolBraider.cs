@@ -96,9 +96,9 @@ public class ToolBraider : ToolCurlStraightenFrizz
                 _closestHair.touchDownFrames = action.touch.FramesDown;
             }
             var prevTouchLocalPos = (Vector2) _closestHair.trans.InverseTransformPoint(action.prevTouchWorldPos);
-            var touchLocalPos2 = (Vector2) _closestHair.trans.InverseTransformPoint(action.touchWorldPos);
+            var touchLocalPos = (Vector2) _closestHair.trans.InverseTransformPoint(action.touchWorldPos);
             _closestHair.braidTouchWorldPos = action.touchWorldPos;
-            Braid(touchLocalPos2, prevTouchLocalPos, _closestHair, action.deltaTime, Game.time);
+            Braid(touchLocalPos, prevTouchLocalPos, _closestHair, action.deltaTime, Game.time);
             if (_closestHair.hairType != HairTypeEnum.Braid)
             {
                 _closestHair.braidHair = true;

@@ -97,7 +97,7 @@ public class ToolTowel : Tool
 
         Vector2 oldTouchHairSpacePos = hair.trans.InverseTransformPoint(prevTouchWorldPos);
 
-        Vector2 delta = (Vector2)(touchHairSpacePos - oldTouchHairSpacePos);
+        Vector2 delta = touchHairSpacePos - oldTouchHairSpacePos;
 
         hair.deltaLocalTouch = delta;
         hair.touchDownFrames = _touchDownFrames;
