@@ -11,28 +11,28 @@ public class ColorPickerGUI : MonoBehaviour
 
     public void Init()
     {
-        ColorPickerSection[] tempArray = rainbowSection.rowPos == 0 ? colorSectionsTop : colorSectionsBottom;
-        tempArray[rainbowSection.columnPos] = rainbowSection;
+        ColorPickerSection[] sections = rainbowSection.rowPos == 0 ? colorSectionsTop : colorSectionsBottom;
+        sections[rainbowSection.columnPos] = rainbowSection;
     }
 
     public Color SampleColorAt(int columnPos, int rowPos, float topToBottomPercentage, float time)
     {
-        ColorPickerSection[] tempArray = rowPos == 0 ? colorSectionsTop : colorSectionsBottom;
+        ColorPickerSection[] sections = rowPos == 0 ? colorSectionsTop : colorSectionsBottom;
 
-        return tempArray[columnPos].SampleAt(topToBottomPercentage, time);
+        return sections[columnPos].SampleAt(topToBottomPercentage, time);
     }
 
     public ColorPickerStartingColor GetStartingColor()
     {
-        ColorPickerStartingColor c;
+        ColorPickerStartingColor startingColor;
 
         if (startingColors.Length > 0)
         {
-            c = startingColors[UnityEngine.Random.Range(0, startingColors.Length)];
+            startingColor = startingColors[UnityEngine.Random.Range(0, startingColors.Length)];
         }
         else
         {
-            c = new ColorPickerStartingColor
+            startingColor = new ColorPickerStartingColor
             {
                 rowPos = UnityEngine.Random.Range(0, 2),
                 columnPos = UnityEngine.Random.Range(0, 12),
@@ -40,7 +40,7 @@ public class ColorPickerGUI : MonoBehaviour
             };
         }
 
-        return c;
+        return startingColor;
     }
 }
 
@@ -79,11 +79,11 @@ public sealed class ColorPickerRainbowSection : ColorPickerSection
 
     public override Color SampleAt(float topToBottomLerp, float time)
     {
-        float currentIndex = 1f / (topToBottomGradients.Length - 1);
+        float sectionSize = 1f / (topToBottomGradients.Length - 1);
 
-        int i = Mathf.FloorToInt(topToBottomLerp / currentIndex);
+        int i = Mathf.FloorToInt(topToBottomLerp / sectionSize);
 
-        float subLerp = (topToBottomLerp - i * currentIndex) / currentIndex;
+        float subLerp = (topToBottomLerp - i * sectionSize) / sectionSize;
 
         if (i >= topToBottomGradients.Length - 1)
         {

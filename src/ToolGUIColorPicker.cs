@@ -69,12 +69,12 @@ public class ToolGUIColorPicker : ToolGUI {
 			selectedGradient.colorKeys = _colorKeys;
 			SharedGameState.Instance.activeColorGradient = selectedGradient;
 
-			int c = 10;
-			_colors = new Color[c];
-			_colorIDs = new int[c];
+			int colorCount = 10;
+			_colors = new Color[colorCount];
+			_colorIDs = new int[colorCount];
 			int randPos = Random.Range(0f, 1f) > 0.5f ? 0 : 11;
-			for(int i = 0; i < c; i++) {
-				float topToBottomPos = (float)i / (float)(c - 1);
+			for(int i = 0; i < colorCount; i++) {
+				float topToBottomPos = (float)i / (colorCount - 1);
 				_colors[i] = colors.SampleColorAt(randPos, 0, 0f, topToBottomPos);
 				_colorIDs[i] = Shader.PropertyToID("_Colors" + i);
 				_material.SetColor(_colorIDs[i], _colors[i]);
@@ -82,7 +82,7 @@ public class ToolGUIColorPicker : ToolGUI {
 
 			Vector3 minBounds = _colorPickerBounds.min;
 			Vector3 maxBounds = _colorPickerBounds.max;
-			_pickerIndicatorStartingPos = maxBounds + (Vector3.Scale((minBounds - maxBounds), new Vector3((_startingColor.columnPos + Random.Range(0.25f, 0.5f)) / (float)(12), (_startingColor.rowPos + _startingColor.topToBottomPercentage) / 2f, 0f)));
+			_pickerIndicatorStartingPos = maxBounds + (Vector3.Scale((minBounds - maxBounds), new Vector3((_startingColor.columnPos + Random.Range(0.25f, 0.5f)) / 12f, (_startingColor.rowPos + _startingColor.topToBottomPercentage) / 2f, 0f)));
 		}
 	}
 
@@ -242,7 +242,7 @@ public class ToolGUIColorPicker : ToolGUI {
 
 			// Update colors for spray can gradient
 			for(int i = 0; i < _colors.Length; i++) {
-				float topToBottomPos = (float)i / (float)(_colors.Length - 1);
+				float topToBottomPos = (float)i / (_colors.Length - 1);
 				if(i > 0) {
 					// This smooths the gradient transition
 					Color selectedGradientColor = Color.Lerp(selectedGradient.Evaluate(1f - topToBottomPos), _colors[i - 1], _movingFingerLerp);
