@@ -14,7 +14,7 @@ public class ObjectPool<T> where T : PoolableBehaviour<T>
 
         this.prefab = prefab;
         this.poolTransform = poolTransform;
-        this._automaticallyFreeOldestObject = automaticallyFreeOldestObject;
+        _automaticallyFreeOldestObject = automaticallyFreeOldestObject;
 
         for (int i = 0; i < _objects.Length; i++)
         {
@@ -30,22 +30,22 @@ public class ObjectPool<T> where T : PoolableBehaviour<T>
 
         for (int i = 0; i < _objects.Length; i++)
         {
-            var tmp = _objects[i];
+            var slot = _objects[i];
 
-            if (tmp.available)
+            if (slot.available)
             {
-                tmp.available = false;
-                tmp.usedTime = Time.time;
+                slot.available = false;
+                slot.usedTime = Time.time;
 
-                tmp.Start();
+                slot.Start();
 
                 return _objects[i].obj;
             }
             else
             {
-                if (tmp.usedTime < oldestTime)
+                if (slot.usedTime < oldestTime)
                 {
-                    oldestTime = tmp.usedTime;
+                    oldestTime = slot.usedTime;
                     oldestIndex = i;
                 }
             }

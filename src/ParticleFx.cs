@@ -61,8 +61,7 @@ public class ParticleFx
 	}
 
 	public void StopPool() {
-		int num = _pool.Length;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < _pool.Length; i++)
 		{
 			if (_pool[i].isPlaying)
 			{
