@@ -194,14 +194,14 @@ public class ToolBrush : Tool
         return true;
     }
 
-    private void BrushAfro(Hair hair, Vector2 mp, float movementFactor, float threshold, Vector3 localTouchPos)
+    private void BrushAfro(Hair hair, Vector2 movement, float movementFactor, float threshold, Vector3 localTouchPos)
     {
         var modifier = 0.1f;
-        float hairMotion = mp.magnitude;
+        float hairMotion = movement.magnitude;
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            mp.y *= movementFactor;
-            hair.p[i] += mp * 3f * 0.07f *
+            movement.y *= movementFactor;
+            hair.p[i] += movement * 3f * 0.07f *
                          (modifier + (threshold - hair.distances[i] * 0.1f) / threshold *
                           0.3f);
             modifier = Mathf.Clamp01(modifier + 0.5f) + i * i * 0.5f;
@@ -245,13 +245,13 @@ public class ToolBrush : Tool
         hair.UpdatePositions();
     }
 
-    private void BrushStraight(Hair hair, Vector2 mp, float movementFactor, float threshold)
+    private void BrushStraight(Hair hair, Vector2 movement, float movementFactor, float threshold)
     {
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            mp.y *= movementFactor;
+            movement.y *= movementFactor;
             float falloff = threshold - hair.distances[i];
-            var offset = mp * 2f * falloff;
+            var offset = movement * 2f * falloff;
             var alongHair = (hair.p[i] - hair.p[i - 1]).normalized;
             var acrossHair = new Vector2(-alongHair.y, alongHair.x);
             hair.deltaP[i] = new Vector2(Vector2.Dot(offset, acrossHair), Vector2.Dot(offset, alongHair));
