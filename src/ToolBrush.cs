@@ -60,7 +60,7 @@ public class ToolBrush : Tool
                     if (!neighborHair.wasGrabbedLastFrame && !neighborHair.isShaved && neighborHair.hairType == HairTypeEnum.Afro &&
                         neighborHair.length > neighborHair.maxLength * 0.1f)
                     {
-                        var pushVector = neighborHair.pushDirec * (neighborHair.pulling ? 0.7f : 0.4f) + (Vector2) Utils.XY(neighborHair.trans.InverseTransformPoint(touchPos) - neighborHair.trans.InverseTransformPoint(prevTouchPos)) * 0.2f;
+                        var pushVector = neighborHair.pushDirec * (neighborHair.pulling ? 0.7f : 0.4f) + Utils.XY(neighborHair.trans.InverseTransformPoint(touchPos) - neighborHair.trans.InverseTransformPoint(prevTouchPos)) * 0.2f;
                         pushVector.x *= 0.5f;
                         pushVector.y *= 0.8f;
                         var modifier = 0.1f;
@@ -159,13 +159,13 @@ public class ToolBrush : Tool
             hair.grabbedTime = Game.time;
         }
         hair.wasGrabbedLastFrame = true;
-        Vector3 point = hair.trans.InverseTransformPoint(prevTouchWorldPos);
-        var movementInLocalHairSpace = (Vector2) Utils.XY(touchLocalPos - point);
+        Vector3 prevTouchLocalPos = hair.trans.InverseTransformPoint(prevTouchWorldPos);
+        var movementInLocalHairSpace = Utils.XY(touchLocalPos - prevTouchLocalPos);
         hair.deltaLocalTouch = movementInLocalHairSpace;
         hair.touchDownFrames = _touchDownFrames;
 
         AnimationCurveManager.CombHairCurve currentCombHairCurve =
-            RootBehaviour<Game>.Instance.curveManager.currentCombHairCurve;
+            Game.Instance.curveManager.currentCombHairCurve;
 
         hair.hairMovementTime += (movementInLocalHairSpace.sqrMagnitude * deltaTime * 40.0f) / currentCombHairCurve.length;
         if (hair.hairMovementTime > 1f)
@@ -194,14 +194,14 @@ public class ToolBrush : Tool
         return true;
     }
 
-    private void BrushAfro(Hair hair, Vector2 mp, float movementFactor, float threshold, Vector3 localTouchPos)
+    private void BrushAfro(Hair hair, Vector2 movement, float movementFactor, float threshold, Vector3 localTouchPos)
     {
         var modifier = 0.1f;
-        float hairMotion = mp.magnitude;
+        float hairMotion = movement.magnitude;
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            mp.y *= movementFactor;
-            hair.p[i] += mp * 3f * 0.07f *
+            movement.y *= movementFactor;
+            hair.p[i] += movement * 3f * 0.07f *
                          (modifier + (threshold - hair.distances[i] * 0.1f) / threshold *
                           0.3f);
             modifier = Mathf.Clamp01(modifier + 0.5f) + i * i * 0.5f;
@@ -245,13 +245,13 @@ public class ToolBrush : Tool
         hair.UpdatePositions();
     }
 
-    private void BrushStraight(Hair hair, Vector2 mp, float movementFactor, float threshold)
+    private void BrushStraight(Hair hair, Vector2 movement, float movementFactor, float threshold)
     {
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            mp.y *= movementFactor;
+            movement.y *= movementFactor;
             float falloff = threshold - hair.distances[i];
-            var offset = mp * 2f * falloff;
+            var offset = movement * 2f * falloff;
             var alongHair = (hair.p[i] - hair.p[i - 1]).normalized;
             var acrossHair = new Vector2(-alongHair.y, alongHair.x);
             hair.deltaP[i] = new Vector2(Vector2.Dot(offset, acrossHair), Vector2.Dot(offset, alongHair));

@@ -24,7 +24,7 @@ public class ToolComb : Tool
 
     public override void Action(ToolAction action)
     {
-        var shouldPrevFrameActionSound = false;
+        var didAffectHair = false;
         _touchWorldPos = action.touchWorldPos;
         _prevTouchWorldPos = action.prevTouchWorldPos;
         Vector2 prevTouchDir =
@@ -48,16 +48,16 @@ public class ToolComb : Tool
             bool affectedHair = (hair.locationType & affectedHairLocationTypes) != 0;
             if (affectedHair && CombHack(_touchWorldPos, _prevTouchWorldPos, touchDir, hair, deltaTime))
             {
-                shouldPrevFrameActionSound = true;
+                didAffectHair = true;
             }
             hair.RemoveAttachedParticleAt(_touchWorldPos, -1);
         }
-        if (shouldPrevFrameActionSound)
+        if (didAffectHair)
         {
             _pendingToApplySmartHair = false;
             _didAffectHair = true;
         }
-        if (_neighborHairsToProcess > 0 && shouldPrevFrameActionSound)
+        if (_neighborHairsToProcess > 0 && didAffectHair)
         {
             for (var j = 0; j < character.characterHairs.hairCount && _neighborHairsToProcess > 0; j++)
             {
@@ -70,7 +70,7 @@ public class ToolComb : Tool
                         neighborHair.length > neighborHair.maxLength * 0.1f)
                     {
                         var localPushVector = neighborHair.pushDirec * (neighborHair.pulling ? 0.7f : 0.4f) +
-                                              (Vector2) Utils.XY(
+                                              Utils.XY(
                                                   neighborHair.trans.InverseTransformPoint(_touchWorldPos) -
                                                   neighborHair.trans.InverseTransformPoint(_prevTouchWorldPos)) * 0.2f;
                         localPushVector.x *= 0.5f;
@@ -159,11 +159,11 @@ public class ToolComb : Tool
         {
             var isAfro = hair.hairType == HairTypeEnum.Afro;
             hair.wasGrabbedLastFrame = true;
-            var point = (Vector2) hair.trans.InverseTransformPoint(prevTouchWorldPos);
-            Vector2 movementInHairSpace = touchLocalPos - point;
+            var prevTouchLocalPos = (Vector2) hair.trans.InverseTransformPoint(prevTouchWorldPos);
+            Vector2 movementInHairSpace = touchLocalPos - prevTouchLocalPos;
             hair.deltaLocalTouch = movementInHairSpace * (threshold - hair.distances[1]) * 0.1f;
             AnimationCurveManager.CombHairCurve currentCombHairCurve =
-                RootBehaviour<Game>.Instance.curveManager.currentCombHairCurve;
+                Game.Instance.curveManager.currentCombHairCurve;
 
             hair.hairMovementTime +=
                 (movementInHairSpace.sqrMagnitude * deltaTime * 40.0f) / currentCombHairCurve.length;
@@ -214,14 +214,14 @@ public class ToolComb : Tool
         return true;
     }
 
-    private void BrushAfro(Hair hair, Vector2 mp, float movementFactor, float threshold, Vector3 localTouchPos)
+    private void BrushAfro(Hair hair, Vector2 movement, float movementFactor, float threshold, Vector3 localTouchPos)
     {
         float modifier = 0.1f;
-        float hairMotion = mp.magnitude;
+        float hairMotion = movement.magnitude;
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            mp.y *= movementFactor;
-            hair.p[i] += mp * 3f * 0.07f *
+            movement.y *= movementFactor;
+            hair.p[i] += movement * 3f * 0.07f *
                          (modifier + (threshold - hair.distances[i] * 0.1f) / threshold * 0.3f);
             modifier = Mathf.Clamp01(modifier + 0.5f) + i * i * 0.5f;
         }
@@ -264,13 +264,13 @@ public class ToolComb : Tool
         hair.UpdatePositions();
     }
 
-    private void BrushStraight(Hair hair, Vector2 mp, float movementFactor, float threshold)
+    private void BrushStraight(Hair hair, Vector2 movement, float movementFactor, float threshold)
     {
         for (var i = 1; i < hair.hairPointsCount; i++)
         {
-            mp.y *= movementFactor;
+            movement.y *= movementFactor;
             float falloff = threshold - hair.distances[i];
-            Vector2 offset = mp * 2f * falloff;
+            Vector2 offset = movement * 2f * falloff;
             Vector2 alongHair = (hair.p[i] - hair.p[i - 1]).normalized;
             Vector2 acrossHair = new Vector2(-alongHair.y, alongHair.x);
             hair.deltaP[i] = new Vector2(Vector2.Dot(offset, acrossHair), Vector2.Dot(offset, alongHair));
