@@ -50,7 +50,7 @@ public class CharacterDebugLoader : MonoBehaviour
 
         ParameterTweaker.Instance.PaintHeader("Debug Load Character");
 
-        int newCharIndex = ParameterTweaker.Instance.PaintParamter("Character",
+        int newCharIndex = ParameterTweaker.Instance.PaintParameter("Character",
                            "Char: "+_characterIndex.ToString()+" "+_mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].characterPrefab.name, 
                            _characterIndex, _characterIndexMax);
 
@@ -63,7 +63,7 @@ public class CharacterDebugLoader : MonoBehaviour
         if (_mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
             characterVariations.HasHairVariations())
         {
-            _characterVariationIndex = ParameterTweaker.Instance.PaintParamter("HairVariation",
+            _characterVariationIndex = ParameterTweaker.Instance.PaintParameter("HairVariation",
                 "Hair: " + _characterVariationIndex.ToString() + " " +
                 _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
                 characterVariations.hairVariations[_characterVariationIndex].name, _characterVariationIndex, _characterVariationIndexMax);
@@ -72,7 +72,7 @@ public class CharacterDebugLoader : MonoBehaviour
         if (_mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
             characterVariations.HasAnimationVariations())
         {
-            int newAnimationIndex = ParameterTweaker.Instance.PaintParamter("AnimationVariation",
+            int newAnimationIndex = ParameterTweaker.Instance.PaintParameter("AnimationVariation",
                 "Anim: " + _characterAnimationIndex.ToString() + " " + 
                 _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
                 characterVariations.animationVariations[_characterAnimationIndex].name,
@@ -95,7 +95,7 @@ public class CharacterDebugLoader : MonoBehaviour
             }
         }
 
-        _voiceVariationIndex = ParameterTweaker.Instance.PaintParamter("VoiceVariation",
+        _voiceVariationIndex = ParameterTweaker.Instance.PaintParameter("VoiceVariation",
                 "Voice: " + _voiceVariationIndex.ToString() + " " +
                 _mainMenuCharacterLoader.characterVariationsToLoad[_characterIndex].
                 characterVariations.voiceVariations.voiceSets[_voiceEmotionTypeIndex].voices[_voiceVariationIndex].name,

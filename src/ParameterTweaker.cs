@@ -41,7 +41,7 @@ public class ParameterTweaker : MonoBehaviour
 		AddRow(RowType.Header, null, text, 0, 0);
 	}
 
-	public int PaintParamter(string key, string label, int value, int max)
+	public int PaintParameter(string key, string label, int value, int max)
 	{
 		AddRow(RowType.Int, key, label, value, max);
 		return TakeChange(key, value);
