@@ -5,10 +5,10 @@ public class AnimationCurveManager: MasterBehaviour {
 
 	public static AnimationCurveManager Instance {
 		get {
-			if(RootBehaviour<Game>.Instance != null) {
-				return RootBehaviour<Game>.Instance.curveManager;
-			} else if(RootBehaviour<MainMenuManager>.Instance != null) {
-				return RootBehaviour<MainMenuManager>.Instance.curveManager;
+			if(Game.Instance != null) {
+				return Game.Instance.curveManager;
+			} else if(MainMenuManager.Instance != null) {
+				return MainMenuManager.Instance.curveManager;
 			} else
 				return null;
 		}

@@ -173,7 +173,7 @@ public class CharacterAnimationSystem
 
 	public void Initialize(Character character)
 	{
-		_isSalon = RootBehaviour<Game>.Instance != null;
+		_isSalon = Game.Instance != null;
 		_character = character;
 		_characterGameObject = _character.characterGameObject;
 		_animation = _characterGameObject.GetComponent<Animation>();
@@ -300,7 +300,7 @@ public class CharacterAnimationSystem
 			_selectedEnterAnimation = UnityEngine.Random.Range(0, _enterAnimations.Count);
 			_enterAnimationLength = _enterAnimations[_selectedEnterAnimation].length;
 			_timeOfEntering = Time.time;
-			if (RootBehaviour<Game>.Instance != null)
+			if (Game.Instance != null)
 			{
 				_timeOfEntering = float.PositiveInfinity;
 			}
@@ -380,13 +380,13 @@ public class CharacterAnimationSystem
 			_leanRight.weight = _leanRight.normalizedTime;
 			root.position += new Vector3(_leanAmount * 0.4f, 0f);
 		}
-		if (entering && !RootBehaviour<Game>.Instance.changingScene)
+		if (entering && !Game.Instance.changingScene)
 		{
 			salonEntrySoundEffectsRunner.Run();
 			return;
 		}
 		float smoothDeltaTime = Time.smoothDeltaTime;
-		bool hasTouch = _isSalon ? RootBehaviour<Game>.Instance.toolManager.HasTouch() : RootBehaviour<MainMenuManager>.Instance.characterLoader.HasTouch();
+		bool hasTouch = _isSalon ? Game.Instance.toolManager.HasTouch() : MainMenuManager.Instance.characterLoader.HasTouch();
 		if (!entering)
 		{
 			if (hasTouch != _hadTouch)
@@ -404,12 +404,12 @@ public class CharacterAnimationSystem
 				Vector3 touchPosition;
 				if (_isSalon)
 				{
-					touchPosition = RootBehaviour<Game>.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
+					touchPosition = Game.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
 				}
 				else
 				{
 					lookSpeed = 10f;
-					touchPosition = RootBehaviour<MainMenuManager>.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
+					touchPosition = MainMenuManager.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
 				}
 				_lookAtTouch = Vector3.Lerp(_lookAtTouch, touchPosition, Time.deltaTime * lookSpeed);
 			}
@@ -699,7 +699,7 @@ public class CharacterAnimationSystem
 			string randomAnimationName = (reaction == CharacterReactionType.Enter) ? clips[_selectedEnterAnimation].name : GetRandomAnimationName(clips);
 			CrossFadeQueued(randomAnimationName, 0.2f, QueueMode.PlayNow);
 			CrossFadeQueued(GetRandomAnimationName(_idleLoops), 0.2f, QueueMode.CompleteOthers);
-			if (RootBehaviour<Game>.Instance != null)
+			if (Game.Instance != null)
 			{
 				PlayAudioVoice(reaction);
 			}

@@ -60,8 +60,8 @@ public class RepeatingCharacterAnimation {
         return false;
       }
     } else {
-      if (RootBehaviour<Game>.Instance != null) {
-        if (RootBehaviour<Game>.Instance.toolManager.HasTouch()) {
+      if (Game.Instance != null) {
+        if (Game.Instance.toolManager.HasTouch()) {
           return false;
         }
       }
