@@ -367,15 +367,15 @@ public class CharacterAnimationSystem
 		_isEntering = entering;
 		if (_leanHasReferences && _isSalon)
 		{
-			float leanFade = ((!entering) ? 1f : Mathf.Clamp01((Time.time - _timeOfEntering) / _enterAnimationLength));
+			float leanFade = !entering ? 1f : Mathf.Clamp01((Time.time - _timeOfEntering) / _enterAnimationLength);
 			_leanAmount = Mathf.Lerp(_leanAmount, _leanTargetAmount, Time.deltaTime * _leanTargetReachSpeed) * leanFade;
 			_leanTargetAmount = Mathf.Lerp(_leanTargetAmount, 0f, Time.deltaTime * _leanAnnihilationSpeed);
 			if (Mathf.Approximately(_leanAmount, 0f) || float.IsNaN(_leanAmount))
 			{
 				_leanAmount = 0f;
 			}
-			_leanLeft.normalizedTime = ((_leanAmount < 0f) ? Mathf.Clamp01(0f - _leanAmount) : 0f);
-			_leanRight.normalizedTime = ((_leanAmount > 0f) ? Mathf.Clamp01(_leanAmount) : 0f);
+			_leanLeft.normalizedTime = _leanAmount < 0f ? Mathf.Clamp01(-_leanAmount) : 0f;
+			_leanRight.normalizedTime = _leanAmount > 0f ? Mathf.Clamp01(_leanAmount) : 0f;
 			_leanLeft.weight = _leanLeft.normalizedTime;
 			_leanRight.weight = _leanRight.normalizedTime;
 			root.position += new Vector3(_leanAmount * 0.4f, 0f);
@@ -491,16 +491,16 @@ public class CharacterAnimationSystem
 		{
 		case ToolType.None:
 		{
-			string randomAnimationName2 = GetRandomAnimationName(_idleLoops);
-			CrossFade(randomAnimationName2, 0.3f);
+			string idleAnimationName = GetRandomAnimationName(_idleLoops);
+			CrossFade(idleAnimationName, 0.3f);
 			SetAnimationDistortersInversion(invert: false);
 			break;
 		}
 		case ToolType.Blowdryier:
 		{
-			string randomAnimationName3 = GetRandomAnimationName(_blowdryAnimationLoops);
-			_animation[randomAnimationName3].speed = 2f;
-			CrossFadeQueued(randomAnimationName3, 0.2f, QueueMode.PlayNow);
+			string blowdryAnimationName = GetRandomAnimationName(_blowdryAnimationLoops);
+			_animation[blowdryAnimationName].speed = 2f;
+			CrossFadeQueued(blowdryAnimationName, 0.2f, QueueMode.PlayNow);
 			SetAnimationDistortersInversion(invert: true);
 			break;
 		}
@@ -562,8 +562,8 @@ public class CharacterAnimationSystem
 			_lastTimeReacted = Time.time;
 			if (_inBeardMode && _hasBeardReactionReference)
 			{
-				string randomAnimationName = GetRandomAnimationName(_beardReactions);
-				CrossFadeQueued(randomAnimationName, 0.2f, QueueMode.PlayNow);
+				string beardReactionName = GetRandomAnimationName(_beardReactions);
+				CrossFadeQueued(beardReactionName, 0.2f, QueueMode.PlayNow);
 				CrossFadeQueued(_beardStationAnimation.loopAnimation.name, 0.2f, QueueMode.CompleteOthers);
 				if (expression == CharacterReactionExpression.Small)
 				{
@@ -573,13 +573,13 @@ public class CharacterAnimationSystem
 				{
 					_lastTimeExpressionBig = _lastTimeReacted;
 				}
-				_lastExpressionLength = _animation[randomAnimationName].length;
+				_lastExpressionLength = _animation[beardReactionName].length;
 				PlayAudioVoice(CharacterReactionType.ReactionSmallStart);
 			}
 			else if (_inPropsMode && _hasPropsReactionReference)
 			{
-				string randomAnimationName2 = GetRandomAnimationName(_propsReactions);
-				CrossFadeQueued(randomAnimationName2, 0.2f, QueueMode.PlayNow);
+				string propsReactionName = GetRandomAnimationName(_propsReactions);
+				CrossFadeQueued(propsReactionName, 0.2f, QueueMode.PlayNow);
 				CrossFadeQueued(_propsStationAnimation.loopAnimation.name, 0.2f, QueueMode.CompleteOthers);
 				if (expression == CharacterReactionExpression.Small)
 				{
@@ -589,7 +589,7 @@ public class CharacterAnimationSystem
 				{
 					_lastTimeExpressionBig = _lastTimeReacted;
 				}
-				_lastExpressionLength = _animation[randomAnimationName2].length;
+				_lastExpressionLength = _animation[propsReactionName].length;
 				PlayAudioVoice(CharacterReactionType.ReactionSmallStart);
 			}
 			else
@@ -827,7 +827,7 @@ public class CharacterAnimationSystem
 
 	public void PhotoFacesLoop(bool canSwitchFaces)
 	{
-		if (!_isEntering && _hasPhotofacesReferences && !(Time.time < _photofaceTimeEnded + 0.2f))
+		if (!_isEntering && _hasPhotofacesReferences && Time.time >= _photofaceTimeEnded + 0.2f)
 		{
 			if (currentLoopType != CharacterLoopType.Photofaces)
 			{
@@ -850,7 +850,7 @@ public class CharacterAnimationSystem
 
 	public void PhotoFacesNext(bool crossfade = true)
 	{
-		if (!(Time.time < _photofaceNextPossibleTime))
+		if (Time.time >= _photofaceNextPossibleTime)
 		{
 			AnimationClip nextTransition = photoFaces.GetNextTransition();
 			AnimationClip nextIdle = photoFaces.GetNextIdle();
