@@ -63,13 +63,13 @@ public class DistortAnimationPosition {
       }
     }
     else {
-      float offsetFactor = returnFactor;
-      if (offsetFactor < 0f) {
-        offsetFactor = 0f;
-      } else if (offsetFactor > 1f) {
-        offsetFactor = 1f;
+      float clampedReturnFactor = returnFactor;
+      if (clampedReturnFactor < 0f) {
+        clampedReturnFactor = 0f;
+      } else if (clampedReturnFactor > 1f) {
+        clampedReturnFactor = 1f;
       }
-      _currentOffset *= offsetFactor;
+      _currentOffset *= clampedReturnFactor;
       transform.position += _currentOffset;
       if (_hasCounterTransform) {
         counterTransform.position -= _currentOffset;

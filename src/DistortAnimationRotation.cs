@@ -52,8 +52,7 @@ public class DistortAnimationRotation {
       transform.rotation = targetQuaternion;
     }
     else {
-      var offsetFactor = returnFactor;
-      _animationOffset *= offsetFactor;
+      _animationOffset *= returnFactor;
       Quaternion targetQuaternion = transform.rotation * Quaternion.AngleAxis(_animationOffset, new Vector3(0f, 0f, 1f));
       _offsetDamp = 1f - Mathf.Abs(targetQuaternion.z) / _rotationClamp;
       targetQuaternion.z *= _offsetDamp;
