@@ -42,13 +42,13 @@ public class CharacterManager : SubComponent {
 	/// </summary>
 	/// <param name="id">Identifier.</param>
 	private void ResourcesLoadCharacter(string id) {
-		UnityEngine.GameObject character = (GameObject)(UnityEngine.Object)UnityEngine.Object.Instantiate(Resources.Load("Characters/" + SharedGameState.Instance.currentModel, typeof(GameObject)));
+		UnityEngine.GameObject character = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Characters/" + SharedGameState.Instance.currentModel, typeof(GameObject)));
 
 		// Assign character as child of camera, not sure if needed
 		character.transform.parent = Camera.main.transform;
 		
 		// Add the character controller
-		Character ch = character.AddComponent<Character>() as Character;
+		Character ch = character.AddComponent<Character>();
 		characterInstance = ch;
 
 		// Make sure to assign character root properly
