@@ -13,7 +13,7 @@ public sealed class ClothAccessory : Accessory
     private float _attachmentAnimationTime;
     private Vector3 _originalPosition;
     private Vector3 _targetPosition;
-    private Vector3 _oritinalScale;
+    private Vector3 _originalScale;
 
     [NonSerialized]
     public bool animatingAttachmentToBody;
@@ -37,7 +37,7 @@ public sealed class ClothAccessory : Accessory
             _attachmentAnimationTime = 0;
             _originalPosition = transform.position;
             _targetPosition = Game.Instance.characterManager.characterInstance.characterRootPos + (Vector3.up * 0.5f) + Vector3.forward/2;
-            _oritinalScale = transform.localScale;
+            _originalScale = transform.localScale;
             _isOverCharacterDuringDrag = false;
         }    
     }
@@ -49,7 +49,7 @@ public sealed class ClothAccessory : Accessory
         {
             attachmentAnimationLerp = _attachmentAnimationCurve.Evaluate(_attachmentAnimationTime);
             transform.position = Vector3.LerpUnclamped(_originalPosition, _targetPosition, attachmentAnimationLerp);
-            transform.localScale = _oritinalScale * Mathf.LerpUnclamped(1f, 0f, 0.7f * attachmentAnimationLerp);
+            transform.localScale = _originalScale * Mathf.LerpUnclamped(1f, 0f, 0.7f * attachmentAnimationLerp);
             _attachmentAnimationTime += Time.deltaTime;
             if(_attachmentAnimationTime > _attachmentAnimationDuration)
             {
