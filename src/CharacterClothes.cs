@@ -24,11 +24,11 @@ public class CharacterClothes {
   }
 
   public bool ClothOverDroppableArea(ClothAccessory cloth) {
-    Bounds collider = _bodyCollider.bounds;
+    Bounds bodyBounds = _bodyCollider.bounds;
 
     var pos = cloth.transform.position;
-    pos.z = collider.center.z;
-    var closestPoint = collider.ClosestPoint(pos);
+    pos.z = bodyBounds.center.z;
+    var closestPoint = bodyBounds.ClosestPoint(pos);
     var dist = Vector3.Distance(closestPoint, pos);
 
     var drop = Mathf.Abs(closestPoint.y - pos.y) < 0.6f && Mathf.Abs(closestPoint.x - pos.x) < 0.1f;
