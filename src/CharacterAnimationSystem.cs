@@ -482,8 +482,8 @@ public class CharacterAnimationSystem
 		{
 			return;
 		}
-		CharacterLoopType characterLoopType = ToolTypeToLoopType(toolType);
-		if (characterLoopType == currentLoopType)
+		CharacterLoopType loopType = ToolTypeToLoopType(toolType);
+		if (loopType == currentLoopType)
 		{
 			return;
 		}
@@ -536,7 +536,7 @@ public class CharacterAnimationSystem
 			SetAnimationDistortersInversion(invert: false);
 			break;
 		}
-		currentLoopType = characterLoopType;
+		currentLoopType = loopType;
 	}
 
 	private CharacterLoopType ToolTypeToLoopType(ToolType toolType)
@@ -652,9 +652,9 @@ public class CharacterAnimationSystem
 			return;
 		}
 		_lastTimeReacted = Time.time;
-		CharacterReactionExpression characterReactionExpression = (UnityEngine.Random.value > 0.5f) ? CharacterReactionExpression.Big : CharacterReactionExpression.Small;
+		CharacterReactionExpression expression = (UnityEngine.Random.value > 0.5f) ? CharacterReactionExpression.Big : CharacterReactionExpression.Small;
 		float holdLength = 1f;
-		switch (characterReactionExpression)
+		switch (expression)
 		{
 		case CharacterReactionExpression.Small:
 			CrossFadeQueued(_reactionSmall.startAnimation.name, 0.2f, QueueMode.PlayNow);
