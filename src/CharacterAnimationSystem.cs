@@ -173,7 +173,7 @@ public class CharacterAnimationSystem
 
 	public void Initialize(Character character)
 	{
-		_isSalon = RootBehaviour<Game>.Instance != null;
+		_isSalon = Game.Instance != null;
 		_character = character;
 		_characterGameObject = _character.characterGameObject;
 		_animation = _characterGameObject.GetComponent<Animation>();
@@ -300,7 +300,7 @@ public class CharacterAnimationSystem
 			_selectedEnterAnimation = UnityEngine.Random.Range(0, _enterAnimations.Count);
 			_enterAnimationLength = _enterAnimations[_selectedEnterAnimation].length;
 			_timeOfEntering = Time.time;
-			if (RootBehaviour<Game>.Instance != null)
+			if (Game.Instance != null)
 			{
 				_timeOfEntering = float.PositiveInfinity;
 			}
@@ -367,26 +367,26 @@ public class CharacterAnimationSystem
 		_isEntering = entering;
 		if (_leanHasReferences && _isSalon)
 		{
-			float leanFade = ((!entering) ? 1f : Mathf.Clamp01((Time.time - _timeOfEntering) / _enterAnimationLength));
+			float leanFade = !entering ? 1f : Mathf.Clamp01((Time.time - _timeOfEntering) / _enterAnimationLength);
 			_leanAmount = Mathf.Lerp(_leanAmount, _leanTargetAmount, Time.deltaTime * _leanTargetReachSpeed) * leanFade;
 			_leanTargetAmount = Mathf.Lerp(_leanTargetAmount, 0f, Time.deltaTime * _leanAnnihilationSpeed);
 			if (Mathf.Approximately(_leanAmount, 0f) || float.IsNaN(_leanAmount))
 			{
 				_leanAmount = 0f;
 			}
-			_leanLeft.normalizedTime = ((_leanAmount < 0f) ? Mathf.Clamp01(0f - _leanAmount) : 0f);
-			_leanRight.normalizedTime = ((_leanAmount > 0f) ? Mathf.Clamp01(_leanAmount) : 0f);
+			_leanLeft.normalizedTime = _leanAmount < 0f ? Mathf.Clamp01(-_leanAmount) : 0f;
+			_leanRight.normalizedTime = _leanAmount > 0f ? Mathf.Clamp01(_leanAmount) : 0f;
 			_leanLeft.weight = _leanLeft.normalizedTime;
 			_leanRight.weight = _leanRight.normalizedTime;
 			root.position += new Vector3(_leanAmount * 0.4f, 0f);
 		}
-		if (entering && !RootBehaviour<Game>.Instance.changingScene)
+		if (entering && !Game.Instance.changingScene)
 		{
 			salonEntrySoundEffectsRunner.Run();
 			return;
 		}
 		float smoothDeltaTime = Time.smoothDeltaTime;
-		bool hasTouch = _isSalon ? RootBehaviour<Game>.Instance.toolManager.HasTouch() : RootBehaviour<MainMenuManager>.Instance.characterLoader.HasTouch();
+		bool hasTouch = _isSalon ? Game.Instance.toolManager.HasTouch() : MainMenuManager.Instance.characterLoader.HasTouch();
 		if (!entering)
 		{
 			if (hasTouch != _hadTouch)
@@ -404,12 +404,12 @@ public class CharacterAnimationSystem
 				Vector3 touchPosition;
 				if (_isSalon)
 				{
-					touchPosition = RootBehaviour<Game>.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
+					touchPosition = Game.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
 				}
 				else
 				{
 					lookSpeed = 10f;
-					touchPosition = RootBehaviour<MainMenuManager>.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
+					touchPosition = MainMenuManager.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
 				}
 				_lookAtTouch = Vector3.Lerp(_lookAtTouch, touchPosition, Time.deltaTime * lookSpeed);
 			}
@@ -482,8 +482,8 @@ public class CharacterAnimationSystem
 		{
 			return;
 		}
-		CharacterLoopType characterLoopType = ToolTypeToLoopType(toolType);
-		if (characterLoopType == currentLoopType)
+		CharacterLoopType loopType = ToolTypeToLoopType(toolType);
+		if (loopType == currentLoopType)
 		{
 			return;
 		}
@@ -491,16 +491,16 @@ public class CharacterAnimationSystem
 		{
 		case ToolType.None:
 		{
-			string randomAnimationName2 = GetRandomAnimationName(_idleLoops);
-			CrossFade(randomAnimationName2, 0.3f);
+			string idleAnimationName = GetRandomAnimationName(_idleLoops);
+			CrossFade(idleAnimationName, 0.3f);
 			SetAnimationDistortersInversion(invert: false);
 			break;
 		}
 		case ToolType.Blowdryier:
 		{
-			string randomAnimationName3 = GetRandomAnimationName(_blowdryAnimationLoops);
-			_animation[randomAnimationName3].speed = 2f;
-			CrossFadeQueued(randomAnimationName3, 0.2f, QueueMode.PlayNow);
+			string blowdryAnimationName = GetRandomAnimationName(_blowdryAnimationLoops);
+			_animation[blowdryAnimationName].speed = 2f;
+			CrossFadeQueued(blowdryAnimationName, 0.2f, QueueMode.PlayNow);
 			SetAnimationDistortersInversion(invert: true);
 			break;
 		}
@@ -536,7 +536,7 @@ public class CharacterAnimationSystem
 			SetAnimationDistortersInversion(invert: false);
 			break;
 		}
-		currentLoopType = characterLoopType;
+		currentLoopType = loopType;
 	}
 
 	private CharacterLoopType ToolTypeToLoopType(ToolType toolType)
@@ -562,8 +562,8 @@ public class CharacterAnimationSystem
 			_lastTimeReacted = Time.time;
 			if (_inBeardMode && _hasBeardReactionReference)
 			{
-				string randomAnimationName = GetRandomAnimationName(_beardReactions);
-				CrossFadeQueued(randomAnimationName, 0.2f, QueueMode.PlayNow);
+				string beardReactionName = GetRandomAnimationName(_beardReactions);
+				CrossFadeQueued(beardReactionName, 0.2f, QueueMode.PlayNow);
 				CrossFadeQueued(_beardStationAnimation.loopAnimation.name, 0.2f, QueueMode.CompleteOthers);
 				if (expression == CharacterReactionExpression.Small)
 				{
@@ -573,13 +573,13 @@ public class CharacterAnimationSystem
 				{
 					_lastTimeExpressionBig = _lastTimeReacted;
 				}
-				_lastExpressionLength = _animation[randomAnimationName].length;
+				_lastExpressionLength = _animation[beardReactionName].length;
 				PlayAudioVoice(CharacterReactionType.ReactionSmallStart);
 			}
 			else if (_inPropsMode && _hasPropsReactionReference)
 			{
-				string randomAnimationName2 = GetRandomAnimationName(_propsReactions);
-				CrossFadeQueued(randomAnimationName2, 0.2f, QueueMode.PlayNow);
+				string propsReactionName = GetRandomAnimationName(_propsReactions);
+				CrossFadeQueued(propsReactionName, 0.2f, QueueMode.PlayNow);
 				CrossFadeQueued(_propsStationAnimation.loopAnimation.name, 0.2f, QueueMode.CompleteOthers);
 				if (expression == CharacterReactionExpression.Small)
 				{
@@ -589,7 +589,7 @@ public class CharacterAnimationSystem
 				{
 					_lastTimeExpressionBig = _lastTimeReacted;
 				}
-				_lastExpressionLength = _animation[randomAnimationName2].length;
+				_lastExpressionLength = _animation[propsReactionName].length;
 				PlayAudioVoice(CharacterReactionType.ReactionSmallStart);
 			}
 			else
@@ -652,9 +652,9 @@ public class CharacterAnimationSystem
 			return;
 		}
 		_lastTimeReacted = Time.time;
-		CharacterReactionExpression characterReactionExpression = (UnityEngine.Random.value > 0.5f) ? CharacterReactionExpression.Big : CharacterReactionExpression.Small;
+		CharacterReactionExpression expression = (UnityEngine.Random.value > 0.5f) ? CharacterReactionExpression.Big : CharacterReactionExpression.Small;
 		float holdLength = 1f;
-		switch (characterReactionExpression)
+		switch (expression)
 		{
 		case CharacterReactionExpression.Small:
 			CrossFadeQueued(_reactionSmall.startAnimation.name, 0.2f, QueueMode.PlayNow);
@@ -699,7 +699,7 @@ public class CharacterAnimationSystem
 			string randomAnimationName = (reaction == CharacterReactionType.Enter) ? clips[_selectedEnterAnimation].name : GetRandomAnimationName(clips);
 			CrossFadeQueued(randomAnimationName, 0.2f, QueueMode.PlayNow);
 			CrossFadeQueued(GetRandomAnimationName(_idleLoops), 0.2f, QueueMode.CompleteOthers);
-			if (RootBehaviour<Game>.Instance != null)
+			if (Game.Instance != null)
 			{
 				PlayAudioVoice(reaction);
 			}
@@ -827,7 +827,7 @@ public class CharacterAnimationSystem
 
 	public void PhotoFacesLoop(bool canSwitchFaces)
 	{
-		if (!_isEntering && _hasPhotofacesReferences && !(Time.time < _photofaceTimeEnded + 0.2f))
+		if (!_isEntering && _hasPhotofacesReferences && Time.time >= _photofaceTimeEnded + 0.2f)
 		{
 			if (currentLoopType != CharacterLoopType.Photofaces)
 			{
@@ -850,7 +850,7 @@ public class CharacterAnimationSystem
 
 	public void PhotoFacesNext(bool crossfade = true)
 	{
-		if (!(Time.time < _photofaceNextPossibleTime))
+		if (Time.time >= _photofaceNextPossibleTime)
 		{
 			AnimationClip nextTransition = photoFaces.GetNextTransition();
 			AnimationClip nextIdle = photoFaces.GetNextIdle();
