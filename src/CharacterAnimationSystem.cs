@@ -404,12 +404,12 @@ public class CharacterAnimationSystem
 				Vector3 touchPosition;
 				if (_isSalon)
 				{
-					touchPosition = Game.Instance.toolManager.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
+					touchPosition = Game.Instance.toolManager.FirstTouch().ScreenPositionAtZ(_character.transform.position.z);
 				}
 				else
 				{
 					lookSpeed = 10f;
-					touchPosition = MainMenuManager.Instance.characterLoader.FirstTouch().ScreenPositionAtDepth(_character.transform.position.z);
+					touchPosition = MainMenuManager.Instance.characterLoader.FirstTouch().ScreenPositionAtZ(_character.transform.position.z);
 				}
 				_lookAtTouch = Vector3.Lerp(_lookAtTouch, touchPosition, Time.deltaTime * lookSpeed);
 			}

@@ -45,12 +45,6 @@ public class STTouch
 		return ScreenPositionAtZ(Position, z);
 	}
 
-	// The world point under the touch on the plane z, as ScreenPositionAtZ.
-	public Vector3 ScreenPositionAtDepth(float z)
-	{
-		return ScreenPositionAtZ(Position, z);
-	}
-
 	public static Vector3 ScreenPositionAtZ(Vector3 screenPos, float z)
 	{
 		Ray ray = Camera.main.ScreenPointToRay(screenPos);
