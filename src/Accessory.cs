@@ -25,7 +25,7 @@ public class Accessory : MonoBehaviour
 	[NonSerialized]
 	public bool falling;
 	[NonSerialized]
-	public Vector3 startinScale;
+	public Vector3 startingScale;
 	[NonSerialized]
 	public Vector3 startingPosition;
 

@@ -181,7 +181,7 @@ public class AccessoryManager : MonoBehaviour
 
 		Transform accessoryTransform = accessory.transform;
 		accessoryTransform.position = _touch.ScreenPositionAtZ(DragZ());
-		accessoryTransform.localScale = Vector3.Lerp(accessoryTransform.localScale, accessory.startinScale * _dragScale, Time.deltaTime * 10f);
+		accessoryTransform.localScale = Vector3.Lerp(accessoryTransform.localScale, accessory.startingScale * _dragScale, Time.deltaTime * 10f);
 		accessoryTransform.rotation = Quaternion.Slerp(accessoryTransform.rotation, Quaternion.Euler(0f, 0f, accessory.angle), Time.deltaTime * 15f);
 		accessory.OnAccessoryDrag();
 	}

@@ -90,7 +90,7 @@ public sealed class ClothAccessory : Accessory
             && Game.Instance != null
             && Game.Instance.clothManager != null)
         {
-            Game.Instance.clothManager.FreeGlothGO(_clothGO);
+            Game.Instance.clothManager.FreeClothGO(_clothGO);
         }
         
         _clothGO = null;

@@ -28,7 +28,7 @@ public class ClothManager : MonoBehaviour
         return draggableCloth.gameObject;
     }
 
-    public void FreeGlothGO(GameObject clothGO)
+    public void FreeClothGO(GameObject clothGO)
     {
         GameObject.Destroy(clothGO);
     }

@@ -250,7 +250,7 @@ public class ToolGUIAccessoryPlacer : ToolGUI
 		_accessoryAnimationTime = 0f;
 		_accessory = _accessoryManager.InstantiateAccessory(accessoriesList[_currentIndex]);
 		_accessory.insideBox = true;
-		_accessory.startinScale = _accessory.transform.localScale;
+		_accessory.startingScale = _accessory.transform.localScale;
 		_accessory.startingPosition = appearEndTransform.position;
 		_accessory.transform.position = appearStartTransform.position;
 		_adjustedCollider = false;
