@@ -72,7 +72,7 @@ public class DebugLoader : MonoBehaviour
 
     GameObject InstantiateAndParent(GameObject prefab)
     {
-        GameObject prefabInstance = GameObject.Instantiate(prefab) as GameObject;
+        GameObject prefabInstance = GameObject.Instantiate(prefab);
         prefabInstance.transform.parent = transform;
         return prefabInstance;
     }

@@ -119,7 +119,7 @@ public class ToolGUIShower : ToolGUI
 
 	private void ShowerStart()
 	{
-		Vector3 vector = _touch.ScreenPositionAtZ(_showerZ);
+		Vector3 touchPosition = _touch.ScreenPositionAtZ(_showerZ);
 		for (int i = 0; i < showeringParticles.Length; i++)
 		{
 			showeringParticles[i].emissionRate = _showeringEmissionRates[i];
