@@ -234,8 +234,8 @@ public class Tool : MonoBehaviour
 	private void UpdateToolAction(STTouch touch, float deltaTime)
 	{
 		_perFrameRandom01 = Random.Range (0f, 1f);
-		_toolAction.touchWorldPos = ScreenPosToWorldPos((Vector3)touch.Position);
-		_toolAction.prevTouchWorldPos = ScreenPosToWorldPos((Vector3)touch.PrevPosition);
+		_toolAction.touchWorldPos = ScreenPosToWorldPos(touch.Position);
+		_toolAction.prevTouchWorldPos = ScreenPosToWorldPos(touch.PrevPosition);
 		_toolAction.deltaTime = deltaTime;
 		_toolAction.time = Time.time;
 		_toolAction.touch = touch;
